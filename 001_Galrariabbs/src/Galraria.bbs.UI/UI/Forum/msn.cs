@@ -1,0 +1,18 @@
+using System.Web.SessionState;
+using Galraria.Data;
+using Galraria.bbs.Entity;
+using Galraria.Modules;
+using Galraria.bbs.Handlers;
+using Galraria.Logs.Attachment;
+using Galraria.Utils;
+
+
+namespace Galraria.bbs.UI.Forum
+{
+    public class msn : System.Web.UI.Page
+    {
+        protected void Finish()
+        {
+        }
+    }
+}

@@ -1,0 +1,145 @@
+using Galraria.bbs.Templates;
+using System;
+using System.Data;
+using Galraria.Utils;
+using System.Web;
+using Galraria.bbs.Handlers;
+using Galraria.Data;
+
+namespace Galraria.bbs.UI.Forum
+{
+	public class admin_login : Galraria.bbs.Kernel.Main
+	{
+        public admin_login() : base(2)
+		{
+		}
+
+		protected void VerifyAdminStatus()
+		{
+			if (!(base.user.Power == 1))
+			{
+				base.Throw("这里是论坛后台管理入口，请先使用具有管理员身份的注册账号登录论坛。", null, "转到论坛登录页,user_login.aspx|返回论坛首页,index.aspx", null, true);
+			}
+		}
+
+		protected bool ChkLoginIP(string AcceptIP, string ChkIP)
+		{
+			if (AcceptIP.IndexOf(ChkIP) >= 0)
+			{
+				return true;
+			}
+			string[] array = ChkIP.Split(new char[]
+			{
+				'.'
+			});
+			if (AcceptIP.IndexOf(Text.JoinString(array[0],".",array[1],".",array[2],".*").Trim()) >= 0)
+			{
+				return true;
+			}
+			if (AcceptIP.IndexOf(Text.JoinString(array[0], ".", array[1],".*.*").Trim()) >= 0)
+			{
+				return true;
+			}
+			return AcceptIP.IndexOf(Text.JoinString(array[0],".*.*.*").Trim()) >= 0;
+		}
+
+		private void CheckAdminLogin()
+		{
+            string scriptName = base.Request.FilePath.Remove(0, base.Request.FilePath.LastIndexOf("/") + 1);
+			string text = base.Request.Form["password"];
+			bool flag = text == null;
+			if (flag)
+			{
+				text = string.Empty;
+			}
+			bool flag2 = text.Trim() == string.Empty;
+			if (flag2)
+			{
+				base.Throw("请输入密码");
+			}
+			bool isCheckVerifyCode = base.isCheckVerifyCode;
+			if (isCheckVerifyCode)
+			{
+				base.CheckVerifyCode();
+			}
+			string a = this.Post("admin");
+            string sql = "select username, [password], acceptip from " + Galraria.Utils.Fetch.TablePrefix + "admin where adduser = '" + this.SqlEncode(a.ToLower()) + "'";
+			using (IDataReader dataReader = this.conn.GetReader(sql))
+			{
+				bool flag3 = !dataReader.Read();
+				if (flag3)
+				{
+					dataReader.Close();
+					UtilityHandler.InsertLog(this.SqlEncode("尝试进入后台管理，但管理登录名不正确，登录失败。"), this.SqlEncode(base.user.Name), 5, this.conn, this.SqlEncode("password"), 0, 0);
+					base.Throw("登录失败，您的操作将被记录在案，请勿试图非法闯入。");
+				}
+				bool flag4 = dataReader.GetString(2).Trim() != "" && !this.ChkLoginIP(dataReader.GetString(2).Trim(), Fetch.UserIp.Trim());
+				if (flag4)
+				{
+					dataReader.Close();
+                    UtilityHandler.InsertLog(this.SqlEncode("尝试进入后台管理，但登录IP" + Fetch.UserIp + "受限，登录失败。"), this.SqlEncode(base.user.Name), 5, this.conn, this.SqlEncode("password"), 0, 0);
+					base.Throw("登录失败，您的操作将被记录在案，请勿试图非法闯入。");
+				}
+				bool flag5 = dataReader.GetString(0).Trim().ToLower() != base.user.Name.Trim().ToLower();
+				if (flag5)
+				{
+					dataReader.Close();
+					UtilityHandler.InsertLog(this.SqlEncode("尝试用管理名“" + this.SqlEncode(a) + "”进入后台管理，登录失败。"), this.SqlEncode(base.user.Name), 5, this.conn, this.SqlEncode("password"), 0, 0);
+					base.Throw("登录失败，您的操作将被记录在案，请勿试图非法闯入。");
+				}
+				bool flag6 = !Text.ComparePassword(dataReader.GetString(1), Text.MD5(text));
+				if (flag6)
+				{
+					dataReader.Close();
+					UtilityHandler.InsertLog(this.SqlEncode("尝试进入后台管理，但密码不正确，登录失败。"), this.SqlEncode(base.user.Name), 5, this.conn, this.SqlEncode("password"), 0, 0);
+					base.Throw("登录失败，您的操作将被记录在案，请勿试图非法闯入。");
+				}
+			}
+			DateTime value = DateTime.Now;
+			UtilityHandler.InsertLog("成功进入后台管理系统", this.SqlEncode(base.user.Name), 5, this.conn, "password", 0, 0);
+            this.Session["sdt"] = value;
+			this.conn.Execute("update " + Galraria.Utils.Fetch.TablePrefix + "admin set logins=logins+1, lastlogin=" + this.conn.DbDateFunc + ", lastloginip='" + this.SqlEncode(Fetch.UserIp) + "' where adduser='" + this.SqlEncode(a) + "'");
+			HttpCookie httpCookie2 = Cookie.Set("admin");
+			httpCookie2.Values["adminname"] = base.Server.UrlEncode(a.Trim());
+            httpCookie2.Values["token"] = Text.GenerateToken(base.Server.UrlEncode(base.CurrentForumSystemConfigInfo.DbLink + a.Trim()));
+			httpCookie2.Expires = DateTime.MinValue;
+			Cookie.Save(httpCookie2);
+			this.conn.Close();            
+            base.Response.Redirect(Galraria.Utils.Fetch.PathUpSeek + "/admin/index.aspx");
+		}
+
+		private void Page_Load(object sender, EventArgs e)
+		{
+            if ("do_admin_login" == base.Request.Form["do_action"])
+			{
+				this.CheckAdminLogin();
+			}
+			else
+			{
+				if (base.user.IsGuest)
+				{
+					base.Throw("请先登录论坛");
+				}
+				else
+				{
+					this.VerifyAdminStatus();
+				}
+			}
+			base.Finish();
+		}
+
+		protected override void OnInit(EventArgs e)
+		{
+			this.InitializeComponent();
+			base.OnInit(e);
+			base._TplHeader_.HtmlTitle = "登录后台管理系统";
+			base._TplNav_.Visible = true;
+			base._TplNav_.Add(base._TplHeader_.HtmlTitle, null);
+		}
+
+		private void InitializeComponent()
+		{
+			this.Load += new EventHandler(this.Page_Load);
+		}
+	}
+}

@@ -1,0 +1,17 @@
+namespace Galraria.bbs.Entity
+{
+	public class BbsInfoBase
+	{
+		public BbsInfoBase(){}
+	}
+
+	public class BbsInfo : BbsInfoBase
+	{
+		public BbsInfo(){}
+	}
+
+	public class BbsInfoList
+	{
+		public BbsInfoList(){}
+	}
+}
