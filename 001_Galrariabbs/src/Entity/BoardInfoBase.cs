@@ -18,6 +18,7 @@ namespace Galraria.bbs.Entity
         public uint BoardId
         {
             get { return mBoardId; }
+            set { mBoardId = value; }
         }
         public string BoardType
         {

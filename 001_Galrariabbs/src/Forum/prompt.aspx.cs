@@ -10,7 +10,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using Galraria.bbs.Entity.Article;
 
 namespace Galraria.bbs.UI.Forum
 {
@@ -28,7 +27,7 @@ namespace Galraria.bbs.UI.Forum
 
         private bool mShowBack;
         #endregion Field
-        public prompt() : base(Page.TemplateContentHolder)
+        public prompt() : base(TemplateContentHolder)
         {
         }
         #region Attribute

@@ -7,9 +7,7 @@ using System.Web;
 
 using Galraria;
 using Galraria.Data;
-using Galraria.Stats;
 using Galraria.Utils;
-using Galraria.Value;
 using Galraria.bbs.Entity;
 using Galraria.bbs.Handlers;
 using Galraria.bbs.Kernel;

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using Galraria.Data;
 using Galraria.Utils;
 using Galraria.bbs.UI;
-using Galraria.Stats;
 using System.Web.UI.WebControls;
 
 
@@ -226,7 +225,7 @@ namespace Galraria.Utils
 
             StringBuilder sb = new StringBuilder();
             sb.Append("<script language='javascript' type='text/javascript'>\r\n<!--\r\n");
-            sb.Append("\tvar strPager = pager('templates/" + TemplateModule.CurrentTemplateName + "/skins/" + TemplateModule.CurrentSkinName + "/icon/','$BaseURL', " +
+            sb.Append("\tvar strPager = pager('templates/" + TemplateInfo.CurrentTemplateName + "/skins/" + TemplateInfo.CurrentSkinName + "/icon/','$BaseURL', " +
                 _currentPage + ", " + _maxpage + ", " + _total + ", " + _per + ", " + ((_showCounts) ? "1" : "0")
                 + ", " + _module + ");\r\n");
             sb.Append("\tdocument.write(strPager);\r\n");

@@ -3,7 +3,6 @@ namespace Galraria.bbs.Entity
     using System;
     using System.IO;
     using System.Xml;
-    using Galraria.Web.Caching;
 
     /// <summary>
     /// Board information.
@@ -13,6 +12,8 @@ namespace Galraria.bbs.Entity
         /// <summary>
         /// Constructor.
         /// </summary>
+        private static System.Collections.Hashtable Hashtable;
+
         internal CommonBoardInfo()
 		{
 		}

@@ -1,7 +1,6 @@
 using System;
 using Galraria.Utils;
 using Galraria.Data;
-using Galraria.Utils.Popedom;
 using Galraria.bbs.Kernel;
 using Galraria.bbs.Handlers;
 

@@ -1,0 +1,48 @@
+using System;
+using System.Data;
+
+namespace Galraria.bbs.Entity
+{
+	/// <summary>
+	/// 用户角色 (usergroups 表的一行)
+	/// </summary>
+	public class Role
+	{
+		private string mName = string.Empty;
+		private string mColor = string.Empty;
+		private string mBadge = string.Empty;
+
+		public Role()
+		{
+		}
+
+		public Role(DataRow row)
+		{
+			mName = row["title"].ToString();
+			mColor = row["color"].ToString();
+			mBadge = row["badge"].ToString();
+		}
+
+		public string Name
+		{
+			get { return mName; }
+		}
+
+		public string Color
+		{
+			get { return mColor; }
+		}
+
+		public string Badge
+		{
+			get { return mBadge; }
+		}
+	}
+
+	/// <summary>
+	/// 版面的发帖审核设置
+	/// </summary>
+	public class CheckBoard
+	{
+	}
+}

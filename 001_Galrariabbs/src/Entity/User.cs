@@ -1,0 +1,333 @@
+using System;
+using System.Data;
+using System.Web;
+using Galraria.Utils;
+using Galraria.Data;
+using Galraria.bbs.Kernel;
+using Galraria.bbs.Handlers;
+
+namespace Galraria.bbs.Entity
+{
+	/// <summary>
+	/// 当前用户: 来自登录 Cookie (UserHandler.SaveLogin 写入), 没有登录时是游客
+	/// </summary>
+	public class User
+	{
+		public const string GuestName = "游客";
+		/// <summary>
+		/// 游客所属的用户组
+		/// </summary>
+		public const int GuestRoleId = 7;
+
+		private HttpCookie mCookie;
+		private string mName = GuestName;
+		private int mUserID;
+		private int mRoleId = GuestRoleId;
+		private int mPower;
+		private int mExperience;
+		private int mMoney;
+		private string mPassword = string.Empty;
+		private DateTime mJoinTime = DateTime.Now;
+		private groupstrategy mUserBaseStrategy;
+
+		/// <summary>
+		/// 本次请求的当前用户
+		/// </summary>
+		public static User Current
+		{
+			get
+			{
+				User user = HttpContext.Current.Items["CurrentUser"] as User;
+				if (user == null)
+				{
+					user = new User(Cookie.Get("user"));
+					HttpContext.Current.Items["CurrentUser"] = user;
+				}
+				return user;
+			}
+		}
+
+		private User(HttpCookie cookie)
+		{
+			if (cookie == null || cookie.Values["name"] == null || cookie.Values["token1"] == null)
+				return;
+			try
+			{
+				string name = HttpUtility.UrlDecode(cookie.Values["name"]);
+				DateTime joinTime = DateTime.Parse(cookie.Values["jointime"]);
+				string token = Text.GenerateToken(cookie.Values["power"] + cookie.Values["token2"] + name + joinTime.ToString("yyyy-MM-dd H:mm:ss"));
+				if (token != cookie.Values["token1"])
+					return;
+				mCookie = cookie;
+				mName = name;
+				mJoinTime = joinTime;
+				mPassword = cookie.Values["token2"];
+				mUserID = int.Parse(cookie.Values["userid"]);
+				mRoleId = int.Parse(cookie.Values["roleid"]);
+				mPower = int.Parse(cookie.Values["power"]);
+				mExperience = int.Parse(cookie.Values["experience"]);
+				mMoney = int.Parse(cookie.Values["money"]);
+			}
+			catch (FormatException)
+			{
+				mCookie = null;
+				mName = GuestName;
+			}
+		}
+
+		private int CookieInt(string key)
+		{
+			int value;
+			return mCookie != null && int.TryParse(mCookie.Values[key], out value) ? value : 0;
+		}
+
+		private void SaveCookie(string key, string value)
+		{
+			if (mCookie == null)
+				return;
+			mCookie.Values[key] = value;
+			Cookie.Save(mCookie);
+		}
+
+		#region 属性
+		public bool IsGuest
+		{
+			get { return mCookie == null; }
+		}
+
+		public string Name
+		{
+			get { return mName; }
+		}
+
+		public string UserName
+		{
+			get { return mName; }
+		}
+
+		public int UserID
+		{
+			get { return mUserID; }
+		}
+
+		/// <summary>
+		/// 所属用户组 (usergroups.id)
+		/// </summary>
+		public int RoleId
+		{
+			get { return mRoleId; }
+		}
+
+		public int UserGroupID
+		{
+			get { return mRoleId; }
+		}
+
+		/// <summary>
+		/// 身份: 0 游客, 1 管理员, 2 超级版主, 3 版主, 其他为会员
+		/// </summary>
+		public int Power
+		{
+			get { return mPower; }
+		}
+
+		public bool IsMaster
+		{
+			get { return mPower == 1; }
+		}
+
+		public bool IsSuperMaster
+		{
+			get { return mPower == 2; }
+		}
+
+		public string Password
+		{
+			get { return mPassword; }
+		}
+
+		public int Experience
+		{
+			get { return mExperience; }
+		}
+
+		public int UserEP
+		{
+			get { return mExperience; }
+		}
+
+		public int Money
+		{
+			get { return mMoney; }
+		}
+
+		public DateTime JoinTime
+		{
+			get { return mJoinTime; }
+		}
+
+		public DateTime LastLogin
+		{
+			get
+			{
+				DateTime value;
+				return mCookie != null && DateTime.TryParse(mCookie.Values["logdate"], out value) ? value : DateTime.Now;
+			}
+		}
+
+		public int UserPost
+		{
+			get { return CookieInt("userpost"); }
+		}
+
+		public int UserTopic
+		{
+			get { return CookieInt("usertopic"); }
+		}
+
+		public int UserIsClassical
+		{
+			get { return CookieInt("userisclassical"); }
+		}
+
+		/// <summary>
+		/// 威望
+		/// </summary>
+		public int UserPower
+		{
+			get { return CookieInt("userpower"); }
+		}
+
+		/// <summary>
+		/// 是否隐身
+		/// </summary>
+		public bool IsFade
+		{
+			get { return mCookie != null && mCookie.Values["fade"] == "1"; }
+		}
+		#endregion
+
+		#region 权限
+		/// <summary>
+		/// 用户组的权限数组 (usergroups 的 pop_strategy 或 mng_strategy), 在会话中缓存
+		/// </summary>
+		public string[] GetStrategy(StrategyEnum strategy, Connection conn)
+		{
+			string key = strategy.ToString() + Fetch.UrlEncode(mName);
+			string[] value = SessionState.Get(key) as string[];
+			if (value == null)
+			{
+				object text = conn.GetScalar("select " + strategy.ToString() + " from " + Fetch.TablePrefix + "usergroups where id=" + mRoleId);
+				value = text == null ? null : text.ToString().Split(';');
+				SessionState.Set(key, value);
+			}
+			return value;
+		}
+
+		/// <summary>
+		/// 该用户组在版面上的权限 (board_role), 没有特别设置时 islimited 为 false
+		/// </summary>
+		public string[] GetBoardStrategy(int boardid, Connection conn, out bool islimited)
+		{
+			object text = conn.GetScalar("select strategy from " + Fetch.TablePrefix + "board_role where boardid=" + boardid + " and roleid=" + mRoleId);
+			islimited = text != null && !(text is DBNull);
+			return islimited ? text.ToString().Split(';') : null;
+		}
+
+		/// <summary>
+		/// 用户组的基本设置, 首次使用时读取
+		/// </summary>
+		public groupstrategy UserBaseStrategy
+		{
+			get
+			{
+				if (mUserBaseStrategy == null)
+					InitUserLimit(0);
+				return mUserBaseStrategy;
+			}
+		}
+
+		/// <summary>
+		/// 读取用户组在版面上的设置 (files/localfiles 下的设置文件, 没有时用 usergroups 表)
+		/// </summary>
+		public void InitUserLimit(uint boardid)
+		{
+			mUserBaseStrategy = new groupstrategy();
+			using (Connection conn = new Connection())
+			{
+				mUserBaseStrategy.InitUserRole(conn, boardid, (uint)mRoleId, (uint)mUserID, mExperience);
+				if (mUserBaseStrategy.UserRole_pop_strategy == null)
+				{
+					mUserBaseStrategy.InitExp_Pop_strategy(conn, (uint)mRoleId);
+					mUserBaseStrategy.UserRole_exp_strategy = mUserBaseStrategy.InitExp_strategy(conn, (uint)mRoleId);
+				}
+			}
+		}
+
+		public string GetUserLimitValue(int index)
+		{
+			return UserBaseStrategy.GetLimitValue(true, index);
+		}
+		#endregion
+
+		#region 更新
+		/// <summary>
+		/// 与数据库核对登录状态: 在别处重新登录或被删除、锁定后, 当前登录失效
+		/// </summary>
+		public void VerifyUserStatus(Connection conn)
+		{
+			if (IsGuest)
+				return;
+			object randpass = conn.GetScalar("select truepassword from " + Fetch.TablePrefix + "user where userid=" + mUserID + " and isdelete=0");
+			if (randpass == null || randpass.ToString() != mCookie.Values["dv_truepassword"])
+			{
+				Cookie.Remove("user");
+				mCookie = null;
+				mName = GuestName;
+				mUserID = 0;
+				mRoleId = GuestRoleId;
+				mPower = 0;
+			}
+		}
+
+		/// <summary>
+		/// 查看是否有未读短消息, 结果记在 Cookie 的 newmessage 中
+		/// </summary>
+		public void SeekNewMessages(Connection conn)
+		{
+			DataTable recipients = Caching.Get("NewMessageRecipients") as DataTable;
+			if (recipients == null)
+			{
+				recipients = conn.GetDataTable("select distinct incept from " + Fetch.TablePrefix + "message where flag=0 and delR=0 and issend<>0");
+				Caching.Set("NewMessageRecipients", recipients);
+			}
+			SaveCookie("newmessage", recipients.Select("incept='" + Text.SqlEncode(mName) + "'").Length > 0 ? "1" : "0");
+		}
+
+		public void UpdateCookieMoney(int money)
+		{
+			mMoney = money;
+			SaveCookie("money", money.ToString());
+		}
+
+		public void CalculateMoney(int money)
+		{
+			UpdateCookieMoney(mMoney + money);
+		}
+
+		public void CalculateExperience(int experience)
+		{
+			mExperience += experience;
+			SaveCookie("experience", mExperience.ToString());
+		}
+
+		/// <summary>
+		/// 把金钱与积分写回数据库
+		/// </summary>
+		public void Update(Connection conn)
+		{
+			conn.Execute("update " + Fetch.TablePrefix + "user set UserMoney=" + mMoney + ", UserEP=" + mExperience + " where userid=" + mUserID);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,147 @@
+using System;
+using System.Web;
+using Galraria.Utils;
+using Galraria.Data;
+using Galraria.bbs.Entity;
+using Galraria.bbs.Kernel;
+
+namespace Galraria.bbs.Handlers
+{
+	public enum ActionSpanEnum
+	{
+		Visit
+	}
+
+	/// <summary>
+	/// 页面共用的提示、日志与地址改写
+	/// </summary>
+	public class UtilityHandler
+	{
+		#region Prompt
+		public static void Prompt(string message)
+		{
+			Prompt(message, null, null, null, true, string.Empty);
+		}
+
+		public static void Prompt(string message, string title, string links)
+		{
+			Prompt(message, title, links, null, true, string.Empty);
+		}
+
+		public static void Prompt(string message, string title, string links, string autojump)
+		{
+			Prompt(message, title, links, autojump, true, string.Empty);
+		}
+
+		public static void Prompt(string message, string title, string links, string autojump, bool showback)
+		{
+			Prompt(message, title, links, autojump, showback, string.Empty);
+		}
+
+		/// <summary>
+		/// 转到提示页 prompt.aspx 显示信息, 结束当前请求
+		/// </summary>
+		public static void Prompt(string message, string title, string links, string autojump, bool showback, string markpic)
+		{
+			string url = Fetch.PathUpSeek;
+			url += (url.Length > 0 ? "/" : string.Empty) + "prompt.aspx?Prompt_Message=" + Encode(message)
+				+ "&Prompt_Title=" + Encode(title) + "&Prompt_Links=" + Encode(links)
+				+ "&Prompt_AutoJump=" + Encode(autojump) + "&Prompt_IsShowBack=" + (showback ? "1" : "0")
+				+ "&__HTTP_REFERER__=" + Encode(Fetch.Referrer);
+			HttpContext.Current.Response.Redirect(url, true);
+		}
+
+		/// <summary>
+		/// 参数在提示页里还要再经 UrlDecode 一次, 所以编码两次
+		/// </summary>
+		private static string Encode(string text)
+		{
+			return HttpUtility.UrlEncode(HttpUtility.UrlEncode(text == null ? string.Empty : text));
+		}
+
+		/// <summary>
+		/// 用脚本弹出提示并返回上一页
+		/// </summary>
+		public static void UserAlert(string message)
+		{
+			UserAlert(message, "history.back();");
+		}
+
+		public static void UserAlert(string message, string script)
+		{
+			HttpResponse response = HttpContext.Current.Response;
+			response.Clear();
+			response.Write("<script type=\"text/javascript\">alert('" + message.Replace("\\", "\\\\").Replace("'", "\\'") + "');" + script + "</script>");
+			response.End();
+		}
+
+		/// <summary>
+		/// 游客转到登录提示
+		/// </summary>
+		public static void RequireLogin()
+		{
+			if (User.Current.IsGuest)
+				Prompt("你还没有登录，不能进行该操作，请先登录；若还未注册，建议先注册成为论坛会员。", null, "注册新会员," + Rewrite("user_reg.aspx", "user_reg" + Property.Extension), null);
+		}
+		#endregion
+
+		#region Log
+		public static void InsertLog(string content, string username, bool isAdmin, Connection conn, string hiddenFields)
+		{
+			InsertLog(content, username, isAdmin ? 1 : 0, conn, hiddenFields, 0, 0);
+		}
+
+		/// <summary>
+		/// 写入操作日志; hiddenFields 是不记录值的表单项 (以逗号分隔)
+		/// </summary>
+		public static void InsertLog(string content, string username, int type, Connection conn, string hiddenFields, int userid, int boardid)
+		{
+			HttpRequest request = HttpContext.Current.Request;
+			string hidden = "," + (hiddenFields == null ? string.Empty : hiddenFields.ToLower()) + ",";
+			string form = string.Empty;
+			foreach (string key in request.Form.AllKeys)
+			{
+				if (key == null || key.StartsWith("__"))
+					continue;
+				form += "&" + key + "=" + (hidden.IndexOf("," + key.ToLower() + ",") < 0 ? request.Form[key] : "***");
+			}
+			conn.Execute("insert into " + Fetch.TablePrefix + "log (l_username, l_content, l_type, l_boardid, l_ip, l_page, l_url, l_addtime) values ('"
+				+ Text.SqlEncode(username) + "', '" + Text.SqlEncode(content) + "', " + type + ", " + boardid + ", '" + Text.SqlEncode(Fetch.UserIp) + "', '"
+				+ Text.SqlEncode(request.FilePath) + "', '" + Text.SqlEncode(Text.Left(request.Url.Query + form, 250, false)) + "', " + conn.DbDateFunc + ")");
+		}
+		#endregion
+
+		#region Rewrite
+		/// <summary>
+		/// 地址改写: 论坛没有开启 URL 改写, 用原地址
+		/// </summary>
+		public static string Rewrite(string origin, string rewrited)
+		{
+			return origin;
+		}
+
+		public static string Rewrite(string origin, string rewrited, string rewritedir)
+		{
+			return origin;
+		}
+		#endregion
+
+		/// <summary>
+		/// 两次访问的最小间隔 (设置 VisitSpan 秒, 管理员不受限制)
+		/// </summary>
+		public static void CheckActionSpan(Connection conn, int power, ActionSpanEnum action, User user)
+		{
+			int span;
+			if (power == 1 || !int.TryParse(Config.Settings[action.ToString() + "Span"], out span) || span <= 0)
+				return;
+			string key = "ActionSpan_" + action;
+			object last = SessionState.Get(key);
+			SessionState.Set(key, DateTime.Now);
+			if (last != null && DateTime.Now.Subtract((DateTime)last).TotalSeconds < span)
+			{
+				conn.Close();
+				Prompt("您的操作过于频繁, 请在" + span + "秒后再试。");
+			}
+		}
+	}
+}

@@ -1,0 +1,168 @@
+using System;
+using Galraria.Utils;
+
+namespace Galraria.bbs.Kernel
+{
+	/// <summary>
+	/// 论坛的基本属性
+	/// </summary>
+	public class Property
+	{
+		/// <summary>
+		/// 改写后的 URL 文件名后缀
+		/// </summary>
+		public static string Extension
+		{
+			get { return ".aspx"; }
+		}
+
+		/// <summary>
+		/// 当前的帖子表
+		/// </summary>
+		public static string CurrentPostTable
+		{
+			get { return Fetch.TablePrefix + "bbs1"; }
+		}
+
+		public static string bbsName
+		{
+			get { return Config.Settings["bbsName"]; }
+		}
+
+		public static string bbsVersion
+		{
+			get { return "8.2.0"; }
+		}
+
+		public static string companyName
+		{
+			get { return Config.Settings["companyName"]; }
+		}
+
+		public static string bbsICP
+		{
+			get { return Config.Settings["bbsICP"]; }
+		}
+
+		public static string AppPrefix
+		{
+			get { return Fetch.GetCurrentForumSystemConfigInfo().AppPrefix; }
+		}
+
+		/// <summary>
+		/// 程序是否已注册授权。注册要由授权服务器核对, 这里没有授权服务器,
+		/// 也没有授权码, 所以始终是未注册, 这个检查保持有效。
+		/// </summary>
+		public static bool IsProgramRegistered
+		{
+			get { return false; }
+		}
+	}
+
+	/// <summary>
+	/// 权限数组的长度
+	/// </summary>
+
+	public enum StrategyEnum
+	{
+		pop_strategy,
+		mng_strategy
+	}
+
+	/// <summary>
+	/// 用户组权限 (usergroups.pop_strategy) 的下标
+	/// </summary>
+	public enum PopStrategyEnum
+	{
+		AllowAccess = 0,
+		AllowViewUserInfo = 1,
+		AllowChangeStyle = 4,
+		AllowViewOnlineList = 6,
+		AllowSendMessage = 13,
+		MessageSize = 14,
+		FavouriteCount = 15,
+		UserCustomFace = 16,
+		AllowNewPk = 19,
+		AllowNewDeal = 20,
+		AllowNewVote = 21,
+		AllowVote = 22,
+		AllowNewTopic = 23,
+		AllowNewReply = 24,
+		AllowNewActivity = 25,
+		AllowNewReward = 26,
+		AllowHide = 29,
+		AllowViewElite = 32,
+		AllowViewAttachList = 52,
+		AllowDownloadFiles = 54,
+		AttachType = 61
+	}
+
+	/// <summary>
+	/// 管理权限 (usergroups.mng_strategy) 的下标
+	/// </summary>
+	public enum ManagerStrategyEnum
+	{
+	}
+
+	/// <summary>
+	/// 版面权限 (board_role.strategy) 的下标
+	/// </summary>
+	public enum BoardStrategyEnum
+	{
+		AllowAccess = 0,
+		AllowNewTopic = 1,
+		AllowNewReply = 2,
+		AllowNewVote = 3,
+		AllowQuote = 4,
+		AllowUpload = 5,
+		AllowHide = 6,
+		AllowCode = 7,
+		AllowFlash = 8,
+		AllowMedia = 9,
+		AllowElite = 10
+	}
+
+	/// <summary>
+	/// 短消息所在的信箱
+	/// </summary>
+	public enum MessageStatus
+	{
+		InBox = 0,
+		OutBox = 1,
+		Draft = 2,
+		RecycleBox = 3
+	}
+
+	/// <summary>
+	/// 计算扩展积分的动作, 每个动作在 exp_strategy 中占 12 项
+	/// </summary>
+	public enum Action
+	{
+		Login = 0,
+		Regist = 1,
+		NewTopic = 2,
+		NewReply = 3,
+		Elite = 4,
+		Top = 5,
+		DeleteTopic = 6,
+		DeleteReply = 7,
+		Vote = 8,
+		Search = 9,
+		Download = 10
+	}
+
+	/// <summary>
+	/// 编辑器的用途
+	/// </summary>
+	public enum EditorModeEnum
+	{
+		NewTopic,
+		NewVote,
+		NewReply,
+		ModifyReply,
+		NewGroupTopic,
+		NewGroupReply,
+		ModifyGroupTopic,
+		ModifyGroupReply
+	}
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Text.RegularExpressions;
+
+namespace Galraria.Utils
+{
+	/// <summary>
+	/// UBB 代码转换为显示的 HTML
+	/// </summary>
+	public class UbbCode
+	{
+		private static readonly string[,] Tags = {
+			{ @"\[b\](.*?)\[/b\]", "<b>$1</b>" },
+			{ @"\[i\](.*?)\[/i\]", "<i>$1</i>" },
+			{ @"\[u\](.*?)\[/u\]", "<u>$1</u>" },
+			{ @"\[color=([#\w]+)\](.*?)\[/color\]", "<span style=\"color:$1\">$2</span>" },
+			{ @"\[size=(\d)\](.*?)\[/size\]", "<font size=\"$1\">$2</font>" },
+			{ @"\[url\](https?://[^\[\]""]+)\[/url\]", "<a href=\"$1\" target=\"_blank\">$1</a>" },
+			{ @"\[url=(https?://[^\[\]""]+)\](.*?)\[/url\]", "<a href=\"$1\" target=\"_blank\">$2</a>" },
+			{ @"\[email\]([\w\.\-]+@[\w\.\-]+)\[/email\]", "<a href=\"mailto:$1\">$1</a>" },
+			{ @"\[img\](https?://[^\[\]""]+|[\w/\.\-]+)\[/img\]", "<img src=\"$1\" alt=\"\" />" },
+			{ @"\[quote\](.*?)\[/quote\]", "<blockquote>$1</blockquote>" },
+			{ @"\[code\](.*?)\[/code\]", "<pre>$1</pre>" }
+		};
+
+		private string mContent = string.Empty;
+		private int mUsingTag = 1;
+		private bool mEnableFormat = true;
+
+		public string Content
+		{
+			get { return mContent; }
+			set { mContent = value == null ? string.Empty : value; }
+		}
+
+		/// <summary>
+		/// 是否转换 UBB 标签 (1 转换, 0 不转换)
+		/// </summary>
+		public int UsingTag
+		{
+			get { return mUsingTag; }
+			set { mUsingTag = value; }
+		}
+
+		/// <summary>
+		/// 是否保留内容中的 HTML (否则编码后显示)
+		/// </summary>
+		public bool EnableFormat
+		{
+			get { return mEnableFormat; }
+			set { mEnableFormat = value; }
+		}
+
+		public string GetClientSideContent()
+		{
+			return GetClientSideContent(mContent, mUsingTag, mEnableFormat);
+		}
+
+		public string GetClientSideContent(string content, int usingTag, bool enableFormat)
+		{
+			string html = enableFormat ? FilterXSS(content) : Text.HtmlEncode(content);
+			if (usingTag != 0)
+			{
+				for (int i = 0; i < Tags.GetLength(0); i++)
+					html = Regex.Replace(html, Tags[i, 0], Tags[i, 1], RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			}
+			return html.Replace("\r\n", "<br />").Replace("\n", "<br />");
+		}
+
+		/// <summary>
+		/// 签名给搜索引擎看的纯文本
+		/// </summary>
+		public string GetSignatureContent(string content)
+		{
+			return Text.HtmlEncode(Regex.Replace(content == null ? string.Empty : content, @"\[/?[a-z]+(=[^\]]*)?\]", string.Empty, RegexOptions.IgnoreCase));
+		}
+
+		/// <summary>
+		/// 去掉脚本、事件属性和 javascript: 链接
+		/// </summary>
+		public string FilterXSS(string content)
+		{
+			if (content == null)
+				return string.Empty;
+			content = Regex.Replace(content, @"<\s*(script|iframe|object|embed|style)[^>]*>.*?<\s*/\s*\1\s*>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			content = Regex.Replace(content, @"<\s*/?\s*(script|iframe|object|embed|style|meta|link)[^>]*>", string.Empty, RegexOptions.IgnoreCase);
+			content = Regex.Replace(content, @"\son\w+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", string.Empty, RegexOptions.IgnoreCase);
+			return Regex.Replace(content, @"(java|vb)script\s*:", string.Empty, RegexOptions.IgnoreCase);
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Configuration;
+using System.Web;
+
+namespace Galraria.Web.Configuration
+{
+	/// <summary>
+	/// 论坛系统配置, 来自 Web.config 的 appSettings 与 connectionStrings
+	/// </summary>
+	public class ForumSystemConfigInfo
+	{
+		public static ForumSystemConfigInfo Current = new ForumSystemConfigInfo();
+
+		private static string Setting(string key, string defaultValue)
+		{
+			string value = ConfigurationManager.AppSettings[key];
+			return value == null ? defaultValue : value;
+		}
+
+		public string TablePrefix
+		{
+			get { return Setting("TablePrefix", "Dv_"); }
+		}
+
+		public string AppPrefix
+		{
+			get { return Setting("AppPrefix", string.Empty); }
+		}
+
+		public string ForumRootVirtualPath
+		{
+			get { return HttpRuntime.AppDomainAppVirtualPath; }
+		}
+
+		/// <summary>
+		/// 数据库连接串
+		/// </summary>
+		public string DbLink
+		{
+			get { return ConfigurationManager.ConnectionStrings["Galraria"].ConnectionString; }
+		}
+
+		public string GetForumPhysicalRootPath()
+		{
+			return HttpRuntime.AppDomainAppPath;
+		}
+	}
+}

@@ -1,0 +1,652 @@
+-- Galraria BBS: install script (SQL Server). Creates the tables (prefix Dv_) and the rows a first start needs.
+-- Administrator: admin / admin888 (UserPassword and the Dv_admin password are the MD5 hex of the password).
+
+-- Dv_usergroups: user groups and their rights (groupstrategy, UserHandler, ForumCaching, User, Role, UserGroupInfo)
+CREATE TABLE Dv_usergroups (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	title nvarchar(50) NOT NULL DEFAULT '',
+	rolename nvarchar(50) NOT NULL DEFAULT '',
+	titlepic nvarchar(255) NOT NULL DEFAULT '',
+	grouppic nvarchar(255) NOT NULL DEFAULT '',
+	enabled bit NOT NULL DEFAULT 1,
+	required int NOT NULL DEFAULT 0,
+	type int NOT NULL DEFAULT 3,
+	limexp int NOT NULL DEFAULT 0,
+	rank int NOT NULL DEFAULT 0,
+	color nvarchar(20) NOT NULL DEFAULT '',
+	badge nvarchar(255) NOT NULL DEFAULT '',
+	pop_strategy ntext NOT NULL DEFAULT '',
+	exp_strategy ntext NOT NULL DEFAULT '',
+	mng_strategy ntext NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_user: members (UserHandler login, User, Main, OnlineHandler, Stats, IndexModuleHelper, registration, posting, messages)
+CREATE TABLE Dv_user (
+	UserID int IDENTITY(1,1) PRIMARY KEY,
+	UserName nvarchar(50) NOT NULL DEFAULT '',
+	UserPassword nvarchar(50) NOT NULL DEFAULT '',
+	truepassword nvarchar(50) NOT NULL DEFAULT '',
+	randpass nvarchar(50) NOT NULL DEFAULT '',
+	UserEmail nvarchar(255) NOT NULL DEFAULT '',
+	UserQuesion nvarchar(100) NOT NULL DEFAULT '',
+	UserAnswer nvarchar(50) NOT NULL DEFAULT '',
+	truename nvarchar(50) NOT NULL DEFAULT '',
+	UserSex bit NOT NULL DEFAULT 0,
+	UserInfo ntext NOT NULL DEFAULT '',
+	UserSign ntext NOT NULL DEFAULT '',
+	UserFace nvarchar(255) NOT NULL DEFAULT '',
+	UserWidth int NOT NULL DEFAULT 32,
+	UserHeight int NOT NULL DEFAULT 32,
+	UserGroupID int NOT NULL DEFAULT 9,
+	UserEP int NOT NULL DEFAULT 0,
+	UserMoney int NOT NULL DEFAULT 0,
+	UserPower int NOT NULL DEFAULT 0,
+	UserPost int NOT NULL DEFAULT 0,
+	UserTopic int NOT NULL DEFAULT 0,
+	UserDel int NOT NULL DEFAULT 0,
+	userisclassical int NOT NULL DEFAULT 0,
+	UserLogins int NOT NULL DEFAULT 0,
+	JoinDate datetime NOT NULL DEFAULT getdate(),
+	LastLogin datetime NOT NULL DEFAULT getdate(),
+	lastposttime datetime NOT NULL DEFAULT '2000-01-01',
+	LockUser int NOT NULL DEFAULT 0,
+	unlocktime datetime NULL,
+	isactivated bit NOT NULL DEFAULT 1,
+	isdelete bit NOT NULL DEFAULT 0,
+	isonline bit NOT NULL DEFAULT 0,
+	UserHidden bit NOT NULL DEFAULT 0,
+	rank nvarchar(50) NOT NULL DEFAULT '',
+	firstip nvarchar(50) NOT NULL DEFAULT '',
+	UserLastIP nvarchar(50) NOT NULL DEFAULT '',
+	referrer nvarchar(50) NOT NULL DEFAULT '',
+	code nvarchar(50) NOT NULL DEFAULT '',
+	albumtotal int NOT NULL DEFAULT 0,
+	favalbumtotal int NOT NULL DEFAULT 0,
+	favphotototal int NOT NULL DEFAULT 0,
+	trafutong nvarchar(255) NOT NULL DEFAULT '',
+	buycredit int NOT NULL DEFAULT 0,
+	sellcredit int NOT NULL DEFAULT 0,
+	todayuploads int NOT NULL DEFAULT 0,
+	todayuploadcount int NOT NULL DEFAULT 0,
+	TotalCodeNum int NOT NULL DEFAULT 0,
+	usedCodeNum int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_admin: administrator accounts of the admin area (admin_login)
+CREATE TABLE Dv_admin (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	adduser nvarchar(50) NOT NULL DEFAULT '',
+	username nvarchar(50) NOT NULL DEFAULT '',
+	password nvarchar(50) NOT NULL DEFAULT '',
+	acceptip nvarchar(255) NOT NULL DEFAULT '',
+	logins int NOT NULL DEFAULT 0,
+	lastlogin datetime NOT NULL DEFAULT getdate(),
+	lastloginip nvarchar(50) NOT NULL DEFAULT '',
+	addtime datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_board: categories and boards (ForumCaching, BoardList, BoardStatus, CommonBoardInfo, board, Stats, IndexModuleHelper)
+CREATE TABLE Dv_board (
+	boardid int NOT NULL PRIMARY KEY,
+	boardtype nvarchar(100) NOT NULL DEFAULT '',
+	aliasname nvarchar(100) NOT NULL DEFAULT '',
+	parentid int NOT NULL DEFAULT 0,
+	parentstr nvarchar(255) NOT NULL DEFAULT '0',
+	depth int NOT NULL DEFAULT 0,
+	rootid int NOT NULL DEFAULT 0,
+	orders int NOT NULL DEFAULT 0,
+	child int NOT NULL DEFAULT 0,
+	parentsortid int NOT NULL DEFAULT 0,
+	readme nvarchar(255) NOT NULL DEFAULT '',
+	boardmaster nvarchar(255) NOT NULL DEFAULT '',
+	indeximg nvarchar(255) NOT NULL DEFAULT '',
+	rules ntext NOT NULL DEFAULT '',
+	boardtopstr ntext NOT NULL DEFAULT '',
+	topicnum int NOT NULL DEFAULT 0,
+	postnum int NOT NULL DEFAULT 0,
+	todaynum int NOT NULL DEFAULT 0,
+	topicnum_common int NOT NULL DEFAULT 0,
+	topicnum_vote int NOT NULL DEFAULT 0,
+	topicnum_activity_convene int NOT NULL DEFAULT 0,
+	topicnum_merchandise int NOT NULL DEFAULT 0,
+	topicnum_reward int NOT NULL DEFAULT 0,
+	topicnum_video int NOT NULL DEFAULT 0,
+	topicnum_pk int NOT NULL DEFAULT 0,
+	lasttopicid int NOT NULL DEFAULT 0,
+	lasttopictitle nvarchar(255) NOT NULL DEFAULT '',
+	lasttopicuser nvarchar(50) NOT NULL DEFAULT '',
+	lasttopictime datetime NOT NULL DEFAULT getdate(),
+	browserequire int NOT NULL DEFAULT 0,
+	topicrequire int NOT NULL DEFAULT 0,
+	replyrequire int NOT NULL DEFAULT 0,
+	ishidden bit NOT NULL DEFAULT 0,
+	setting_id int NOT NULL DEFAULT 0,
+	ads_id int NOT NULL DEFAULT 0,
+	audit_settings_id int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_board_role: rights of a user group on one board (ForumCaching, User.GetBoardStrategy, admin_boardrole_list)
+CREATE TABLE Dv_board_role (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	boardid int NOT NULL DEFAULT 0,
+	roleid int NOT NULL DEFAULT 0,
+	pop_strategy ntext NOT NULL DEFAULT '',
+	exp_strategy ntext NOT NULL DEFAULT '',
+	strategy ntext NULL
+)
+GO
+
+-- Dv_fsetting: board settings (s_class=1), header/footer ads (s_class=2), audit settings (s_class=3) (ForumCaching)
+CREATE TABLE Dv_fsetting (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	type nvarchar(100) NOT NULL DEFAULT '',
+	setting ntext NOT NULL DEFAULT '',
+	description nvarchar(255) NOT NULL DEFAULT '',
+	s_class int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_board_ads: header/footer ads of one board, adsid first for its cache file (ForumCaching)
+CREATE TABLE Dv_board_ads (
+	adsid int NOT NULL DEFAULT 0,
+	boardid int NOT NULL PRIMARY KEY,
+	type nvarchar(100) NOT NULL DEFAULT '',
+	setting ntext NOT NULL DEFAULT '',
+	description nvarchar(255) NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_bbsnews: announcements, boardid 0 for the home page (ForumCaching)
+CREATE TABLE Dv_bbsnews (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	boardid int NOT NULL DEFAULT 0,
+	title nvarchar(255) NOT NULL DEFAULT '',
+	content ntext NOT NULL DEFAULT '',
+	username nvarchar(50) NOT NULL DEFAULT '',
+	addtime datetime NOT NULL DEFAULT getdate(),
+	bgs nvarchar(255) NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_topic: topics (Topic, board, TopicIndexManager, IndexModuleHelper, Stats, posting)
+CREATE TABLE Dv_topic (
+	topicid int IDENTITY(1,1) PRIMARY KEY,
+	boardid int NOT NULL DEFAULT 0,
+	title nvarchar(255) NOT NULL DEFAULT '',
+	lefttitle nvarchar(100) NOT NULL DEFAULT '',
+	TitleKey nvarchar(255) NOT NULL DEFAULT '',
+	content ntext NOT NULL DEFAULT '',
+	PostUserName nvarchar(50) NOT NULL DEFAULT '',
+	PostUserID int NOT NULL DEFAULT 0,
+	DateAndTime datetime NOT NULL DEFAULT getdate(),
+	lastposttime datetime NOT NULL DEFAULT getdate(),
+	lastreplyuser nvarchar(50) NOT NULL DEFAULT '',
+	child int NOT NULL DEFAULT 0,
+	hits int NOT NULL DEFAULT 0,
+	istop int NOT NULL DEFAULT 0,
+	istopall int NOT NULL DEFAULT 0,
+	isclassical int NOT NULL DEFAULT 0,
+	LockTopic int NOT NULL DEFAULT 0,
+	isdelete bit NOT NULL DEFAULT 0,
+	isaudit int NOT NULL DEFAULT 0,
+	mask bit NOT NULL DEFAULT 0,
+	class_label int NOT NULL DEFAULT 0,
+	classid int NOT NULL DEFAULT 0,
+	titlecolor int NOT NULL DEFAULT 0,
+	limitexp int NOT NULL DEFAULT 0,
+	money int NOT NULL DEFAULT 0,
+	repostmoney int NOT NULL DEFAULT 0,
+	Expression int NOT NULL DEFAULT 0,
+	PollID int NOT NULL DEFAULT 0,
+	attachtype nvarchar(255) NOT NULL DEFAULT '',
+	posttable nvarchar(50) NOT NULL DEFAULT 'Dv_bbs1',
+	ext_info ntext NOT NULL DEFAULT '',
+	signedcount int NOT NULL DEFAULT 0,
+	signedpic nvarchar(255) NOT NULL DEFAULT '',
+	lastsingeduserid int NOT NULL DEFAULT 0,
+	postsignedid int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_topic_index: index of the ordinary topics of a board (TopicIndexManager, topic lists)
+CREATE TABLE Dv_topic_index (
+	topicid int NOT NULL PRIMARY KEY,
+	boardid int NOT NULL DEFAULT 0,
+	lastposttime datetime NOT NULL DEFAULT getdate(),
+	class_label int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_topic_index_topped: index of the topped topics (TopicIndexManager, BoardStatus)
+CREATE TABLE Dv_topic_index_topped (
+	topicid int NOT NULL PRIMARY KEY,
+	boardid int NOT NULL DEFAULT 0,
+	lastposttime datetime NOT NULL DEFAULT getdate(),
+	istopall int NOT NULL DEFAULT 0,
+	enddatetime nvarchar(50) NOT NULL DEFAULT '0'
+)
+GO
+
+-- Dv_topic_index_elite: index of the elite topics (TopicIndexManager)
+CREATE TABLE Dv_topic_index_elite (
+	topicid int NOT NULL PRIMARY KEY,
+	boardid int NOT NULL DEFAULT 0,
+	lastposttime datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_topic_index_special: index of the topics of a board class (TopicIndexManager)
+CREATE TABLE Dv_topic_index_special (
+	topicid int NOT NULL PRIMARY KEY,
+	boardid int NOT NULL DEFAULT 0,
+	classid int NOT NULL DEFAULT 0,
+	lastposttime datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_bbs1: posts, the table Property.CurrentPostTable and topic.posttable name (Stats, posting, topic pages)
+CREATE TABLE Dv_bbs1 (
+	AnnounceID int IDENTITY(1,1) PRIMARY KEY,
+	ParentID int NOT NULL DEFAULT 0,
+	BoardID int NOT NULL DEFAULT 0,
+	RootID int NOT NULL DEFAULT 0,
+	UserName nvarchar(50) NOT NULL DEFAULT '',
+	PostUserID int NOT NULL DEFAULT 0,
+	Body ntext NOT NULL DEFAULT '',
+	DateAndTime datetime NOT NULL DEFAULT getdate(),
+	ip nvarchar(50) NOT NULL DEFAULT '',
+	LockTopic int NOT NULL DEFAULT 0,
+	isaudit int NOT NULL DEFAULT 0,
+	usingtag int NOT NULL DEFAULT 0,
+	isformat bit NOT NULL DEFAULT 0,
+	isanonymous int NOT NULL DEFAULT 0,
+	mask bit NOT NULL DEFAULT 0,
+	repostmoney int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_tablelist: list of the post tables (Stats, search, admin)
+CREATE TABLE Dv_tablelist (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	TableName nvarchar(50) NOT NULL DEFAULT '',
+	TableType int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_class: topic classes of a board (board, posting)
+CREATE TABLE Dv_class (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	classname nvarchar(50) NOT NULL DEFAULT '',
+	description nvarchar(255) NOT NULL DEFAULT '',
+	boardid int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_online: visitors online, id is the session id (OnlineHandler, Online)
+CREATE TABLE Dv_online (
+	id nvarchar(50) NOT NULL PRIMARY KEY,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	power int NOT NULL DEFAULT 0,
+	ip nvarchar(50) NOT NULL DEFAULT '',
+	boardid int NOT NULL DEFAULT 0,
+	[stats] nvarchar(255) NOT NULL DEFAULT '',
+	startime datetime NOT NULL DEFAULT getdate(),
+	creation_date datetime NOT NULL DEFAULT getdate(),
+	browser nvarchar(255) NOT NULL DEFAULT '',
+	isfade bit NOT NULL DEFAULT 0,
+	userpic nvarchar(255) NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_message: short messages (Message, User.SeekNewMessages, message pages)
+CREATE TABLE Dv_message (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	sender nvarchar(50) NOT NULL DEFAULT '',
+	incept nvarchar(50) NOT NULL DEFAULT '',
+	title nvarchar(100) NOT NULL DEFAULT '',
+	content ntext NOT NULL DEFAULT '',
+	sendtime datetime NOT NULL DEFAULT getdate(),
+	flag bit NOT NULL DEFAULT 0,
+	issend int NOT NULL DEFAULT 1,
+	delR int NOT NULL DEFAULT 0,
+	delS int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_log: operation log (UtilityHandler.InsertLog, admin_log, tester)
+CREATE TABLE Dv_log (
+	l_id int IDENTITY(1,1) PRIMARY KEY,
+	l_username nvarchar(50) NOT NULL DEFAULT '',
+	l_content ntext NOT NULL DEFAULT '',
+	l_type int NOT NULL DEFAULT 0,
+	l_boardid int NOT NULL DEFAULT 0,
+	l_ip nvarchar(50) NOT NULL DEFAULT '',
+	l_page nvarchar(255) NOT NULL DEFAULT '',
+	l_url nvarchar(255) NOT NULL DEFAULT '',
+	l_addtime datetime NOT NULL DEFAULT getdate(),
+	name nvarchar(50) NOT NULL DEFAULT '',
+	[action] nvarchar(255) NOT NULL DEFAULT '',
+	ip nvarchar(50) NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_stats: page view counters by type and subtype (Stats)
+CREATE TABLE Dv_stats (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	type int NOT NULL DEFAULT 0,
+	subtype int NOT NULL DEFAULT 0,
+	counts int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_AddPostRecord: posts per day and board (Stats)
+CREATE TABLE Dv_AddPostRecord (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	PostDate datetime NOT NULL DEFAULT getdate(),
+	PostYear nvarchar(4) NOT NULL DEFAULT '',
+	PostMonth nvarchar(2) NOT NULL DEFAULT '',
+	PostDay nvarchar(2) NOT NULL DEFAULT '',
+	boardid int NOT NULL DEFAULT 0,
+	PostsNum int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_exexp: extended points of a member (UserHandler.CalculateExtExperience, registration)
+CREATE TABLE Dv_exexp (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	ExExp1 int NOT NULL DEFAULT 0,
+	ExExp2 int NOT NULL DEFAULT 0,
+	ExExp3 int NOT NULL DEFAULT 0,
+	ExExp4 int NOT NULL DEFAULT 0,
+	ExExp5 int NOT NULL DEFAULT 0,
+	ExExp6 int NOT NULL DEFAULT 0,
+	ExExp7 int NOT NULL DEFAULT 0,
+	ExExp8 int NOT NULL DEFAULT 0,
+	ExExp9 int NOT NULL DEFAULT 0,
+	ExExp10 int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_friend: friend lists (UserHandler.AddFriend, friend pages)
+CREATE TABLE Dv_friend (
+	F_id int IDENTITY(1,1) PRIMARY KEY,
+	F_username nvarchar(50) NOT NULL DEFAULT '',
+	F_friend nvarchar(50) NOT NULL DEFAULT '',
+	F_uid int NOT NULL DEFAULT 0,
+	F_fid int NOT NULL DEFAULT 0,
+	F_addtime datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_medal: medals shown beside a member (UserHandler.GetMedals)
+CREATE TABLE Dv_medal (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	medal nvarchar(255) NOT NULL DEFAULT '',
+	remark nvarchar(255) NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_inviteCode: registration invitation codes (UserHandler, InviteCode)
+CREATE TABLE Dv_inviteCode (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	userid int NOT NULL DEFAULT 0,
+	code nvarchar(50) NOT NULL DEFAULT '',
+	state int NOT NULL DEFAULT 0,
+	EndDate datetime NOT NULL DEFAULT getdate(),
+	Regusername nvarchar(50) NOT NULL DEFAULT '',
+	reguserid int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_refuseip: banned IP ranges, IPs as numbers (UserHandler.IsDeniedIp)
+CREATE TABLE Dv_refuseip (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	startip bigint NOT NULL DEFAULT 0,
+	endip bigint NOT NULL DEFAULT 0,
+	denyrange int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_Commend: recommended topics (IndexModuleHelper)
+CREATE TABLE Dv_Commend (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	topicid int NOT NULL DEFAULT 0,
+	isaudit int NOT NULL DEFAULT 0,
+	DateAndTime datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_group_Name: circles (IndexModuleHelper, group)
+CREATE TABLE Dv_group_Name (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	GroupName nvarchar(50) NOT NULL DEFAULT '',
+	AppUserName nvarchar(50) NOT NULL DEFAULT '',
+	AppUserID int NOT NULL DEFAULT 0,
+	AppDate datetime NOT NULL DEFAULT getdate(),
+	CircleLogo nvarchar(255) NOT NULL DEFAULT '',
+	LimitUser int NOT NULL DEFAULT 0,
+	GroupInfo ntext NOT NULL DEFAULT '',
+	PostNum int NOT NULL DEFAULT 0,
+	UserNum int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_group_user: members of a circle (group)
+CREATE TABLE Dv_group_user (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	GroupID int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_group_topic: topics of a circle (group)
+CREATE TABLE Dv_group_topic (
+	topicid int IDENTITY(1,1) PRIMARY KEY,
+	GroupID int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_procounter: shop counters of merchandise topics (Stats)
+CREATE TABLE Dv_procounter (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	topicid int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_product: merchandise (IndexModuleHelper, Stats)
+CREATE TABLE Dv_product (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	counterid int NOT NULL DEFAULT 0,
+	proname nvarchar(255) NOT NULL DEFAULT '',
+	proimg nvarchar(255) NOT NULL DEFAULT '',
+	prodesc ntext NOT NULL DEFAULT '',
+	procount int NOT NULL DEFAULT 0,
+	prooldprice int NOT NULL DEFAULT 0,
+	pronowprice int NOT NULL DEFAULT 0,
+	prodate datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_protrade: merchandise trades (Stats)
+CREATE TABLE Dv_protrade (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	productid int NOT NULL DEFAULT 0,
+	proname nvarchar(255) NOT NULL DEFAULT '',
+	trafusername nvarchar(50) NOT NULL DEFAULT '',
+	tramoney int NOT NULL DEFAULT 0,
+	tracount int NOT NULL DEFAULT 0,
+	trastat int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_album: photo albums (ALBUM, ALBUM_TYPE, Album_DataLayer, IndexModuleHelper)
+CREATE TABLE Dv_album (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	userid int NOT NULL DEFAULT 0,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	albumtitle nvarchar(100) NOT NULL DEFAULT '',
+	albumtype nvarchar(50) NOT NULL DEFAULT '',
+	albumsubtype nvarchar(50) NOT NULL DEFAULT '',
+	albumtext ntext NOT NULL DEFAULT '',
+	topimgid int NOT NULL DEFAULT 0,
+	ishowdo int NOT NULL DEFAULT 1,
+	accesspwd nvarchar(50) NOT NULL DEFAULT '',
+	albumclass int NOT NULL DEFAULT 0,
+	favcount int NOT NULL DEFAULT 0,
+	photonum int NOT NULL DEFAULT 0,
+	albumsize int NOT NULL DEFAULT 0,
+	albummaxsize int NOT NULL DEFAULT 0,
+	createdate datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_albumimg: photos of the albums (ALBUM_PHOTO, ALBUM, IndexModuleHelper)
+CREATE TABLE Dv_albumimg (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	albumid int NOT NULL DEFAULT 0,
+	userid int NOT NULL DEFAULT 0,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	imgtitle nvarchar(100) NOT NULL DEFAULT '',
+	imgtext ntext NOT NULL DEFAULT '',
+	clickcount int NOT NULL DEFAULT 0,
+	bbscount int NOT NULL DEFAULT 0,
+	favcount int NOT NULL DEFAULT 0,
+	imgfile nvarchar(255) NOT NULL DEFAULT '',
+	zoomfile nvarchar(255) NOT NULL DEFAULT '',
+	filesize int NOT NULL DEFAULT 0,
+	uploaddate datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_AlbumType: album types (ALBUM_TYPE, Album_DataLayer)
+CREATE TABLE Dv_AlbumType (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	albumtype nvarchar(50) NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_albumfav: albums and photos kept as favourites (ALBUM_FAV, ALBUM_PHOTO)
+CREATE TABLE Dv_albumfav (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	userid int NOT NULL DEFAULT 0,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	favtype int NOT NULL DEFAULT 0,
+	favid int NOT NULL DEFAULT 0,
+	recdate datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_albumbbs: comments on photos (PHOTO_BBS, ALBUM)
+CREATE TABLE Dv_albumbbs (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	imgid int NOT NULL DEFAULT 0,
+	userid int NOT NULL DEFAULT 0,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	bbstext ntext NOT NULL DEFAULT '',
+	newphoto nvarchar(255) NOT NULL DEFAULT '',
+	newphototitle nvarchar(100) NOT NULL DEFAULT '',
+	createdate datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- seed rows
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (1, N'管理员', N'管理员', '', '', 1, 1, 0, 0, 10, '#FF0000', '', '1;1;1;3;1;1;1;1;1;1;1;1;1;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '1;1;1;1;1;1;1;1;1;1;1;1;1;1')
+GO
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (2, N'超级版主', N'超级版主', '', '', 1, 1, 0, 0, 8, '#0000FF', '', '1;1;1;3;1;1;1;1;1;1;1;1;1;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '1;1;1;1;1;1;1;1;1;1;1;1;1;1')
+GO
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (3, N'版主', N'版主', '', '', 1, 1, 0, 0, 6, '#008000', '', '1;1;1;3;1;1;1;1;1;1;1;1;1;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '1;1;1;1;1;1;1;1;1;1;1;1;1;1')
+GO
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (4, N'注册会员', N'注册会员', '', '', 1, 1, 3, 0, 1, '', '', '1;1;1;3;1;1;1;0;1;1;1;1;1;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;1;1;0;0;0;0;0;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
+GO
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (5, N'高级会员', N'高级会员', '', '', 1, 0, 3, 1000, 3, '', '', '1;1;1;3;1;1;1;0;1;1;1;1;1;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;1;1;0;0;0;0;0;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
+GO
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (6, N'待审核会员', N'待审核会员', '', '', 1, 0, 1, 0, 0, '', '', '1;1;0;1;1;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1', '0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
+GO
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (7, N'游客', N'游客', '', '', 1, 1, 1, 0, 0, '', '', '1;1;0;1;1;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1', '0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
+GO
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (9, N'新手上路', N'新手上路', '', '', 1, 0, 3, 0, 1, '', '', '1;1;1;3;1;1;1;0;1;1;1;1;1;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;1;1;0;0;0;0;0;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
+GO
+
+INSERT INTO Dv_user (UserID, UserName, UserPassword, UserEmail, UserGroupID, UserTopic, isactivated, isdelete, JoinDate, LastLogin) VALUES (1, 'admin', '7fef6171469e80d32c0559f88b377245', 'admin@forum.example', 1, 1, 1, 0, getdate(), getdate())
+GO
+INSERT INTO Dv_admin (id, adduser, username, password, addtime) VALUES (1, 'admin', 'admin', '7fef6171469e80d32c0559f88b377245', getdate())
+GO
+
+INSERT INTO Dv_fsetting (id, type, setting, description, s_class) VALUES (1, N'默认方案', '<><><><><><><><><><><><><><><><><><><>0<>0<><>', N'默认的版头版尾', 2)
+GO
+INSERT INTO Dv_fsetting (id, type, setting, description, s_class) VALUES (2, N'默认设置', '0<>0<>0<>0<>0<>0<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>0<>0<>0<>0<>0<>0<><>100<>2<>16240<>2<>0<>100<>20<>10<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0', N'默认的版面设置', 1)
+GO
+
+INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, setting_id, ads_id) VALUES (1, N'默认分类', 0, '0', 0, 1, 0, 2, '', 0, 0, 0, 0, '', '', getdate(), 0, 2, 1)
+GO
+INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, topicnum_common, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, setting_id, ads_id) VALUES (2, N'综合讨论区', 1, '1', 1, 1, 1, 0, N'欢迎在这里发帖', 1, 0, 0, 1, 1, N'欢迎使用 Galraria BBS', 'admin', getdate(), 0, 2, 1)
+GO
+INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, setting_id, ads_id) VALUES (3, N'管理区', 1, '1', 1, 1, 2, 0, N'管理人员的版面', 0, 0, 0, 0, '', '', getdate(), 1, 2, 1)
+GO
+
+INSERT INTO Dv_topic (topicid, boardid, title, content, PostUserName, PostUserID, DateAndTime, lastposttime, lastreplyuser, child, hits, istop, istopall, isclassical, LockTopic, isdelete, isaudit, class_label, posttable) VALUES (1, 2, N'欢迎使用 Galraria BBS', N'欢迎使用 Galraria BBS！这是论坛的第一个主题。管理员可以登录后台管理版面、用户组和论坛设置。', 'admin', 1, getdate(), getdate(), 'admin', 0, 0, 0, 0, 0, 0, 0, 0, 0, 'Dv_bbs1')
+GO
+GO
+INSERT INTO Dv_bbs1 (AnnounceID, ParentID, BoardID, RootID, UserName, PostUserID, Body, DateAndTime, ip, LockTopic, isaudit, usingtag, isformat) VALUES (1, 0, 2, 1, 'admin', 1, N'欢迎使用 Galraria BBS！这是论坛的第一个主题。管理员可以登录后台管理版面、用户组和论坛设置。', getdate(), '127.0.0.1', 0, 0, 1, 0)
+GO
+INSERT INTO Dv_topic_index (topicid, boardid, lastposttime, class_label) VALUES (1, 2, getdate(), 0)
+GO
+INSERT INTO Dv_tablelist (id, TableName, TableType) VALUES (1, 'Dv_bbs1', 1)
+GO
+
+INSERT INTO Dv_stats (type, subtype, counts) VALUES
+	(1, 0, 0),
+	(1, 1, 0),
+	(1, 2, 0),
+	(1, 3, 0),
+	(1, 4, 0),
+	(1, 5, 0),
+	(1, 6, 0),
+	(2, 0, 0),
+	(2, 1, 0),
+	(2, 2, 0),
+	(2, 3, 0),
+	(2, 4, 0),
+	(2, 5, 0),
+	(2, 6, 0),
+	(2, 7, 0),
+	(3, 1, 0),
+	(3, 2, 0),
+	(3, 3, 0),
+	(3, 4, 0),
+	(3, 5, 0),
+	(3, 6, 0),
+	(3, 7, 0),
+	(4, 0, 0),
+	(4, 1, 0),
+	(4, 2, 0),
+	(4, 3, 0),
+	(4, 4, 0),
+	(4, 5, 0),
+	(4, 6, 0),
+	(4, 7, 0),
+	(4, 8, 0),
+	(4, 9, 0),
+	(4, 10, 0),
+	(4, 11, 0),
+	(4, 12, 0),
+	(4, 13, 0),
+	(4, 14, 0),
+	(4, 15, 0),
+	(4, 16, 0),
+	(4, 17, 0),
+	(4, 18, 0),
+	(4, 19, 0),
+	(4, 20, 0),
+	(4, 21, 0),
+	(4, 22, 0),
+	(4, 23, 0),
+	(6, 1, 0),
+	(6, 2, 0),
+	(6, 3, 0)
+GO
