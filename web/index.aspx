@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="Galraria.bbs.UI.Forum.index" %>
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="Galraria.bbs.UI.Forum.index" %>
 <%@ Import Namespace="Galraria.bbs.Entity" %>
 <!DOCTYPE html>
 <html>
@@ -19,7 +19,7 @@
 			<% if (mInMessage != null && mInMessage.Length > 0 && mInMessage[0] != null) { %>
 				<a href="message_inbox.aspx">您有新的短消息</a>
 			<% } %>
-			<a href="user_abandon.aspx">退出</a>
+			<a href="user_switchfade.aspx"><%= user.IsFade ? "正常登录" : "隐身登录" %></a> <a href="user_abandon.aspx?action=logout">退出</a>
 		<% } %>
 		</div>
 	</div>

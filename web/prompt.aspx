@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="Galraria.bbs.UI.Forum.prompt" %>
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="Galraria.bbs.UI.Forum.prompt" %>
 <!DOCTYPE html>
 <html>
 <head>

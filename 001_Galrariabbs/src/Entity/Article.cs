@@ -1,5 +1,4 @@
 using System;
-using System.Text.RegularExpressions;
 using Galraria.Utils;
 
 namespace Galraria.bbs.Entity
@@ -7,18 +6,11 @@ namespace Galraria.bbs.Entity
 	public partial class Article
 	{
 		/// <summary>
-		/// 把论坛设置的不良词语 (BadWords, 以 | 分隔) 换成 ***
+		/// 把论坛设置的不良词语换成 ***
 		/// </summary>
 		public static void FilterWords(ref string content)
 		{
-			string badWords = Config.Settings["BadWords"];
-			if (content == null || badWords == null)
-				return;
-			foreach (string word in badWords.Split('|'))
-			{
-				if (word.Trim().Length > 0)
-					content = Regex.Replace(content, Regex.Escape(word.Trim()), "***", RegexOptions.IgnoreCase);
-			}
+			content = Text.ShitEncode(content);
 		}
 	}
 }

@@ -12,15 +12,25 @@ namespace Galraria.bbs.Entity
 	{
 		private OnlineListInfo mOnlineList;
 
-		public Online(Connection conn)
+		public Online(Connection conn) : this(conn, false, string.Empty)
 		{
-			DataTable table = Caching.Get("OnlineList") as DataTable;
+		}
+
+		/// <summary>
+		/// 在线名单; refresh 为真时重新读取, filterName 不为空时只列出名字含有它的用户
+		/// </summary>
+		public Online(Connection conn, bool refresh, string filterName)
+		{
+			DataTable table = refresh ? null : Caching.Get("OnlineList") as DataTable;
 			if (table == null)
 			{
-				table = conn.GetDataTable("select id, username, power, ip, boardid, [stats], startime, browser, isfade, userpic from " + Fetch.TablePrefix + "online order by power desc, startime desc");
+				table = conn.GetDataTable("select id, userpic, '' as [identity], '' as stay, username, power, ip, boardid, [stats], startime, browser, isfade from " + Fetch.TablePrefix + "online order by power desc, startime desc");
 				Caching.Set("OnlineList", table, null, DateTime.Now.AddSeconds(30));
 			}
-			mOnlineList = new OnlineListInfo(table, table.Rows.Count);
+			DataTable list = table.Clone();
+			foreach (DataRow row in table.Select(filterName == null || filterName.Length == 0 ? string.Empty : "username like '%" + filterName.Replace("'", "''").Replace("[", "[[]").Replace("%", "[%]").Replace("*", "[*]") + "%'"))
+				list.ImportRow(row);
+			mOnlineList = new OnlineListInfo(list, table.Rows.Count);
 		}
 
 		public OnlineListInfo OnlineList

@@ -47,6 +47,24 @@ namespace Galraria.bbs.Entity
 			}
 		}
 
+		/// <summary>
+		/// 按用户名从数据库读取的会员 (不是当前用户)
+		/// </summary>
+		public User(string name, Connection conn)
+		{
+			using (IDataReader reader = conn.GetReader("select UserID, UserName, UserGroupID, UserEP, UserMoney, JoinDate from " + Fetch.TablePrefix + "user where UserName='" + Text.SqlEncode(name) + "' and isdelete=0"))
+			{
+				if (!reader.Read())
+					return;
+				mName = reader["UserName"].ToString();
+				mUserID = (int)reader["UserID"];
+				mRoleId = mPower = (int)reader["UserGroupID"];
+				mExperience = (int)reader["UserEP"];
+				mMoney = (int)reader["UserMoney"];
+				mJoinTime = (DateTime)reader["JoinDate"];
+			}
+		}
+
 		private User(HttpCookie cookie)
 		{
 			if (cookie == null || cookie.Values["name"] == null || cookie.Values["token1"] == null)
@@ -62,11 +80,11 @@ namespace Galraria.bbs.Entity
 				mName = name;
 				mJoinTime = joinTime;
 				mPassword = cookie.Values["token2"];
-				mUserID = int.Parse(cookie.Values["userid"]);
-				mRoleId = int.Parse(cookie.Values["roleid"]);
-				mPower = int.Parse(cookie.Values["power"]);
-				mExperience = int.Parse(cookie.Values["experience"]);
-				mMoney = int.Parse(cookie.Values["money"]);
+				mUserID = CookieInt("userid");
+				mRoleId = CookieInt("roleid");
+				mPower = CookieInt("power");
+				mExperience = CookieInt("experience");
+				mMoney = CookieInt("money");
 			}
 			catch (FormatException)
 			{
@@ -264,6 +282,23 @@ namespace Galraria.bbs.Entity
 			}
 		}
 
+		/// <summary>
+		/// 检查用户组的权限, 没有其中一项时提示
+		/// </summary>
+		public void GetUserLimit(params int[] indexes)
+		{
+			UserBaseStrategy.ShowPopMsg(indexes);
+		}
+
+		/// <summary>
+		/// 检查用户组在版面上的权限, 没有其中一项时提示
+		/// </summary>
+		public void GetUserLimit(uint boardid, params int[] indexes)
+		{
+			InitUserLimit(boardid);
+			mUserBaseStrategy.ShowPopMsg(indexes);
+		}
+
 		public string GetUserLimitValue(int index)
 		{
 			return UserBaseStrategy.GetLimitValue(true, index);
@@ -272,14 +307,22 @@ namespace Galraria.bbs.Entity
 
 		#region 更新
 		/// <summary>
-		/// 与数据库核对登录状态: 在别处重新登录或被删除、锁定后, 当前登录失效
+		/// 与数据库核对登录状态: 会员被删除或密码已改时, 当前登录失效
 		/// </summary>
 		public void VerifyUserStatus(Connection conn)
 		{
 			if (IsGuest)
 				return;
-			object randpass = conn.GetScalar("select truepassword from " + Fetch.TablePrefix + "user where userid=" + mUserID + " and isdelete=0");
-			if (randpass == null || randpass.ToString() != mCookie.Values["dv_truepassword"])
+			string password = null;
+			using (IDataReader reader = conn.GetReader("select UserID, UserPassword from " + Fetch.TablePrefix + "user where UserName='" + Text.SqlEncode(mName) + "' and isdelete=0"))
+			{
+				if (reader.Read())
+				{
+					mUserID = (int)reader["UserID"];
+					password = reader["UserPassword"].ToString();
+				}
+			}
+			if (password == null || !Text.ComparePassword(password, mPassword))
 			{
 				Cookie.Remove("user");
 				mCookie = null;

@@ -63,6 +63,17 @@ namespace Galraria.bbs.Kernel
 	/// 权限数组的长度
 	/// </summary>
 
+	/// <summary>
+	/// 在线名单的权限 (pop_strategy 的下标)
+	/// </summary>
+	public class OnlineListLimit
+	{
+		/// <summary>在线统计</summary>
+		public const int CanSearchOnlineUser = 5;
+		/// <summary>在线列表</summary>
+		public const int WhoIsOnlineLimit = 6;
+	}
+
 	public enum StrategyEnum
 	{
 		pop_strategy,
@@ -81,7 +92,7 @@ namespace Galraria.bbs.Kernel
 		AllowSendMessage = 13,
 		MessageSize = 14,
 		FavouriteCount = 15,
-		UserCustomFace = 16,
+		UserCustomFace = 10,
 		AllowNewPk = 19,
 		AllowNewDeal = 20,
 		AllowNewVote = 21,

@@ -204,6 +204,11 @@ namespace Galraria.Utils
 			return text != null && Regex.IsMatch(text, @"^\d{1,3}(\.\d{1,3}){3}$");
 		}
 
+		public static bool isChinese(string text)
+		{
+			return text != null && Regex.IsMatch(text, @"^[\u4e00-\u9fa5]+$");
+		}
+
 		public static bool IsEmail(string text)
 		{
 			return text != null && Regex.IsMatch(text, @"^[\w\.\-]+@[\w\-]+(\.[\w\-]+)+$");

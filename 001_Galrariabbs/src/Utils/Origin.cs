@@ -68,6 +68,60 @@ namespace Galraria.Utils
 			return Text.SqlEncode(text);
 		}
 
+		protected string HtmlEncode(string text)
+		{
+			return Text.HtmlEncode(text);
+		}
+
+		protected string TextEncode(object text)
+		{
+			return Text.TextEncode(text == null ? null : text.ToString());
+		}
+
+		protected string EmailEncode(string email)
+		{
+			return Text.EmailEncode(email);
+		}
+
+		protected string ShitEncode(string text)
+		{
+			return Text.ShitEncode(text);
+		}
+
+		protected int Len(string text)
+		{
+			return Text.Len(text);
+		}
+
+		protected string Left(string text, int length)
+		{
+			return Text.Left(text, length);
+		}
+
+		protected string Left(string text, int length, bool ellipsis)
+		{
+			return Text.Left(text, length, ellipsis);
+		}
+
+		/// <summary>
+		/// 弹出提示并返回上一页
+		/// </summary>
+		protected void Alert(string message)
+		{
+			Finish();
+			Galraria.bbs.Handlers.UtilityHandler.UserAlert(message);
+		}
+
+		/// <summary>
+		/// 重复控件当前项绑定的数据行
+		/// </summary>
+		protected System.Data.DataRow GetDataRowFromRepeaterItemEventArgs(System.Web.UI.WebControls.RepeaterItemEventArgs e)
+		{
+			object item = e.Item.DataItem;
+			System.Data.DataRowView view = item as System.Data.DataRowView;
+			return view != null ? view.Row : item as System.Data.DataRow;
+		}
+
 		protected bool IsRobots
 		{
 			get { return Fetch.IsRobots; }

@@ -11,7 +11,7 @@ using Galraria.bbs.UI;
 using System.Web.UI.WebControls;
 
 
-namespace Galraria.Utils
+namespace Galraria.bbs.Kernel
 {
     ///<summary>
     /// 类名：TempPager
@@ -51,6 +51,7 @@ namespace Galraria.Utils
         public bool _alternate;
         public NameValueCollection m_itemColl;
         public string _url;
+        public string _target;
         public string _pagestr;
         public bool countsIsVisible;
         public bool isServerPage;

@@ -33,6 +33,22 @@ namespace Galraria.Utils
 			return HtmlEncode(email).Replace("@", "(at)");
 		}
 
+		/// <summary>
+		/// 把论坛设置的不良词语 (BadWords, 以 | 分隔) 换成 ***
+		/// </summary>
+		public static string ShitEncode(string text)
+		{
+			string badWords = Config.Settings["BadWords"];
+			if (text == null || badWords == null)
+				return text;
+			foreach (string word in badWords.Split('|'))
+			{
+				if (word.Trim().Length > 0)
+					text = Regex.Replace(text, Regex.Escape(word.Trim()), "***", RegexOptions.IgnoreCase);
+			}
+			return text;
+		}
+
 		public static bool IsNumeric(string text)
 		{
 			return text != null && Regex.IsMatch(text, @"^-?\d+$");
@@ -70,9 +86,14 @@ namespace Galraria.Utils
 
 		public static string MD5(string text)
 		{
+			return MD5(text, System.Text.Encoding.UTF8);
+		}
+
+		public static string MD5(string text, System.Text.Encoding encoding)
+		{
 			using (MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider())
 			{
-				byte[] hash = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(text == null ? string.Empty : text));
+				byte[] hash = md5.ComputeHash(encoding.GetBytes(text == null ? string.Empty : text));
 				return BitConverter.ToString(hash).Replace("-", string.Empty).ToLower();
 			}
 		}
@@ -86,13 +107,21 @@ namespace Galraria.Utils
 		}
 
 		/// <summary>
-		/// 比较存储的密码 (MD5) 与输入的密码 (明文或 MD5)
+		/// 比较存储的密码与输入的密码。存储的是 MD5 (32 位, 或整合接口写入的中间 16 位),
+		/// 输入的可以是明文或这两种 MD5。
 		/// </summary>
 		public static bool ComparePassword(string stored, string password)
 		{
-			if (stored == null || password == null)
+			if (stored == null || password == null || stored.Length == 0)
 				return false;
-			return string.Compare(stored, password, true) == 0 || string.Compare(stored, MD5(password), true) == 0;
+			stored = stored.Trim().ToLower();
+			string given = password.Trim().ToLower();
+			if (stored == given)
+				return true;
+			string short16 = stored.Length == 32 ? stored.Substring(8, 16) : stored;
+			return short16 == MD5(password).Substring(8, 16)
+				|| (given.Length == 32 && short16 == given.Substring(8, 16))
+				|| (given.Length == 16 && short16 == given);
 		}
 	}
 }

@@ -38,17 +38,41 @@ namespace Galraria.bbs.Handlers
 			Prompt(message, title, links, autojump, showback, string.Empty);
 		}
 
-		/// <summary>
-		/// 转到提示页 prompt.aspx 显示信息, 结束当前请求
-		/// </summary>
 		public static void Prompt(string message, string title, string links, string autojump, bool showback, string markpic)
 		{
+			Prompt(message, title, links, autojump, showback, markpic, false, string.Empty);
+		}
+
+		public static void Prompt(string message, string title, string links, string autojump, bool showback, string markpic, bool isPost)
+		{
+			Prompt(message, title, links, autojump, showback, markpic, isPost, string.Empty);
+		}
+
+		/// <summary>
+		/// 转到提示页 prompt.aspx 显示信息, 结束当前请求。isPost 为真时以表单提交
+		/// (可带提示图片 markpic), 否则转向; pdoUrl 是整合接口要在提示页执行的地址。
+		/// </summary>
+		public static void Prompt(string message, string title, string links, string autojump, bool showback, string markpic, bool isPost, string pdoUrl)
+		{
 			string url = Fetch.PathUpSeek;
-			url += (url.Length > 0 ? "/" : string.Empty) + "prompt.aspx?Prompt_Message=" + Encode(message)
+			url += (url.Length > 0 ? "/" : string.Empty) + "prompt.aspx";
+			HttpResponse response = HttpContext.Current.Response;
+			if (isPost)
+			{
+				response.Clear();
+				response.Write("<form id=\"prompt\" method=\"post\" action=\"" + url + "?GetPdoUrl=" + Encode(pdoUrl) + "\">");
+				string[,] fields = { { "__Prompt_Message__", message }, { "__Prompt_Title__", title }, { "__Prompt_Links__", links }, { "__Prompt_AutoJump__", autojump },
+					{ "__Prompt_IsShowBack__", showback ? "1" : "0" }, { "__markpic__", markpic }, { "__HTTP_REFERER__", Fetch.Referrer } };
+				for (int i = 0; i < fields.GetLength(0); i++)
+					response.Write("<input type=\"hidden\" name=\"" + fields[i, 0] + "\" value=\"" + HttpUtility.HtmlAttributeEncode(fields[i, 1]) + "\" />");
+				response.Write("<noscript><input type=\"submit\" value=\"继续\" /></noscript></form><script type=\"text/javascript\">document.getElementById('prompt').submit();</script>");
+				response.End();
+			}
+			url += "?Prompt_Message=" + Encode(message)
 				+ "&Prompt_Title=" + Encode(title) + "&Prompt_Links=" + Encode(links)
 				+ "&Prompt_AutoJump=" + Encode(autojump) + "&Prompt_IsShowBack=" + (showback ? "1" : "0")
-				+ "&__HTTP_REFERER__=" + Encode(Fetch.Referrer);
-			HttpContext.Current.Response.Redirect(url, true);
+				+ "&__HTTP_REFERER__=" + Encode(Fetch.Referrer) + "&GetPdoUrl=" + Encode(pdoUrl);
+			response.Redirect(url, true);
 		}
 
 		/// <summary>
@@ -125,6 +149,17 @@ namespace Galraria.bbs.Handlers
 			return origin;
 		}
 		#endregion
+
+		/// <summary>
+		/// 没有权限时把 IP 的后两段换成 *
+		/// </summary>
+		public static string HiddenIp(string ip, bool show)
+		{
+			if (show || ip == null)
+				return ip;
+			string[] parts = ip.Split('.');
+			return parts.Length == 4 ? parts[0] + "." + parts[1] + ".*.*" : "*";
+		}
 
 		/// <summary>
 		/// 两次访问的最小间隔 (设置 VisitSpan 秒, 管理员不受限制)

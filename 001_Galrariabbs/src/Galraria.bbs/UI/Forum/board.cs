@@ -44,7 +44,7 @@ namespace Galraria.bbs.UI.Forum
 		protected Galraria.bbs.Controls.TableHeader onlinelistheader;
 		protected Repeater boardlist, userlist, topiclist;
 		protected Galraria.Controls.Img addtopic, addvote;
-		protected Galraria.Utils.TempPager _TplPager;
+		protected Galraria.bbs.Kernel.TempPager _TplPager;
 		protected Galraria.Controls.Span admins;
 		protected HtmlSelect operate;
 		

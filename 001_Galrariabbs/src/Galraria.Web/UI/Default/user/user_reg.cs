@@ -224,7 +224,7 @@ namespace Galraria.bbs.UI.Forum
                 groupstrategy g = new groupstrategy();
                 g.InitUserRole(conn, 0, (uint)user.RoleId, (uint)user.UserID, user.Experience);
 
-                if (g.UserRole_exp_strategy == null || g.UserRole_exp_strategy == string.Empty)
+                if (g.UserRole_exp_strategy == null || g.UserRole_exp_strategy.Length == 0)
                     UtilityHandler.Prompt("无法读取用户角色设置，请登录后台用户组管理设置。");
 
                 UserHandler.CalculateExtExperience(Galraria.bbs.Kernel.Action.Regist, user, conn, base.user.UserBaseStrategy);

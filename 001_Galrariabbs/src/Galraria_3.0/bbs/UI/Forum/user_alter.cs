@@ -14,7 +14,6 @@ using System.Text.RegularExpressions;
 
 
 using Galraria.Data;
-using Galraria.EventArgs;
 using Galraria.Utils;
 using Galraria.bbs.Handlers;
 using Galraria.bbs.Kernel;

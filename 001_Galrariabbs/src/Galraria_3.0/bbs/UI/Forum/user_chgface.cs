@@ -14,7 +14,6 @@ using Galraria.bbs.Kernel;
 using Galraria.bbs;
 using Galraria.Data;
 using Galraria.Utils;
-using Galraria.EventArgs;
 using Galraria;
 namespace Galraria.bbs.UI.Forum
 {
