@@ -1,11 +1,13 @@
 // Stand-in for SQL Server, which cannot be had here: the data is kept in SQLite
-// (Mono.Data.Sqlite). The command translates its T-SQL and runs it on SQLite.
+// (Mono.Data.Sqlite). The command translates its T-SQL and runs it on SQLite; a stored procedure (CommandType.StoredProcedure)
+// runs the statements of its body one after the other, in a transaction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace SqlServerStandIn
@@ -55,16 +57,21 @@ namespace SqlServerStandIn
 		SqliteCommand Inner()
 		{
 			if (CommandType != CommandType.Text)
-				throw new NotSupportedException("The SQL Server stand-in does not run stored procedures: " + CommandText);
-			if (connection == null || connection.State != ConnectionState.Open)
-				throw new InvalidOperationException("The connection is not open.");
+				throw new NotSupportedException("The SQL Server stand-in runs no command of type " + CommandType + ": " + CommandText);
+			CheckOpen();
 			SqliteCommand cmd = new SqliteCommand(Translator.Translate(CommandText ?? ""), connection.Inner);
 			cmd.CommandTimeout = CommandTimeout;
 			if (transaction != null)
 				cmd.Transaction = transaction.Inner;
 			foreach (SqlServerStandInParameter p in parameters)
-				cmd.Parameters.Add(new SqliteParameter(p.ParameterName.StartsWith("@") ? p.ParameterName : "@" + p.ParameterName, Value(p)));
+				cmd.Parameters.Add(new SqliteParameter("@" + p.ParameterName.TrimStart('@').ToLowerInvariant(), Value(p)));
 			return cmd;
+		}
+
+		void CheckOpen()
+		{
+			if (connection == null || connection.State != ConnectionState.Open)
+				throw new InvalidOperationException("The connection is not open.");
 		}
 
 		// Values as the SQLite file keeps them: dates as 'yyyy-MM-dd HH:mm:ss', bit as 1/0.
@@ -110,6 +117,12 @@ namespace SqlServerStandIn
 
 		public override int ExecuteNonQuery()
 		{
+			// as SQL Server answers for a procedure with "set nocount on"
+			if (CommandType == CommandType.StoredProcedure)
+			{
+				using (RunProcedure(null))
+					return -1;
+			}
 			using (SqliteCommand cmd = Inner())
 				return cmd.CommandText.Length == 0 ? -1 : cmd.ExecuteNonQuery();
 		}
@@ -122,7 +135,122 @@ namespace SqlServerStandIn
 
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
+			if (CommandType == CommandType.StoredProcedure)
+				return RunProcedure((behavior & CommandBehavior.CloseConnection) != 0 ? connection : null);
 			return new SqlServerStandInDataReader(Inner(), (behavior & CommandBehavior.CloseConnection) != 0 ? connection : null);
+		}
+
+		// Finds the procedure that "create procedure" kept, binds the command's parameters to its own by name, runs its
+		// statements in order in a transaction (that of the command if it has one) and answers with the last rows given.
+		// Its variables are bound as parameters to each statement; "set @v = expr" evaluates expr on SQLite.
+		SqlServerStandInDataReader RunProcedure(SqlServerStandInConnection closeConnection)
+		{
+			CheckOpen();
+			string name = (CommandText ?? "").Trim();
+			name = name.Substring(name.LastIndexOf('.') + 1).Trim('[', ']', '"');
+			SqliteTransaction outer = transaction == null ? null : transaction.Inner;
+			string parameterList = null, body = null;
+			if (Scalar(new SqliteCommand("select count(*) from sqlite_master where name = 'tsql_procedures'", connection.Inner, outer)).Equals(1L))
+			{
+				using (SqliteCommand cmd = new SqliteCommand("select parameters, body from tsql_procedures where name = @name", connection.Inner, outer))
+				{
+					cmd.Parameters.Add(new SqliteParameter("@name", name));
+					using (SqliteDataReader r = cmd.ExecuteReader())
+					{
+						if (r.Read())
+						{
+							parameterList = r.GetString(0);
+							body = r.GetString(1);
+						}
+					}
+				}
+			}
+			if (body == null)
+				throw new InvalidOperationException("Could not find stored procedure '" + name + "'.");
+
+			Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+			Dictionary<string, string> types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+			SqliteTransaction own = transaction == null ? connection.Inner.BeginTransaction() : null;
+			SqliteTransaction tran = own ?? outer;
+			try
+			{
+				foreach (Translator.Step p in Translator.ProcedureParameters(parameterList))
+				{
+					int i = parameters.IndexOf(p.Variable);
+					if (i < 0 && p.Sql == null)
+						throw new InvalidOperationException("Procedure or function '" + name + "' expects parameter '@" + p.Variable + "', which was not supplied.");
+					types[p.Variable] = p.Type;
+					values[p.Variable] = Coerce(p.Type, i >= 0 ? Value((SqlServerStandInParameter)parameters[i]) : Scalar(Bound(p.Sql, values, tran)));
+				}
+				foreach (SqlServerStandInParameter p in parameters)
+				{
+					if (!types.ContainsKey(p.ParameterName.TrimStart('@')))
+						throw new InvalidOperationException("@" + p.ParameterName.TrimStart('@') + " is not a parameter for procedure " + name + ".");
+				}
+				SqlServerStandInDataReader result = null;
+				foreach (Translator.Step step in Translator.ProcedureBody(body))
+				{
+					if (step.Variable != null)
+					{
+						if (step.Type != null)
+							types[step.Variable] = step.Type;
+						else if (!types.ContainsKey(step.Variable))
+							throw new InvalidOperationException("Must declare the scalar variable \"@" + step.Variable + "\".");
+						values[step.Variable] = step.Sql == null ? DBNull.Value : Coerce(types[step.Variable], Scalar(Bound(step.Sql, values, tran)));
+						continue;
+					}
+					SqlServerStandInDataReader r = new SqlServerStandInDataReader(Bound(step.Sql, values, tran), closeConnection);
+					if (result == null || result.FieldCount == 0 || r.FieldCount > 0)
+						result = r;
+				}
+				if (own != null)
+					own.Commit();
+				return result ?? new SqlServerStandInDataReader(new SqliteCommand("", connection.Inner), closeConnection);
+			}
+			catch
+			{
+				if (own != null)
+					own.Rollback();
+				throw;
+			}
+			finally
+			{
+				if (own != null)
+					own.Dispose();
+			}
+		}
+
+		SqliteCommand Bound(string sql, Dictionary<string, object> values, SqliteTransaction tran)
+		{
+			SqliteCommand cmd = new SqliteCommand(sql, connection.Inner, tran);
+			cmd.CommandTimeout = CommandTimeout;
+			foreach (KeyValuePair<string, object> v in values)
+				cmd.Parameters.Add(new SqliteParameter("@" + v.Key.ToLowerInvariant(), v.Value));
+			return cmd;
+		}
+
+		static object Scalar(SqliteCommand cmd)
+		{
+			using (cmd)
+				return cmd.ExecuteScalar() ?? DBNull.Value;
+		}
+
+		// The value given to a variable of an integer type, as SQL Server converts it.
+		static object Coerce(string type, object v)
+		{
+			if (v == null || v is DBNull)
+				return DBNull.Value;
+			switch (Regex.Replace(type, @"\(.*", ""))
+			{
+				case "bit":
+					return Convert.ToInt64(v, CultureInfo.InvariantCulture) != 0 ? 1L : 0L;
+				case "int": case "integer": case "bigint": case "smallint": case "tinyint":
+					// '' converts to 0
+					if (v is string && ((string)v).Trim().Length == 0)
+						return 0L;
+					return Convert.ToInt64(v, CultureInfo.InvariantCulture);
+			}
+			return v;
 		}
 	}
 

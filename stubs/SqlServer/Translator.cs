@@ -1,5 +1,6 @@
 // Stand-in for SQL Server, which cannot be had here: the data is kept in SQLite
-// (Mono.Data.Sqlite). This file turns the T-SQL the program sends into SQLite SQL.
+// (Mono.Data.Sqlite). This file turns the T-SQL the program sends into SQLite SQL, and the procedures of the install script
+// into rows of a table of their own, whose statements it translates when the command runs one.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,6 +18,7 @@ namespace SqlServerStandIn
 			public Kind Kind;
 			public string Text;
 			public bool Space;
+			public int Start;
 			public string Lower { get { return Text.ToLowerInvariant(); } }
 			public bool Is(string text) { return (Kind == Kind.Word || Kind == Kind.Symbol) && string.Equals(Text, text, StringComparison.OrdinalIgnoreCase); }
 		}
@@ -47,10 +49,13 @@ namespace SqlServerStandIn
 		/// <summary>Translates a T-SQL batch into SQLite statements separated by ";".</summary>
 		public static string Translate(string sql)
 		{
+			List<Token> head = Tokenize(sql);
+			if (head.Count > 2 && head[0].Is("create") && (head[1].Is("procedure") || head[1].Is("proc")))
+				return CreateProcedure(sql, head);
 			Match m = FoldIdiom.Match(sql);
 			if (m.Success)
 				sql = "select " + m.Groups[2].Value + " + (select group_concat(v, '') from (select " + m.Groups[3].Value + " as v from " + m.Groups[4].Value + ") fold_)";
-			List<Token> tokens = Tokenize(sql);
+			List<Token> tokens = m.Success ? Tokenize(sql) : head;
 			StringBuilder result = new StringBuilder();
 			foreach (List<Token> statement in Split(tokens))
 			{
@@ -88,6 +93,7 @@ namespace SqlServerStandIn
 				}
 				Token t = new Token();
 				t.Space = space;
+				t.Start = i;
 				space = false;
 				if ((c == 'N' || c == 'n') && i + 1 < sql.Length && sql[i + 1] == '\'')
 				{
@@ -188,7 +194,7 @@ namespace SqlServerStandIn
 			if (first == "set" || first == "use" || first == "print")
 				return "";
 			if (first == "exec" || first == "execute")
-				throw new NotSupportedException("The SQL Server stand-in does not run stored procedures.");
+				throw new NotSupportedException("The SQL Server stand-in runs a procedure only as a command of type StoredProcedure.");
 			if (first == "if")
 			{
 				for (int i = 1; i + 1 < s.Count; i++)
@@ -208,6 +214,77 @@ namespace SqlServerStandIn
 					return Level(s, 0, Close(s, open, s.Count) + 1).Text;
 			}
 			return Level(s, 0, s.Count).Text;
+		}
+
+		// The procedures that "create procedure" makes are kept in a table of the file: name, parameter list and body as written.
+		const string ProcedureTable = "create table if not exists tsql_procedures (name text primary key collate nocase, parameters text not null, body text not null)";
+
+		/// <summary>A variable of a procedure: a parameter or a declared variable (Sql gives its default), or a statement of
+		/// the body: Sql to run, or, with Variable, "set @variable = ..." as the select whose first value it takes.</summary>
+		internal sealed class Step
+		{
+			public string Variable;
+			public string Type;
+			public string Sql;
+		}
+
+		// create proc[edure] [dbo.]name @p type [= default], ... as body
+		static string CreateProcedure(string sql, List<Token> s)
+		{
+			int i = 2;
+			if (i + 2 < s.Count && s[i + 1].Is("."))
+				i += 2;
+			int a = s.FindIndex(i + 1, t => t.Is("as"));
+			if (a < 0)
+				throw new NotSupportedException("The SQL Server stand-in wants \"as\" after the parameters of a procedure.");
+			string parameters = a > i + 1 ? sql.Substring(s[i + 1].Start, s[a].Start - s[i + 1].Start).Trim() : "";
+			string body = sql.Substring(s[a].Start + 2).Trim();
+			return ProcedureTable + ";\ninsert into tsql_procedures (name, parameters, body) values ('" + s[i].Text.Replace("'", "''") + "', '" + parameters.Replace("'", "''") + "', '" + body.Replace("'", "''") + "')";
+		}
+
+		/// <summary>The parameters of a procedure, as its parameter list declares them.</summary>
+		internal static List<Step> ProcedureParameters(string text)
+		{
+			List<Token> s = Tokenize(text);
+			if (s.Count > 0 && s[0].Is("("))
+				return Declarations(s, 1, Close(s, 0, s.Count));
+			return Declarations(s, 0, s.Count);
+		}
+
+		// @name type [= default], ...
+		static List<Step> Declarations(List<Token> s, int start, int end)
+		{
+			List<Step> result = new List<Step>();
+			foreach (int[] r in Args(s, start, end))
+			{
+				int eq = s.FindIndex(r[0], r[1] - r[0], t => t.Is("="));
+				result.Add(new Step { Variable = s[r[0]].Text.TrimStart('@'), Type = TypeName(s, r[0] + 1, eq < 0 ? r[1] : eq), Sql = eq < 0 ? null : "select " + Level(s, eq + 1, r[1]).Text });
+			}
+			return result;
+		}
+
+		/// <summary>The statements of a procedure's body, in order: declare, set @variable = ..., and the statements
+		/// that the program could send itself. The procedure runs in a transaction of its own, so that
+		/// "begin tran" and "commit" change nothing, nor do the options (set nocount on, set xact_abort on).</summary>
+		internal static List<Step> ProcedureBody(string body)
+		{
+			List<Token> tokens = Tokenize(body);
+			if (tokens.Count > 1 && tokens[0].Is("begin") && !tokens[1].Is("tran") && !tokens[1].Is("transaction") && tokens[tokens.Count - 1].Is("end"))
+				tokens = tokens.GetRange(1, tokens.Count - 2);
+			List<Step> steps = new List<Step>();
+			foreach (List<Token> s in Split(tokens))
+			{
+				if (s.Count == 0 || s[0].Is("commit") || (s[0].Is("begin") && s.Count > 1 && (s[1].Is("tran") || s[1].Is("transaction"))))
+					continue;
+				bool variable = s.Count > 2 && s[1].Text.StartsWith("@") && s[2].Is("=");
+				if (s[0].Is("declare"))
+					steps.AddRange(Declarations(s, 1, s.Count));
+				else if (s[0].Is("set") && variable)
+					steps.Add(new Step { Variable = s[1].Text.TrimStart('@'), Sql = "select " + Level(s, 3, s.Count).Text });
+				else
+					steps.Add(new Step { Sql = Statement(s) });
+			}
+			return steps;
 		}
 
 		static string CreateTable(List<Token> s)
@@ -390,6 +467,9 @@ namespace SqlServerStandIn
 					}
 					if (w == "@@identity")
 						p.Text = "last_insert_rowid()";
+					// T-SQL's variables and parameters are case-insensitive, SQLite's are not: they are bound in lower case
+					else if (w.StartsWith("@") && !w.StartsWith("@@"))
+						p.Text = w;
 					else if (w == "@@datefirst")
 						p.Text = "7";
 					else if (i + 1 < end && s[i + 1].Is("("))

@@ -190,7 +190,7 @@ CREATE TABLE Dv_topic (
 	istop int NOT NULL DEFAULT 0,
 	istopall int NOT NULL DEFAULT 0,
 	isclassical int NOT NULL DEFAULT 0,
-	LockTopic int NOT NULL DEFAULT 0,
+	LockTopic bit NOT NULL DEFAULT 0,
 	isdelete bit NOT NULL DEFAULT 0,
 	isaudit int NOT NULL DEFAULT 0,
 	mask bit NOT NULL DEFAULT 0,
@@ -372,6 +372,15 @@ CREATE TABLE Dv_exexp (
 )
 GO
 
+-- Dv_BookMark: favourites (additem.aspx)
+CREATE TABLE Dv_BookMark (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	item nvarchar(20) NOT NULL DEFAULT '',
+	itemid int NOT NULL DEFAULT 0,
+	addtime datetime NOT NULL DEFAULT getdate()
+)
+GO
 -- Dv_friend: friend lists (UserHandler.AddFriend, friend pages)
 CREATE TABLE Dv_friend (
 	F_id int IDENTITY(1,1) PRIMARY KEY,
@@ -417,6 +426,8 @@ GO
 CREATE TABLE Dv_Commend (
 	id int IDENTITY(1,1) PRIMARY KEY,
 	topicid int NOT NULL DEFAULT 0,
+	boardid int NOT NULL DEFAULT 0,
+	userid int NOT NULL DEFAULT 0,
 	isaudit int NOT NULL DEFAULT 0,
 	DateAndTime datetime NOT NULL DEFAULT getdate()
 )
@@ -567,21 +578,21 @@ CREATE TABLE Dv_albumbbs (
 GO
 
 -- seed rows
-INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (1, N'管理员', N'管理员', '', '', 1, 1, 0, 0, 10, '#FF0000', '', '1;1;1;3;1;1;1;1;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '1;1;1;1;1;1;1;1;1;1;1;1;1;1')
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (1, N'管理员', N'管理员', '', '', 1, 1, 0, 0, 10, '#FF0000', '', '1;1;1;3;1;1;1;1;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;16240;16240;1;1024;10;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '1;1;1;1;1;1;1;1;1;1;1;1;1;1')
 GO
-INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (2, N'超级版主', N'超级版主', '', '', 1, 1, 0, 0, 8, '#0000FF', '', '1;1;1;3;1;1;1;1;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '1;1;1;1;1;1;1;1;1;1;1;1;1;1')
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (2, N'超级版主', N'超级版主', '', '', 1, 1, 0, 0, 8, '#0000FF', '', '1;1;1;3;1;1;1;1;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;16240;16240;1;1024;10;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '1;1;1;1;1;1;1;1;1;1;1;1;1;1')
 GO
-INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (3, N'版主', N'版主', '', '', 1, 1, 0, 0, 6, '#008000', '', '1;1;1;3;1;1;1;1;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '1;1;1;1;1;1;1;1;1;1;1;1;1;1')
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (3, N'版主', N'版主', '', '', 1, 1, 0, 0, 6, '#008000', '', '1;1;1;3;1;1;1;1;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;16240;16240;1;1024;10;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '1;1;1;1;1;1;1;1;1;1;1;1;1;1')
 GO
-INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (4, N'注册会员', N'注册会员', '', '', 1, 1, 3, 0, 1, '', '', '1;1;1;3;1;1;1;0;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;1;1;0;0;0;0;0;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (4, N'注册会员', N'注册会员', '', '', 1, 1, 3, 0, 1, '', '', '1;1;1;3;1;1;1;0;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;16240;16240;1;1024;10;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;1;1;0;0;0;0;0;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
 GO
-INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (5, N'高级会员', N'高级会员', '', '', 1, 0, 3, 1000, 3, '', '', '1;1;1;3;1;1;1;0;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;1;1;0;0;0;0;0;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (5, N'高级会员', N'高级会员', '', '', 1, 0, 3, 1000, 3, '', '', '1;1;1;3;1;1;1;0;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;16240;16240;1;1024;10;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;1;1;0;0;0;0;0;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
 GO
-INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (6, N'待审核会员', N'待审核会员', '', '', 1, 0, 1, 0, 0, '', '', '1;1;0;1;1;1;1;0;0;0;7;15;255;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1', '0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (6, N'待审核会员', N'待审核会员', '', '', 1, 0, 1, 0, 0, '', '', '1;1;0;1;1;1;1;0;0;0;7;15;255;0;0;0;0;0;0;0;0;0;0;0;0;0;0;16240;16240;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1', '0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
 GO
-INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (7, N'游客', N'游客', '', '', 1, 1, 1, 0, 0, '', '', '1;1;0;1;1;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1', '0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (7, N'游客', N'游客', '', '', 1, 1, 1, 0, 0, '', '', '1;1;0;1;1;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;16240;16240;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1', '0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
 GO
-INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (9, N'新手上路', N'新手上路', '', '', 1, 0, 3, 0, 1, '', '', '1;1;1;3;1;1;1;0;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;1;1;1;1024;10;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;1;1;0;0;0;0;0;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
+INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (9, N'新手上路', N'新手上路', '', '', 1, 0, 3, 0, 1, '', '', '1;1;1;3;1;1;1;0;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;16240;16240;1;1024;10;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;1;1;0;0;0;0;0;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
 GO
 
 INSERT INTO Dv_user (UserID, UserName, UserPassword, UserEmail, UserGroupID, UserTopic, isactivated, isdelete, JoinDate, LastLogin) VALUES (1, 'admin', '7fef6171469e80d32c0559f88b377245', 'admin@forum.example', 1, 1, 1, 0, getdate(), getdate())
@@ -591,7 +602,7 @@ GO
 
 INSERT INTO Dv_fsetting (id, type, setting, description, s_class) VALUES (1, N'默认方案', '<><><><><><><><><><><><><><><><><><><>0<>0<><>', N'默认的版头版尾', 2)
 GO
-INSERT INTO Dv_fsetting (id, type, setting, description, s_class) VALUES (2, N'默认设置', '0<>0<>0<>0<>0<>0<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>0<>0<>0<>0<>0<>0<><>100<>2<>16240<>2<>0<>100<>20<>10<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0', N'默认的版面设置', 1)
+INSERT INTO Dv_fsetting (id, type, setting, description, s_class) VALUES (2, N'默认设置', '<><>0<>0<>0<>0<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>0<>0<>0<>0<>0<>0<><>100<>2<>16240<>2<>3<>100<>20<>10<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0', N'默认的版面设置', 1)
 GO
 
 INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, setting_id, ads_id) VALUES (1, N'默认分类', 0, '0', 0, 1, 0, 2, '', 0, 0, 0, 0, '', '', getdate(), 0, 2, 1)
@@ -661,4 +672,171 @@ INSERT INTO Dv_stats (type, subtype, counts) VALUES
 	(6, 1, 0),
 	(6, 2, 0),
 	(6, 3, 0)
+GO
+
+-- Dv_vote: polls of the vote topics (Article.SaveAsNewVote, VoteInfo, vote_content, action)
+CREATE TABLE Dv_vote (
+	voteid int IDENTITY(1,1) PRIMARY KEY,
+	vote ntext NOT NULL DEFAULT '',
+	votenum ntext NOT NULL DEFAULT '',
+	votetype int NOT NULL DEFAULT 0,
+	users ntext NOT NULL DEFAULT '',
+	addtime datetime NOT NULL DEFAULT getdate(),
+	days int NOT NULL DEFAULT 0,
+	limitexp int NOT NULL DEFAULT 0,
+	ucp int NOT NULL DEFAULT 0,
+	upower int NOT NULL DEFAULT 0,
+	uarticle int NOT NULL DEFAULT 0,
+	uwealth int NOT NULL DEFAULT 0,
+	lockvote int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_upfile: uploaded files, tied to their post when it is saved (Attach, Call, admin_attach_list, posting)
+CREATE TABLE Dv_upfile (
+	F_ID int IDENTITY(1,1) PRIMARY KEY,
+	F_BoardID int NOT NULL DEFAULT 0,
+	topicid int NOT NULL DEFAULT 0,
+	F_AnnounceID int NOT NULL DEFAULT 0,
+	F_Username nvarchar(50) NOT NULL DEFAULT '',
+	F_Filename nvarchar(255) NOT NULL DEFAULT '',
+	F_Viewname nvarchar(255) NOT NULL DEFAULT '',
+	F_FileType int NOT NULL DEFAULT 0,
+	F_FileSize int NOT NULL DEFAULT 0,
+	F_DownNum int NOT NULL DEFAULT 0,
+	F_Addtime datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- stored procedures
+
+-- Dv_transaction_newtopic: a new topic and its first post (Article.SaveAsNewTopic); returns the new topic id.
+-- The values come SQL-escaped from the caller (Text.SqlEncode) and are kept as given. The first post goes into Dv_bbs1,
+-- the one post table (@posttable, Property.CurrentPostTable). @attachidlist is the list of the uploaded files' ids
+-- with a closing "+1" or "-1" ("12,13,+1"), which matches no file.
+CREATE PROCEDURE Dv_transaction_newtopic
+	@titlecolor int,
+	@istop int,
+	@istopall int,
+	@isclassical int,
+	@LockTopic int,
+	@boardid int,
+	@voteid int,
+	@title nvarchar(255),
+	@content ntext,
+	@author nvarchar(50),
+	@authorid int,
+	@userip nvarchar(50),
+	@usingtag int,
+	@isformat bit,
+	@iconid int,
+	@readrequireexp int,
+	@money int,
+	@attachidlist nvarchar(4000),
+	@classid int,
+	@posttable nvarchar(50),
+	@attachtype nvarchar(255),
+	@TitleKey nvarchar(255),
+	@LasttopicTitle nvarchar(255),
+	@isanonymous int
+AS
+BEGIN
+	SET NOCOUNT ON;
+	SET XACT_ABORT ON;
+	DECLARE @topicid int, @announceid int;
+	BEGIN TRANSACTION;
+
+	INSERT INTO Dv_topic (titlecolor, istop, istopall, isclassical, LockTopic, attachtype, boardid, title, content, PostUserName, PostUserID, PollID, limitexp, [money], Expression, classid, posttable, TitleKey, DateAndTime, lastposttime)
+	VALUES (@titlecolor, @istop, @istopall, @isclassical, @LockTopic, @attachtype, @boardid, @title, @content, CASE WHEN @isanonymous = 0 THEN @author ELSE N'匿名' END, @authorid, @voteid, @readrequireexp, @money, @iconid, @classid, @posttable, @TitleKey, getdate(), getdate());
+	SET @topicid = SCOPE_IDENTITY();
+
+	-- a topic with a poll: votes so far, start, days
+	UPDATE Dv_topic SET class_label = 1, ext_info = '0,' + convert(varchar(19), getdate(), 120) + ',' + isnull(cast((SELECT days FROM Dv_vote WHERE voteid = @voteid) AS varchar(10)), '0')
+	WHERE topicid = @topicid AND @voteid <> 0;
+
+	UPDATE Dv_board SET todaynum = CASE WHEN datediff(d, lasttopictime, getdate()) = 0 THEN todaynum + 1 ELSE 1 END,
+		lasttopicid = @topicid, lasttopictitle = @LasttopicTitle, lasttopicuser = @author, lasttopictime = getdate(), topicnum = topicnum + 1
+	WHERE boardid = @boardid;
+
+	UPDATE Dv_user SET lastposttime = getdate(), UserTopic = UserTopic + 1 WHERE UserID = @authorid;
+
+	INSERT INTO Dv_bbs1 (isanonymous, BoardID, RootID, Body, UserName, PostUserID, ip, usingtag, isformat, DateAndTime)
+	VALUES (@isanonymous, @boardid, @topicid, @content, @author, @authorid, @userip, @usingtag, @isformat, getdate());
+	SET @announceid = SCOPE_IDENTITY();
+
+	UPDATE Dv_upfile SET F_BoardID = @boardid, topicid = @topicid, F_AnnounceID = @announceid
+	WHERE ',' + @attachidlist + ',' LIKE '%,' + cast(F_ID AS varchar(10)) + ',%';
+
+	COMMIT TRANSACTION;
+	SELECT @topicid;
+END
+GO
+
+-- Dv_transaction_newvote: a poll, then its topic and first post as Dv_transaction_newtopic makes them
+-- (Article.SaveAsNewVote); returns the new topic id.
+CREATE PROCEDURE Dv_transaction_newvote
+	@titlecolor int,
+	@istop int,
+	@istopall int,
+	@isclassical int,
+	@LockTopic int,
+	@boardid int,
+	@title nvarchar(255),
+	@content ntext,
+	@author nvarchar(50),
+	@authorid int,
+	@userip nvarchar(50),
+	@usingtag int,
+	@isformat bit,
+	@iconid int,
+	@readrequireexp int,
+	@voteitems ntext,
+	@votedays int,
+	@voterequireexp int,
+	@money int,
+	@attachidlist nvarchar(4000),
+	@classid int,
+	@posttable nvarchar(50),
+	@attachtype nvarchar(255),
+	@ucp int,
+	@uarticle int,
+	@uwealth int,
+	@upower int,
+	@votetype int,
+	@lockvote int,
+	@votenum nvarchar(4000),
+	@TitleKey nvarchar(255),
+	@isanonymous int
+AS
+BEGIN
+	SET NOCOUNT ON;
+	SET XACT_ABORT ON;
+	DECLARE @voteid int, @topicid int, @announceid int;
+	BEGIN TRANSACTION;
+
+	INSERT INTO Dv_vote (vote, votenum, days, limitexp, ucp, upower, uarticle, uwealth, lockvote, votetype)
+	VALUES (@voteitems, @votenum, @votedays, @voterequireexp, @ucp, @upower, @uarticle, @uwealth, @lockvote, @votetype);
+	SET @voteid = SCOPE_IDENTITY();
+
+	INSERT INTO Dv_topic (titlecolor, istop, istopall, isclassical, LockTopic, attachtype, boardid, title, content, PostUserName, PostUserID, PollID, limitexp, [money], Expression, classid, posttable, TitleKey, DateAndTime, lastposttime, class_label, ext_info)
+	VALUES (@titlecolor, @istop, @istopall, @isclassical, @LockTopic, @attachtype, @boardid, @title, @content, CASE WHEN @isanonymous = 0 THEN @author ELSE N'匿名' END, @authorid, @voteid, @readrequireexp, @money, @iconid, @classid, @posttable, @TitleKey, getdate(), getdate(),
+		1, '0,' + convert(varchar(19), getdate(), 120) + ',' + cast(@votedays AS varchar(10)));
+	SET @topicid = SCOPE_IDENTITY();
+
+	UPDATE Dv_board SET todaynum = CASE WHEN datediff(d, lasttopictime, getdate()) = 0 THEN todaynum + 1 ELSE 1 END,
+		lasttopicid = @topicid, lasttopictitle = left(@title, 26), lasttopicuser = @author, lasttopictime = getdate(), topicnum = topicnum + 1
+	WHERE boardid = @boardid;
+
+	UPDATE Dv_user SET lastposttime = getdate(), UserTopic = UserTopic + 1 WHERE UserID = @authorid;
+
+	INSERT INTO Dv_bbs1 (isanonymous, BoardID, RootID, Body, UserName, PostUserID, ip, usingtag, isformat, DateAndTime)
+	VALUES (@isanonymous, @boardid, @topicid, @content, @author, @authorid, @userip, @usingtag, @isformat, getdate());
+	SET @announceid = SCOPE_IDENTITY();
+
+	UPDATE Dv_upfile SET F_BoardID = @boardid, topicid = @topicid, F_AnnounceID = @announceid
+	WHERE ',' + @attachidlist + ',' LIKE '%,' + cast(F_ID AS varchar(10)) + ',%';
+
+	COMMIT TRANSACTION;
+	SELECT @topicid;
+END
 GO

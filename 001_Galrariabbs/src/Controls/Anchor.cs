@@ -1,14 +1,16 @@
 using System;
+using System.Web.UI;
 using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
 
 namespace Galraria.Controls
 {
 	/// <summary>
 	/// &lt;a&gt; 服务器控件: Href 为地址, Text 为链接文字
 	/// </summary>
-	public class Anchor : HtmlGenericControl
+	public class Anchor : WebControl
 	{
-		public Anchor() : base("a")
+		public Anchor() : base(HtmlTextWriterTag.A)
 		{
 		}
 
@@ -32,8 +34,13 @@ namespace Galraria.Controls
 
 		public string Text
 		{
-			get { return InnerHtml; }
-			set { InnerHtml = value; }
+			get { return ViewState["Text"] as string; }
+			set { ViewState["Text"] = value; }
+		}
+
+		protected override void RenderContents(HtmlTextWriter writer)
+		{
+			writer.Write(Text);
 		}
 	}
 

@@ -1,22 +1,12 @@
 using System;
-using System.Web.UI;
-using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
 
 namespace Galraria.Controls
 {
 	/// <summary>
 	/// &lt;span&gt; 服务器控件, Text 为其内容
 	/// </summary>
-	public class Span : HtmlGenericControl
+	public class Span : Label
 	{
-		public Span() : base("span")
-		{
-		}
-
-		public string Text
-		{
-			get { return InnerHtml; }
-			set { InnerHtml = value; }
-		}
 	}
 }

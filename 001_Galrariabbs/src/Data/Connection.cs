@@ -93,7 +93,18 @@ namespace Galraria.Data
 			if (parameters != null)
 			{
 				foreach (IDataParameter p in parameters)
-					cmd.Parameters.Add(p);
+				{
+					if (p.GetType().Assembly == mConnection.GetType().Assembly)
+					{
+						cmd.Parameters.Add(p);
+						continue;
+					}
+					// 其他提供者的参数 (如 SqlParameter) 按名称和值转换
+					DbParameter own = mFactory.CreateParameter();
+					own.ParameterName = p.ParameterName;
+					own.Value = p.Value == null ? DBNull.Value : p.Value;
+					cmd.Parameters.Add(own);
+				}
 			}
 			mQueries++;
 			return cmd;

@@ -47,6 +47,18 @@ namespace Galraria.bbs.Entity
 		}
 
 		/// <summary>
+		/// 文字广告显示的位置 (第 21 项, 按位: 1 主题列表)
+		/// </summary>
+		public int PositionText
+		{
+			get
+			{
+				int n;
+				return int.TryParse(Item(21), out n) ? n : 0;
+			}
+		}
+
+		/// <summary>
 		/// 文字广告内容, 每行一条 (第 22 项)
 		/// </summary>
 		public string ContentText

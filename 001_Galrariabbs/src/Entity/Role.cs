@@ -38,11 +38,4 @@ namespace Galraria.bbs.Entity
 			get { return mBadge; }
 		}
 	}
-
-	/// <summary>
-	/// 版面的发帖审核设置
-	/// </summary>
-	public class CheckBoard
-	{
-	}
 }

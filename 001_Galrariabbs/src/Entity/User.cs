@@ -13,6 +13,16 @@ namespace Galraria.bbs.Entity
 	/// </summary>
 	public class User
 	{
+		/// <summary>
+		/// 权限的设置方式 (groupstrategy.UseStrag)
+		/// </summary>
+		public enum BaseStrategy
+		{
+			AlloSystem = 0,
+			AlloType = 1,
+			AlloBoard = 2
+		}
+
 		public const string GuestName = "游客";
 		/// <summary>
 		/// 游客所属的用户组
@@ -157,6 +167,43 @@ namespace Galraria.bbs.Entity
 		public bool IsSuperMaster
 		{
 			get { return mPower == 2; }
+		}
+
+		public bool IsBoardMaster
+		{
+			get { return mPower == 3; }
+		}
+
+		/// <summary>
+		/// 是否是该版的版主 (boardMaster: 版主名单, 以 | 分隔), 管理员和超级版主也算
+		/// </summary>
+		public bool TheUserIsBoardMaster(string boardMaster)
+		{
+			if (IsGuest)
+				return false;
+			if (IsMaster || IsSuperMaster)
+				return true;
+			return boardMaster != null && Array.IndexOf(boardMaster.Split('|', ','), mName) >= 0;
+		}
+
+		/// <summary>
+		/// 新会员注册后是否已过了发帖等待时间 (WaitMinutesToPostAfterReg 分钟)
+		/// </summary>
+		public bool IsOveredNewRegWaiting
+		{
+			get
+			{
+				int minutes;
+				return !int.TryParse(Config.Settings["WaitMinutesToPostAfterReg"], out minutes) || DateTime.Now.Subtract(mJoinTime).TotalMinutes >= minutes;
+			}
+		}
+
+		/// <summary>
+		/// 财付通帐户
+		/// </summary>
+		public string trafutong
+		{
+			get { return mCookie == null ? null : mCookie.Values["trafutong"]; }
 		}
 
 		public string Password

@@ -147,6 +147,14 @@ namespace Galraria.Utils
 			get { return Request.Url.ToString(); }
 		}
 
+		/// <summary>
+		/// 当前页面的路径 (不带主机名)
+		/// </summary>
+		public static string webCurrentUrl
+		{
+			get { return Request.RawUrl; }
+		}
+
 		public static string ServerDomain
 		{
 			get { return Request.Url.Host; }
@@ -202,6 +210,22 @@ namespace Galraria.Utils
 		public static bool IsIp(string text)
 		{
 			return text != null && Regex.IsMatch(text, @"^\d{1,3}(\.\d{1,3}){3}$");
+		}
+
+		/// <summary>
+		/// 不带单引号、分号等 SQL 危险字符
+		/// </summary>
+		public static bool IsSafety(string text)
+		{
+			return text != null && !Regex.IsMatch(text, @"['"";]|--|/\*");
+		}
+
+		/// <summary>
+		/// 非负的小数
+		/// </summary>
+		public static bool IsUnsFlaot(string text)
+		{
+			return text != null && Regex.IsMatch(text, @"^\d+(\.\d+)?$");
 		}
 
 		public static bool isChinese(string text)

@@ -93,14 +93,42 @@ namespace Galraria.Utils
 			return Text.Len(text);
 		}
 
-		protected string Left(string text, int length)
+		protected string Left(object text, int length)
 		{
-			return Text.Left(text, length);
+			return Text.Left(Convert.ToString(text), length);
 		}
 
-		protected string Left(string text, int length, bool ellipsis)
+		protected string Left(object text, int length, bool ellipsis)
 		{
-			return Text.Left(text, length, ellipsis);
+			return Text.Left(Convert.ToString(text), length, ellipsis);
+		}
+
+		/// <summary>
+		/// 放进 JavaScript 字符串 (单引号或双引号) 的文字
+		/// </summary>
+		protected string JavaScriptEncode(string text)
+		{
+			return text == null ? string.Empty : text.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("</", "<\\/");
+		}
+
+		/// <summary>
+		/// 论坛根目录的完整地址, 如 http://host/
+		/// </summary>
+		protected string currentPath
+		{
+			get
+			{
+				HttpRequest request = HttpContext.Current.Request;
+				return request.Url.Scheme + "://" + request.Url.Authority + request.ApplicationPath.TrimEnd('/') + "/";
+			}
+		}
+
+		/// <summary>
+		/// 数据表名前缀
+		/// </summary>
+		protected string TablePrefix
+		{
+			get { return Fetch.TablePrefix; }
 		}
 
 		/// <summary>

@@ -52,6 +52,16 @@ namespace Galraria.bbs.Kernel
         public NameValueCollection m_itemColl;
         public string _url;
         public string _target;
+        public string jsfuncs;
+
+        /// <summary>
+        /// 翻页样式 (_module)
+        /// </summary>
+        public class Module
+        {
+            public const int Common = 0;
+            public const int BoardList = 1;
+        }
         public string _pagestr;
         public bool countsIsVisible;
         public bool isServerPage;

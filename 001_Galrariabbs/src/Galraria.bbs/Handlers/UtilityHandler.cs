@@ -151,6 +151,68 @@ namespace Galraria.bbs.Handlers
 		#endregion
 
 		/// <summary>
+		/// 版主名单 (以 | 分隔) 转为会员链接
+		/// </summary>
+		public static string DisplayBoardMaster(string boardMaster)
+		{
+			string html = string.Empty;
+			if (boardMaster != null)
+			{
+				foreach (string name in boardMaster.Split('|'))
+				{
+					if (name.Trim().Length > 0)
+						html += (html.Length > 0 ? " " : string.Empty) + "<a href=\"" + Rewrite("user_info.aspx?name=" + Fetch.UrlEncode(name.Trim()), "info-" + Fetch.UrlEncode(name.Trim()) + Property.Extension) + "\">" + Text.HtmlEncode(name.Trim()) + "</a>";
+				}
+			}
+			return html.Length > 0 ? html : "暂无版主";
+		}
+
+		/// <summary>
+		/// 版面的链接
+		/// </summary>
+		public static string BoardLink(string boardType, int boardid)
+		{
+			return "<a href=\"" + Rewrite("board.aspx?boardid=" + boardid, "board-" + boardid + Property.Extension) + "\">" + boardType + "</a>";
+		}
+
+		/// <summary>
+		/// 用脚本转到另一个页面
+		/// </summary>
+		public static void WindowLocation(string url)
+		{
+			HttpResponse response = HttpContext.Current.Response;
+			response.Clear();
+			response.Write("<script type=\"text/javascript\">window.location.href='" + url.Replace("'", "\\'") + "';</script>");
+			response.End();
+		}
+
+		/// <summary>
+		/// 记录搜索引擎的来访 (log 表, l_type 为 7)
+		/// </summary>
+		public static void CatchRobotsAdvent(string page, Connection conn)
+		{
+			if (Fetch.IsRobots)
+				InsertLog(page, Fetch.UserBrowser, 7, conn, string.Empty, 0, 0);
+		}
+
+		/// <summary>
+		/// 建立上传附件的目录, 返回按月分的子目录名 (如 200812/)
+		/// </summary>
+		public static string CreateAttachFolder()
+		{
+			string folder = DateTime.Now.ToString("yyyyMM") + "/";
+			try
+			{
+				System.IO.Directory.CreateDirectory(Fetch.MapPath(Config.uploadfiles + folder));
+			}
+			catch (System.IO.IOException)
+			{
+				return string.Empty;
+			}
+			return folder;
+		}
+
+		/// <summary>
 		/// 没有权限时把 IP 的后两段换成 *
 		/// </summary>
 		public static string HiddenIp(string ip, bool show)

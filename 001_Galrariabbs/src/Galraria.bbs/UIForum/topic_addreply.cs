@@ -255,7 +255,7 @@ namespace Galraria.bbs.UI.Forum
 			private void Page_Load( object sender, System.EventArgs e )
 			{
 				int RegWaitTime  = int.Parse(this.config["WaitMinutesToPostAfterReg"].ToString()); 
-				object regdate = this.conn.GetScalar("select JoinDate from "  + Galraria.Utils.Fetch.TablePrefix + "user where userid=" + this.user.UserID);
+				object regdate = this.conn.GetScalar("select JoinDate from "  + Galraria.Utils.Fetch.TablePrefix + "user where userid=" + this.user.UserID) ?? DateTime.Now;
 				double  regwaittime = Math.Floor(Galraria.bbs.Handlers.UserHandler.CheckPostTime(this.conn,regdate.ToString(),RegWaitTime));
 				if (regwaittime > 0)
 				{

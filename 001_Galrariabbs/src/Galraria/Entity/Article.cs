@@ -7,9 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Galraria.Data;
-using Galraria.Emums;
 using Galraria.Model;
-using Galraria.Utility;
 
 namespace Galraria.bbs.Entity
 {
@@ -18,7 +16,7 @@ namespace Galraria.bbs.Entity
 		/// <summary>
 		/// Pk帖类
 		/// </summary>
-		public class pkpost
+		public partial class pkpost
 		{
 			/// <summary>
 			/// 帖结分胜负
@@ -292,7 +290,7 @@ namespace Galraria.bbs.Entity
 		/// <summary>
 		/// 奇摩子栏目
 		/// </summary>
-		public class product
+		public partial class product
 		{
 			private System.Data.DataTable mGetCounterPro;
 			private System.Data.DataTable mGetTrade;

@@ -40,6 +40,14 @@ namespace Galraria.Web.Configuration
 			get { return ConfigurationManager.ConnectionStrings["Galraria"].ConnectionString; }
 		}
 
+		/// <summary>
+		/// 是否使用 SQL Server 全文索引搜索
+		/// </summary>
+		public string SqlFulltextSearch
+		{
+			get { return Setting("SqlFulltextSearch", "false"); }
+		}
+
 		public string GetForumPhysicalRootPath()
 		{
 			return HttpRuntime.AppDomainAppPath;

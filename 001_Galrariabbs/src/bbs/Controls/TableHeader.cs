@@ -1,16 +1,18 @@
 using System;
-using System.Web.UI.HtmlControls;
+using System.Web.UI;
+using System.Web.UI.WebControls;
 
 namespace Galraria.bbs.Controls
 {
 	/// <summary>
 	/// 表格标题栏, 内容写在标记中
 	/// </summary>
-	public class TableHeader : HtmlGenericControl
+	[ParseChildren(false), PersistChildren(true)]
+	public class TableHeader : WebControl
 	{
-		public TableHeader() : base("div")
+		public TableHeader() : base(HtmlTextWriterTag.Div)
 		{
-			Attributes["class"] = "tableheader";
+			CssClass = "tableheader";
 		}
 	}
 }

@@ -553,7 +553,7 @@ namespace Galraria.bbs.Kernel
 			CheckAllowAccess();
 			if(IsNumeric(Get("boardid")))
 			{
-				InitBoardNavBy(System.Convert.ToInt32(Get("boardid")),!(this.GetType().BaseType.FullName == "Galraria.bbs.UI.Forum.board"));
+				InitBoardNavBy(System.Convert.ToInt32(Get("boardid")),!(this is Galraria.bbs.UI.Forum.board));
 			}
 
 			OpenStat(true);

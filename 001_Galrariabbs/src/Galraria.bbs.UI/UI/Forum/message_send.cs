@@ -4,7 +4,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 using Galraria.Data;
-using Galraria.Modules;
 using Galraria.Utils;
 using Galraria;
 using Galraria.bbs.Handlers;

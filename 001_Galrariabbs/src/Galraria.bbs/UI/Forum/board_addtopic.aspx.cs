@@ -14,7 +14,7 @@ namespace Galraria.bbs.UI.Forum
     public class board_addtopic : Main
     {
         int _boardid;
-        protected HtmlEditor editor;
+        protected Kernel.HtmlEditor editor;
         bool _isContainVote;
         string mCurrentBoardType;
         string mLastTitle;
@@ -145,10 +145,10 @@ namespace Galraria.bbs.UI.Forum
             {
                 _isContainVote = true;
             }
-            editor = new HtmlEditor();
+            editor = new Kernel.HtmlEditor();
         }
 
-        protected HtmlEditor _TplEditor_
+        protected Kernel.HtmlEditor _TplEditor_
         {
             get
             {
@@ -298,7 +298,7 @@ namespace Galraria.bbs.UI.Forum
         private void Page_Load(object sender, System.EventArgs e)
         {
             int MinuteTime = int.Parse(config["WaitMinutesToPostAfterReg"].ToString());  //设置注册后指定MinuteTime时间后才能发帖
-            object TempRegTime = conn.GetScalar("select JoinDate from " + Fetch.TablePrefix + "user where userid=" + user.UserID);
+            object TempRegTime = conn.GetScalar("select JoinDate from " + Fetch.TablePrefix + "user where userid=" + user.UserID) ?? DateTime.Now;
             double TempValTime = Math.Floor(UserHandler.CheckPostTime(conn, TempRegTime.ToString(), MinuteTime));//判断是否注册满足 自-定义时间
             if (TempValTime > 0)
             {

@@ -1,13 +1,10 @@
 using System;
 using System.Data;
 using System.Web;
-using Entity;
 using Galraria.Model;
-using Galraria.OleperParse;
 using Galraria.Data;
 using Galraria.Utils;
 using Galraria.bbs.Handlers;
-using Galraria.bbs.OLeper;
 using Galraria.bbs.Entity;
 
 namespace Galraria.bbs.Entity

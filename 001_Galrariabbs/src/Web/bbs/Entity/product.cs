@@ -8,7 +8,7 @@ namespace Galraria.bbs.Entity
 {
     public partial class Article
     {
-        public class product
+        public partial class product
         {
            /// <summary>
             /// 不使用交易柜台发布商品信息

@@ -1,0 +1,45 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="Galraria.bbs.UI.Forum.board" %>
+<%@ Register TagPrefix="gal" Namespace="Galraria.Controls" Assembly="Galraria" %>
+<%@ Register TagPrefix="galbbs" Namespace="Galraria.bbs.Controls" Assembly="Galraria" %>
+<%@ Import Namespace="Galraria.bbs.Entity" %>
+<!DOCTYPE html>
+<html>
+<head>
+	<meta charset="utf-8" />
+	<title><%= CurrentBoardType %> - <%= _TplHeader_.BbsName %></title>
+	<link rel="stylesheet" href="<%= CurrentSkinPath %>style.css" />
+</head>
+<body>
+	<div id="header"><h1><a href="index.aspx"><%= _TplHeader_.BbsName %></a></h1>
+		<div class="userbar"><% if (user.IsGuest) { %>游客<% } else { %><b class="username"><%= Server.HtmlEncode(user.Name) %></b> <a href="topic_mine.aspx">我的主题</a><% } %></div></div>
+	<h2 class="boardtype"><%= CurrentBoardType %></h2>
+	<p>版主：<%= BoardMaster %> <gal:Span id="admins" runat="server" /></p>
+	<asp:Panel id="announcePanel" runat="server" Visible="false"><gal:Span id="announce" runat="server" /></asp:Panel>
+	<p><a href="board_addtopic.aspx?boardid=<%= BoardStatus.BoardId %>"><gal:Img id="addtopic" runat="server" alt="发表新主题" />发表新主题</a>
+		<a href="board_addtopic.aspx?boardid=<%= BoardStatus.BoardId %>&amp;pt=1"><gal:Img id="addvote" runat="server" alt="发起新投票" />发起新投票</a>
+		<gal:Anchor id="classical" runat="server" /> <gal:Anchor id="collect" runat="server" />
+		<a href="search.aspx?boardid=<%= BoardStatus.BoardId %>">搜索</a></p>
+	<asp:Repeater id="boardlist" runat="server" /><asp:Repeater id="classlist" runat="server" /><asp:Repeater id="userlist" runat="server" /><asp:Repeater id="topiclist" runat="server" />
+	<table class="category topics">
+		<tr id="topicclass" runat="server"><th>主题</th><th>作者</th><th>回复/查看</th><th>最后发表</th></tr>
+		<% foreach (Topic[] list in new Topic[][] { TopTopicList, TopicList }) { foreach (Topic topic in list) { %>
+		<tr class="topic<%= topic.IsTop || topic.IsTopAll ? " top" : "" %>" id="topic<%= topic.Id %>">
+			<td><a href="topic.aspx?topicid=<%= topic.Id %>"><%= topic.Title %></a></td>
+			<td class="author"><%= Server.HtmlEncode(topic.PostUserName) %></td>
+			<td class="replies"><%= topic.ReplyNum %>/<%= topic.Hits %></td>
+			<td class="last"><%= topic.LastPostTime.ToString("g") %> <%= Server.HtmlEncode(topic.LastReplyUserName) %></td>
+		</tr>
+		<% } } %>
+	</table>
+	<p class="pages"><%= _TplPager.InitPager() %><% for (int i = 1; i <= _TplPager.MaxPage; i++) { %> <a href="<%= _TplPager.setPage(_TplPager.Url, i) %>"><%= i %></a><% } %></p>
+	<galbbs:TableHeader id="onlinelistheader" runat="server">快速发表新主题</galbbs:TableHeader>
+	<form method="post" action="board.aspx?boardid=<%= BoardStatus.BoardId %>">
+		<input type="hidden" name="DvHtmlEditorSubmit" value="1" />
+		<input type="hidden" name="boardid" value="<%= BoardStatus.BoardId %>" />
+		<input type="hidden" name="UsingTag" value="1" />
+		<p>标题：<input type="text" name="title" size="60" /></p>
+		<p><textarea name="body" rows="6" cols="70"></textarea></p>
+		<p><select id="operate" runat="server"><option value="">管理操作</option></select> <input type="submit" value="发表" /></p>
+	</form>
+</body>
+</html>
