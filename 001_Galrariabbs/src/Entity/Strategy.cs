@@ -62,6 +62,13 @@ namespace Galraria.bbs.Entity
             }
         }
         /// <summary>
+        /// 按权限名取值
+        /// </summary>
+        public string this[Galraria.bbs.Kernel.PopStrategyEnum index]
+        {
+            get { return this[(int)index]; }
+        }
+        /// <summary>
         /// 连接
         /// </summary>
         /// <returns></returns>

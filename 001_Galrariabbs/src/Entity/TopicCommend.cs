@@ -23,7 +23,7 @@ namespace Galraria.bbs.Entity
 				UtilityHandler.Prompt("参数错误，请选择要推荐的主题！");
 			}
 			string backUrl = "board.aspx?boardid=" + boardId.ToString();
-			int count = conn.ExecuteNonQuery("INSERT INTO " + Fetch.TablePrefix + "Commend(topicid, boardid, userid, isaudit, DateAndTime) SELECT topicid, " + boardId.ToString() + ", " + user.UserID.ToString() + ", 0, " + conn.DbDateFunc + " FROM " + Fetch.TablePrefix + "topic WHERE topicid IN(" + topicIds + ") AND isdelete=0 AND topicid NOT IN (SELECT topicid FROM " + Fetch.TablePrefix + "Commend)");
+			int count = Insert(topicIds, user.UserID, (int)boardId, conn);
 			if (count <= 0)
 			{
 				UtilityHandler.Prompt("所选主题已经推荐过了，不必重复推荐。", null, "返回帖子列表," + backUrl, backUrl, false, "", true);
@@ -37,6 +37,19 @@ namespace Galraria.bbs.Entity
 		/// 读取已审核的推荐主题, 新推荐的在前; boardid 为 0 时读取所有版面的推荐。
 		/// 列: commendid, topicid, boardid, title, postusername, postuserid, child, hits, lastposttime, DateAndTime (推荐时间)
 		/// </summary>
+		/// <summary>
+		/// 推荐一个主题, 返回推荐的主题数 (已推荐过的不再推荐)
+		/// </summary>
+		public int Recommend(int topicId, int userId, int boardId, Connection conn)
+		{
+			return Insert(topicId.ToString(), userId, boardId, conn);
+		}
+
+		private int Insert(string topicIds, int userId, int boardId, Connection conn)
+		{
+			return conn.ExecuteNonQuery("INSERT INTO " + Fetch.TablePrefix + "Commend(topicid, boardid, userid, isaudit, DateAndTime) SELECT topicid, " + boardId.ToString() + ", " + userId.ToString() + ", 0, " + conn.DbDateFunc + " FROM " + Fetch.TablePrefix + "topic WHERE topicid IN(" + topicIds + ") AND isdelete=0 AND topicid NOT IN (SELECT topicid FROM " + Fetch.TablePrefix + "Commend)");
+		}
+
 		public DataTable ReadRecommendation(int boardid, Connection conn)
 		{
 			string sql = "SELECT c.id AS commendid, c.topicid, c.boardid, t.title, t.postusername, t.postuserid, t.child, t.hits, t.lastposttime, c.DateAndTime FROM " + Fetch.TablePrefix + "Commend AS c INNER JOIN " + Fetch.TablePrefix + "topic AS t ON t.topicid=c.topicid WHERE c.isaudit=1 AND t.isdelete=0";

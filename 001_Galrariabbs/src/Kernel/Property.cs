@@ -177,3 +177,62 @@ namespace Galraria.bbs.Kernel
 		ModifyGroupReply
 	}
 }
+
+namespace Galraria.bbs
+{
+	/// <summary>
+	/// 版面管理权限 (pop_strategy 的下标)
+	/// </summary>
+	public enum Limits
+	{
+		删除主题 = 36,
+		删除回帖 = 37,
+		转移主题 = 38,
+		移动帖子 = 38,
+		锁定主题 = 39,
+		置顶帖子 = 40
+	}
+
+	/// <summary>
+	/// 日志的类型 (log.l_type)
+	/// </summary>
+	public enum WriteLogType
+	{
+		管理 = 1,
+		删除 = 2,
+		拒绝 = 6
+	}
+	/// <summary>
+	/// 附件的文件类型 (upfile.F_FileType), All 为不限
+	/// </summary>
+	public enum FileType
+	{
+		All = -1,
+		Other = 0,
+		Pic = 1,
+		Picture = Pic,
+		Flash = 2,
+		Office = 3,
+		RAR = 4,
+		ZIP = 5,
+		ARJ = 6
+	}
+
+	/// <summary>
+	/// 附件列表的排序列
+	/// </summary>
+	public enum ColumnType
+	{
+		ID,
+		downs,
+		attachsize,
+		uploadtime
+	}
+
+	public enum SortType
+	{
+		asc,
+		ASC = asc,
+		desc
+	}
+}

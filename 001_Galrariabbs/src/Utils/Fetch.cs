@@ -165,6 +165,11 @@ namespace Galraria.Utils
 			get { return Request.HttpMethod == "POST" && Request.UrlReferrer != null && Request.UrlReferrer.Host != Request.Url.Host; }
 		}
 
+		public static bool IsGetFromAnotherDomain
+		{
+			get { return Request.HttpMethod == "GET" && Request.UrlReferrer != null && Request.UrlReferrer.Host != Request.Url.Host; }
+		}
+
 		public static bool IsRobots
 		{
 			get { return Regex.IsMatch(UserBrowser, "bot|spider|crawl|slurp", RegexOptions.IgnoreCase); }

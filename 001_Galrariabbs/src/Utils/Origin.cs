@@ -68,6 +68,12 @@ namespace Galraria.Utils
 			return Text.SqlEncode(text);
 		}
 
+		protected bool IsDate(string text)
+		{
+			DateTime value;
+			return DateTime.TryParse(text, out value);
+		}
+
 		protected string HtmlEncode(string text)
 		{
 			return Text.HtmlEncode(text);

@@ -54,6 +54,11 @@ namespace Galraria.Utils
 			return text != null && Regex.IsMatch(text, @"^-?\d+$");
 		}
 
+		public static bool IsNumeric(object value)
+		{
+			return value != null && IsNumeric(value.ToString());
+		}
+
 		public static bool IsNumberList(string text)
 		{
 			return text != null && Regex.IsMatch(text, @"^\d+(\s*,\s*\d+)*$");

@@ -67,6 +67,14 @@ namespace Galraria.Utils
 		}
 
 		/// <summary>
+		/// 服务器端转换的 UBB 内容 (不保留 HTML)
+		/// </summary>
+		public string GetServerSideSimpleUbbContent(string content)
+		{
+			return GetClientSideContent(content, 1, false);
+		}
+
+		/// <summary>
 		/// 签名给搜索引擎看的纯文本
 		/// </summary>
 		public string GetSignatureContent(string content)

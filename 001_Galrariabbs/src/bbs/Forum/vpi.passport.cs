@@ -5,8 +5,6 @@ using Galraria.Data;
 using Galraria.bbs.Entity;
 using Galraria.bbs.Kernel;
 using Galraria.Utils;
-using Galraria.Utils.Security;
-using Galraria.Utils.Store;
 
 namespace Galraria.bbs.UI.Forum
 {

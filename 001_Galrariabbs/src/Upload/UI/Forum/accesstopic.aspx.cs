@@ -5,7 +5,7 @@ using Galraria.Utils;
 using Galraria.bbs.Kernel;
 using Galraria.bbs.Handlers;
 using Galraria.bbs.Entity;
-using Galraria.bbs.Entity.Article;
+using static Galraria.bbs.Entity.Article;
 using cache = Galraria.bbs.Handlers.UtilityHandler;
 using Galraria.Web;
 using System.Text.RegularExpressions;

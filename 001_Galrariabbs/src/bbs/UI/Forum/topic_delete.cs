@@ -7,7 +7,7 @@ using Galraria.Data;
 using Galraria.Utils;
 using Galraria.bbs.Kernel;
 using Galraria.bbs.Entity;
-using Galraria.bbs.Entity.Article;
+using static Galraria.bbs.Entity.Article;
 using Galraria.bbs.Handlers;
 
 
