@@ -9,7 +9,7 @@
 <body>
 	<div id="header"><h1><a href="index.aspx"><%= _TplHeader_.BbsName %></a></h1></div>
 	<h3><a href="board.aspx?boardid=<%= _TplEditor_.BoardId %>"><%= CurrentBoardType %></a> - <%= LastTitle %></h3>
-	<form method="post" action="board_addtopic.aspx?boardid=<%= _TplEditor_.BoardId %>&amp;pt=<%= _HtmlAction_ %>">
+	<form name="editor_form" method="post" action="board_addtopic.aspx?boardid=<%= _TplEditor_.BoardId %>&amp;pt=<%= _HtmlAction_ %>">
 		<input type="hidden" name="DvHtmlEditorSubmit" value="1" />
 		<input type="hidden" name="boardid" value="<%= _TplEditor_.BoardId %>" />
 		<input type="hidden" name="username" value="<%= Server.HtmlEncode(_TplEditor_.UserName) %>" />
@@ -20,6 +20,7 @@
 		<p>投票项目 (每行一项)：<br /><textarea name="vote" rows="4" cols="40"></textarea> 天数 <input type="text" name="votetimeout" value="7" size="3" /></p>
 		<% } %>
 		<p>内容 (可用 UBB 代码)：<br /><textarea name="body" rows="10" cols="70"><%= Server.HtmlEncode(_TplEditor_.Content) %></textarea></p>
+		<p>附件编号 (以逗号分隔)：<input type="text" name="attachids" /> <iframe src="attach_upload.aspx?boardid=<%= _TplEditor_.BoardId %>" width="500" height="40" frameborder="0"></iframe></p>
 		<p><input type="submit" formaction="post_preview.aspx" formtarget="_blank" value="预览" /> <input type="submit" value="发表" /></p>
 	</form>
 </body>

@@ -171,7 +171,7 @@ namespace Galraria.bbs.UI.Forum
             {
             }
             UserHandler.CalculateExtExperience(Galraria.bbs.Kernel.Action.Download, user, conn, strategy);
-            Response.WriteFile(filepath);
+            Response.WriteFile(Server.MapPath(filepath));
             return true;
             #endregion
         }

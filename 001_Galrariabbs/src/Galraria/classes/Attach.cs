@@ -189,6 +189,8 @@ namespace Galraria.bbs.Kernel
                         " And 1 = 1 "
                     );
                 }
+                else
+                {
                 if (!Text.IsNumberList(boardId.ToString()))
                 {
                     throw new ArgumentException("参数不正确" + boardId.ToString());
@@ -196,6 +198,7 @@ namespace Galraria.bbs.Kernel
                 sbWhere.Append(
                     " And f.F_BoardID in (" + boardId.ToString() + ") "
                 );
+                }
             }
             if (filter == FileType.All)
             {
