@@ -14,10 +14,20 @@
 		<input type="hidden" name="boardid" value="<%= _TplEditor_.BoardId %>" />
 		<input type="hidden" name="username" value="<%= Server.HtmlEncode(_TplEditor_.UserName) %>" />
 		<input type="hidden" name="token" value="<%= _TplEditor_.Token %>" />
+		<input type="hidden" name="audit_settings_id" value="<%= _TplEditor_.audit_settings_id %>" />
 		<input type="hidden" name="UsingTag" value="1" />
 		<p>标题：<input type="text" name="title" size="60" value="<%= Server.HtmlEncode(_TplEditor_.Title) %>" /></p>
 		<% if (_HtmlAction_ == "1") { %>
 		<p>投票项目 (每行一项)：<br /><textarea name="vote" rows="4" cols="40"></textarea> 天数 <input type="text" name="votetimeout" value="7" size="3" /></p>
+		<p>投票方式：<select name="votetype"><option value="0">单选投票</option><option value="1">多选投票</option><option value="2">问卷调查</option></select>
+			<select name="lockvote"><option value="1">开放投票</option><option value="0">锁定投票</option></select><br />
+			每行一项，投票：问题@@选项1$$选项2$$@@得分1$$得分2$$；问卷调查：问题@@类型 (0 单选, 1 多选, 2 填写)@@选项1$$选项2$$@@得分1$$得分2$$</p>
+		<% } else if (_HtmlAction_ == "6") { %>
+		<p>正方观点：<input type="text" name="zhltitle" size="40" /> 反方观点：<input type="text" name="fantitle" size="40" /> 中立观点：<input type="text" name="zhetitle" size="40" /></p>
+		<p>截止时间 (0 为不限)：<input type="text" name="endtime" value="0" size="20" />
+			<label><input type="checkbox" name="isUserPk" value="1" />允许下注</label> 最小下注 <input type="text" name="minmoney" value="1" size="4" /> 最大下注 (0 为不限) <input type="text" name="maxmoney" value="0" size="4" /> 金钱</p>
+		<% } else if (_HtmlAction_ == "4") { %>
+		<p>悬赏金钱：<input type="text" name="reword_money" size="6" /></p>
 		<% } %>
 		<p>内容 (可用 UBB 代码)：<br /><textarea name="body" rows="10" cols="70"><%= Server.HtmlEncode(_TplEditor_.Content) %></textarea></p>
 		<p>附件编号 (以逗号分隔)：<input type="text" name="attachids" /> <iframe src="attach_upload.aspx?boardid=<%= _TplEditor_.BoardId %>" width="500" height="40" frameborder="0"></iframe></p>

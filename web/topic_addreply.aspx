@@ -15,6 +15,7 @@
 		<input type="hidden" name="topicid" value="<%= Request.QueryString["topicid"] %>" />
 		<input type="hidden" name="hiddentitle" value="<%= Server.HtmlEncode(_TplEditor_.HiddenTitle) %>" />
 		<input type="hidden" name="token" value="<%= _TplEditor_.Token %>" />
+		<input type="hidden" name="audit_settings_id" value="<%= _TplEditor_.audit_settings_id %>" />
 		<input type="hidden" name="UsingTag" value="1" />
 		<p>内容 (可用 UBB 代码)：<br /><textarea name="body" rows="10" cols="70"><%= Server.HtmlEncode(_TplEditor_.Content) %></textarea></p>
 		<p>附件编号 (以逗号分隔)：<input type="text" name="attachids" /> <iframe src="attach_upload.aspx?boardid=<%= _TplEditor_.BoardId %>" width="500" height="40" frameborder="0"></iframe></p>

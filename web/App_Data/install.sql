@@ -433,6 +433,25 @@ CREATE TABLE Dv_Commend (
 )
 GO
 
+-- Dv_postsigned: appraisal types of topics (topic_signed, admin_postsigned); pic is under uploadfiles/
+CREATE TABLE Dv_postsigned (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	title nvarchar(50) NOT NULL DEFAULT '',
+	pic nvarchar(255) NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_NodeDTL: news items gathered from other sites (gather_view, admin_gather_view)
+CREATE TABLE Dv_NodeDTL (
+	NewsID int IDENTITY(1,1) PRIMARY KEY,
+	NewsTitle nvarchar(255) NOT NULL DEFAULT '',
+	NewsFrom nvarchar(255) NOT NULL DEFAULT '',
+	NewsDate datetime NOT NULL DEFAULT getdate(),
+	NewsBody ntext NOT NULL DEFAULT '',
+	NewsWriter nvarchar(50) NOT NULL DEFAULT ''
+)
+GO
+
 -- Dv_group_Name: circles (IndexModuleHelper, group)
 CREATE TABLE Dv_group_Name (
 	id int IDENTITY(1,1) PRIMARY KEY,
@@ -595,19 +614,21 @@ GO
 INSERT INTO Dv_usergroups (id, title, rolename, titlepic, grouppic, enabled, required, type, limexp, rank, color, badge, pop_strategy, exp_strategy, mng_strategy) VALUES (9, N'新手上路', N'新手上路', '', '', 1, 0, 3, 0, 1, '', '', '1;1;1;3;1;1;1;0;1;1;7;15;255;1;1024;20;1;1;1;1;1;1;1;1;1;1;1;16240;16240;1;1024;10;1;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;1;1;1;0;0;0;0;0;1', '1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;2;2;0;0;0;0;0;0;0;0;0;0;1;1;0;0;0;0;0;0;0;0;0;0;5;5;0;0;0;0;0;0;0;0;0;0;3;3;0;0;0;0;0;0;0;0;0;0;-2;-2;0;0;0;0;0;0;0;0;0;0;-1;-1;0;0;0;0;0;0;0;0;0;0;1;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0;0', '0;0;0;0;0;0;0;0;0;0;0;0;0;0')
 GO
 
-INSERT INTO Dv_user (UserID, UserName, UserPassword, UserEmail, UserGroupID, UserTopic, isactivated, isdelete, JoinDate, LastLogin) VALUES (1, 'admin', '7fef6171469e80d32c0559f88b377245', 'admin@forum.example', 1, 1, 1, 0, getdate(), getdate())
+INSERT INTO Dv_user (UserID, UserName, UserPassword, UserEmail, UserGroupID, UserPower, UserTopic, isactivated, isdelete, JoinDate, LastLogin) VALUES (1, 'admin', '7fef6171469e80d32c0559f88b377245', 'admin@forum.example', 1, 1, 1, 1, 0, getdate(), getdate())
 GO
 INSERT INTO Dv_admin (id, adduser, username, password, addtime) VALUES (1, 'admin', 'admin', '7fef6171469e80d32c0559f88b377245', getdate())
 GO
 
 INSERT INTO Dv_fsetting (id, type, setting, description, s_class) VALUES (1, N'默认方案', '<><><><><><><><><><><><><><><><><><><>0<>0<><>', N'默认的版头版尾', 2)
 GO
-INSERT INTO Dv_fsetting (id, type, setting, description, s_class) VALUES (2, N'默认设置', '<><>0<>0<>0<>0<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>0<>0<>0<>0<>0<>0<><>100<>2<>16240<>2<>3<>100<>20<>10<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0', N'默认的版面设置', 1)
+INSERT INTO Dv_fsetting (id, type, setting, description, s_class) VALUES (2, N'默认设置', '<><>0<>0<>0<>0<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>1<>0<>0<>0<>0<>0<>0<><>100<>2<>16240<>2<>3<>100<>20<>10<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>0<>1<>0<>0<>0<>0', N'默认的版面设置', 1)
+GO
+INSERT INTO Dv_fsetting (id, type, setting, description, s_class) VALUES (3, N'默认审核方案', N'<?xml version="1.0" encoding="gb2312" ?><settings><visenable>0</visenable><settings_name>默认审核方案</settings_name><scope><newtopic>1</newtopic><newtopic>1</newtopic><newreply>1</newreply><reedit>0</reedit></scope><check_content_misc><pic_audit>0</pic_audit><link_audit>0</link_audit><flash_audit>0</flash_audit><media_audit>0</media_audit><realplayer_audit>0</realplayer_audit></check_content_misc><sensitive_character_list><![CDATA[]]></sensitive_character_list><exempt_user_list><![CDATA[]]></exempt_user_list><filtertime><![CDATA[0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0]]></filtertime><checkaney>0</checkaney><delete_morethan>0</delete_morethan><register_lessthan>0</register_lessthan></settings>', N'默认审核方案', 3)
 GO
 
 INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, setting_id, ads_id) VALUES (1, N'默认分类', 0, '0', 0, 1, 0, 2, '', 0, 0, 0, 0, '', '', getdate(), 0, 2, 1)
 GO
-INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, topicnum_common, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, setting_id, ads_id) VALUES (2, N'综合讨论区', 1, '1', 1, 1, 1, 0, N'欢迎在这里发帖', 1, 0, 0, 1, 1, N'欢迎使用 Galraria BBS', 'admin', getdate(), 0, 2, 1)
+INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, topicnum_common, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, setting_id, ads_id, audit_settings_id) VALUES (2, N'综合讨论区', 1, '1', 1, 1, 1, 0, N'欢迎在这里发帖', 1, 0, 0, 1, 1, N'欢迎使用 Galraria BBS', 'admin', getdate(), 0, 2, 1, 3)
 GO
 INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, setting_id, ads_id) VALUES (3, N'管理区', 1, '1', 1, 1, 2, 0, N'管理人员的版面', 0, 0, 0, 0, '', '', getdate(), 1, 2, 1)
 GO
@@ -620,6 +641,17 @@ GO
 INSERT INTO Dv_topic_index (topicid, boardid, lastposttime, class_label) VALUES (1, 2, getdate(), 0)
 GO
 INSERT INTO Dv_tablelist (id, TableName, TableType) VALUES (1, 'Dv_bbs1', 1)
+GO
+
+INSERT INTO Dv_postsigned (id, title, pic) VALUES (1, N'精华', 'postsigned/jinghua.gif')
+GO
+INSERT INTO Dv_postsigned (id, title, pic) VALUES (2, N'原创', 'postsigned/yuanchuang.gif')
+GO
+INSERT INTO Dv_postsigned (id, title, pic) VALUES (3, N'转载', 'postsigned/zhuanzai.gif')
+GO
+INSERT INTO Dv_postsigned (id, title, pic) VALUES (4, N'灌水', 'postsigned/guanshui.gif')
+GO
+INSERT INTO Dv_NodeDTL (NewsID, NewsTitle, NewsFrom, NewsDate, NewsBody, NewsWriter) VALUES (1, N'论坛开通了新闻采集', N'Galraria BBS', getdate(), N'<p>采集来的新闻在这里阅读。</p>', 'admin')
 GO
 
 INSERT INTO Dv_stats (type, subtype, counts) VALUES
@@ -689,6 +721,70 @@ CREATE TABLE Dv_vote (
 	uarticle int NOT NULL DEFAULT 0,
 	uwealth int NOT NULL DEFAULT 0,
 	lockvote int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_voteuser: the answers of a questionnaire poll (votetype 2), one row a member (action, vote_content)
+CREATE TABLE Dv_voteuser (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	voteid int NOT NULL DEFAULT 0,
+	userid int NOT NULL DEFAULT 0,
+	voteoption ntext NOT NULL DEFAULT '',
+	votescore int NOT NULL DEFAULT 0,
+	votedate datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_appraise: the PK of a PK topic: sides, bet limits, end, totals and the winner (Article.pkpost, dealpkpost)
+CREATE TABLE Dv_appraise (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	topicid int NOT NULL DEFAULT 0,
+	userid int NOT NULL DEFAULT 0,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	zhltitle nvarchar(255) NOT NULL DEFAULT '',
+	fantitle nvarchar(255) NOT NULL DEFAULT '',
+	zhetitle nvarchar(255) NOT NULL DEFAULT '',
+	minmoney int NOT NULL DEFAULT 0,
+	maxmoney int NOT NULL DEFAULT 0,
+	endtime nvarchar(50) NOT NULL DEFAULT '0',
+	freezemoney int NOT NULL DEFAULT 0,
+	winusers int NOT NULL DEFAULT 0,
+	loseusers int NOT NULL DEFAULT 0,
+	thirdusers int NOT NULL DEFAULT 0,
+	squaremoneys int NOT NULL DEFAULT 0,
+	againstmoneys int NOT NULL DEFAULT 0,
+	allmoney int NOT NULL DEFAULT 0,
+	winrash nvarchar(50) NOT NULL DEFAULT '0',
+	loserash nvarchar(50) NOT NULL DEFAULT '0',
+	thirdrash nvarchar(50) NOT NULL DEFAULT '0',
+	closed int NOT NULL DEFAULT 0,
+	winstat int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_pkbet: the bets on a PK topic, one row a member and side (Article.pkpost, dealpkpost)
+CREATE TABLE Dv_pkbet (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	topicid int NOT NULL DEFAULT 0,
+	userid int NOT NULL DEFAULT 0,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	type int NOT NULL DEFAULT 0,
+	des nvarchar(50) NOT NULL DEFAULT '',
+	[money] int NOT NULL DEFAULT 0,
+	inmoney int NOT NULL DEFAULT 0,
+	topmoney int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_appraiseindex: the side each post of a PK topic takes (Article.pkpost)
+CREATE TABLE Dv_appraiseindex (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	topicid int NOT NULL DEFAULT 0,
+	announceid int NOT NULL DEFAULT 0,
+	postuserid int NOT NULL DEFAULT 0,
+	postusername nvarchar(50) NOT NULL DEFAULT '',
+	poststat int NOT NULL DEFAULT 0,
+	posttable nvarchar(50) NOT NULL DEFAULT ''
 )
 GO
 

@@ -134,8 +134,8 @@ namespace Galraria.bbs.Entity
 				if (isUpdate)
 				{
 					/*全部清零*/
-					conn.Execute("update " + Utils.Fetch.TablePrefix + "user set userMoney=userMoney+" + (int)float.Parse(dt.Rows[0]["winmoney"].ToString()) + " where username='" + Utils.Text.SqlEncode(dt.Rows[0]["ausername"].ToString()) + "'");
-					conn.Execute("update " + Utils.Fetch.TablePrefix + "user set userMoney=userMoney+" + int.Parse(dt.Rows[0]["topmoney"].ToString()) + " where username='" + Utils.Text.SqlEncode(dt.Rows[0]["busername"].ToString()) + "'");
+					conn.Execute("update " + Utils.Fetch.TablePrefix + "user set userMoney=userMoney+" + (int)float.Parse(dt.Rows[0]["winmoney"].ToString()) + " where username='" + Utils.Text.SqlEncode(dt.Rows[0]["busername"].ToString()) + "'");
+					conn.Execute("update " + Utils.Fetch.TablePrefix + "user set userMoney=userMoney+" + int.Parse(dt.Rows[0]["topmoney"].ToString()) + " where username='" + Utils.Text.SqlEncode(dt.Rows[0]["ausername"].ToString()) + "'");
 					conn.Execute("update " + Utils.Fetch.TablePrefix + "pkbet set inmoney=0 where id=" + int.Parse(dt.Rows[0]["bid"].ToString()) + "");
 					Handlers.UtilityHandler.Prompt("恭喜，金钱领取完成。", "金钱领取完成", "返回PK祥细列表,dealpkpost.aspx?a=4&topicid=" + topicid.ToString() + "", "dealpkpost.aspx?a=4&topicid=" + topicid.ToString() + "", false, "", true);
 				}
