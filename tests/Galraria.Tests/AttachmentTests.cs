@@ -22,9 +22,7 @@ namespace Galraria.Tests
 
 		HttpClient Member(string name)
 		{
-			var client = forum.NewClient();
-			ForumServer.Post(client, "user_reg.aspx", new Dictionary<string, string> { { "IsAllow", "1" }, { "name", name },
-				{ "password", "secret12" }, { "email", name + "@example.com" }, { "sex", "1" } });
+			var client = forum.NewMember(name);
 			// the upload frame opens from the editor's page, never directly
 			client.DefaultRequestHeaders.Referrer = new Uri(forum.BaseUrl + "board_addtopic.aspx?boardid=2");
 			return client;
@@ -57,11 +55,7 @@ namespace Galraria.Tests
 		{
 			using var client = Member("att_bea");
 			string id = Regex.Match(Upload(client, "plan.txt", Encoding.ASCII.GetBytes("plan")), "attachids.value \\+= '(\\d+),'").Groups[1].Value;
-			var form = ForumServer.Hidden(ForumServer.Get(client, "board_addtopic.aspx?boardid=2"));
-			form["title"] = "带附件的主题";
-			form["body"] = "见附件";
-			form["attachids"] = id + ",";
-			Assert.Contains("您已成功发表新的主题", ForumServer.Post(client, "board_addtopic.aspx?boardid=2&pt=0", form));
+			Assert.Contains("您已成功发表新的主题", ForumServer.PostTopic(client, "带附件的主题", "见附件", "0", "attachids", id + ","));
 			Assert.Contains(">带附件的主题</a>", ForumServer.Get(client, "attach_list.aspx?uploader=att_bea"));
 		}
 

@@ -18,35 +18,6 @@ namespace Galraria.Tests
 			this.forum = forum;
 		}
 
-		HttpClient Member(string name)
-		{
-			var client = forum.NewClient();
-			ForumServer.Post(client, "user_reg.aspx", new Dictionary<string, string> { { "IsAllow", "1" }, { "name", name },
-				{ "password", "secret12" }, { "email", name + "@example.com" }, { "sex", "1" } });
-			return client;
-		}
-
-		static string Hidden(string html, string name)
-		{
-			return ForumServer.Hidden(html).TryGetValue(name, out var value) ? value : "";
-		}
-
-		// the editor's form: its hidden fields (token, boardid, ...) plus what the member typed
-		static string PostTopic(HttpClient client, string title, string body, int board = 2)
-		{
-			var form = ForumServer.Hidden(ForumServer.Get(client, "board_addtopic.aspx?boardid=" + board));
-			form["title"] = title;
-			form["body"] = body;
-			return ForumServer.Post(client, "board_addtopic.aspx?boardid=" + board + "&pt=0", form);
-		}
-
-		static string Reply(HttpClient client, int topic, string body)
-		{
-			var form = ForumServer.Hidden(ForumServer.Get(client, "topic_addreply.aspx?topicid=" + topic));
-			form["body"] = body;
-			return ForumServer.Post(client, "topic_addreply.aspx?topicid=" + topic, form);
-		}
-
 		static int TopicId(string html, string title)
 		{
 			return int.Parse(Regex.Match(html, "topicid=(\\d+)\">" + Regex.Escape(title) + "<").Groups[1].Value);
@@ -60,9 +31,9 @@ namespace Galraria.Tests
 		[Fact]
 		public void NewTopicShowsInTheBoardAndRaisesTheCounts()
 		{
-			using var client = Member("post_ann");
+			using var client = forum.NewMember("post_ann");
 			string before = ForumServer.Get(client, "index.aspx");
-			Assert.Contains("您已成功发表新的主题", PostTopic(client, "安的主题", "主题的内容"));
+			Assert.Contains("您已成功发表新的主题", ForumServer.PostTopic(client, "安的主题", "主题的内容"));
 			string board = ForumServer.Get(client, "board.aspx?boardid=2");
 			Assert.Contains(">安的主题</a>", board);
 			// the home page caches its board list for up to about 40 seconds
@@ -79,11 +50,11 @@ namespace Galraria.Tests
 		[Fact]
 		public void PostingChecksTitleBodyRightsAndPace()
 		{
-			using var client = Member("post_bob");
-			Assert.Contains("请填写帖子标题", PostTopic(client, "", "有内容"));
-			Assert.Contains("帖子内容应在", PostTopic(client, "有标题", "x"));
-			Assert.Contains("您已成功发表新的主题", PostTopic(client, "鲍勃的主题", "第一次发帖"));
-			Assert.Contains("您发帖太快了", PostTopic(client, "又一个", "紧接着再发"));
+			using var client = forum.NewMember("post_bob");
+			Assert.Contains("请填写帖子标题", ForumServer.PostTopic(client, "", "有内容"));
+			Assert.Contains("帖子内容应在", ForumServer.PostTopic(client, "有标题", "x"));
+			Assert.Contains("您已成功发表新的主题", ForumServer.PostTopic(client, "鲍勃的主题", "第一次发帖"));
+			Assert.Contains("您发帖太快了", ForumServer.PostTopic(client, "又一个", "紧接着再发"));
 			using var guest = forum.NewClient();
 			Assert.Contains("没有发表新主题的权限", ForumServer.Get(guest, "board_addtopic.aspx?boardid=2"));
 		}
@@ -91,22 +62,22 @@ namespace Galraria.Tests
 		[Fact]
 		public void ReplyUpdatesTheTopicsCountAndLastPost()
 		{
-			using var author = Member("reply_cy");
-			PostTopic(author, "待回复的主题", "请回复");
+			using var author = forum.NewMember("reply_cy");
+			ForumServer.PostTopic(author, "待回复的主题", "请回复");
 			int topic = TopicId(ForumServer.Get(author, "board.aspx?boardid=2"), "待回复的主题");
-			using var replier = Member("reply_di");
-			Assert.Contains("您已成功发表了回帖", Reply(replier, topic, "我来回复"));
+			using var replier = forum.NewMember("reply_di");
+			Assert.Contains("您已成功发表了回帖", ForumServer.Reply(replier, topic, "我来回复"));
 			string row = Regex.Match(ForumServer.Get(replier, "board.aspx?boardid=2"), "id=\"topic" + topic + "\">(?:.|\\n)*?</tr>").Value;
 			Assert.Contains("<td class=\"replies\">1/", row);
 			Assert.Contains("reply_di", row);
-			Assert.Contains("帖子不存在", Reply(replier, 99999, "没有这个主题"));
+			Assert.Contains("帖子不存在", ForumServer.Reply(replier, 99999, "没有这个主题"));
 		}
 
 		[Fact]
 		public void QuoteWritesTheNewestTopicsAsScript()
 		{
-			using var client = Member("quote_ed");
-			PostTopic(client, "被调用的主题", "内容");
+			using var client = forum.NewMember("quote_ed");
+			ForumServer.PostTopic(client, "被调用的主题", "内容");
 			string js = ForumServer.Get(client, "quote.aspx?list=topic&sort=new&loops=3");
 			Assert.StartsWith("document.write('<li><a href=\"", js.TrimStart());
 			Assert.Contains(">被调用的主题</a>", js);
@@ -127,8 +98,8 @@ namespace Galraria.Tests
 		[Fact]
 		public void SearchFindsTopicsByTitleContentAndAuthor()
 		{
-			using var client = Member("find_fei");
-			PostTopic(client, "独特标题甲乙", "独特内容丙丁");
+			using var client = forum.NewMember("find_fei");
+			ForumServer.PostTopic(client, "独特标题甲乙", "独特内容丙丁");
 			var form = new Dictionary<string, string> { { "isPostBack", "1" }, { "boardid", "0" }, { "posttype", "1" } };
 			form["keyword"] = "独特标题"; form["keywordin"] = "title";
 			Assert.Contains(">独特标题甲乙</a>", ForumServer.Post(client, "search.aspx", form));
@@ -143,8 +114,8 @@ namespace Galraria.Tests
 		[Fact]
 		public void MyTopicsListsOnlyTheMembersOwn()
 		{
-			using var client = Member("mine_gil");
-			PostTopic(client, "吉尔的主题", "内容");
+			using var client = forum.NewMember("mine_gil");
+			ForumServer.PostTopic(client, "吉尔的主题", "内容");
 			string mine = ForumServer.Get(client, "topic_mine.aspx?isPostBack=1&keywordin=author&posttype=1&keyword=mine_gil");
 			Assert.Contains(">吉尔的主题</a>", mine);
 			Assert.DoesNotContain("欢迎使用 Galraria BBS", mine);
@@ -154,7 +125,7 @@ namespace Galraria.Tests
 		[Fact]
 		public void FavouritesAddOnceUpToTheLimit()
 		{
-			using var client = Member("fav_hu");
+			using var client = forum.NewMember("fav_hu");
 			Assert.Contains("已经成功添加到您的收藏夹", ForumServer.Get(client, "additem.aspx?item=topic&itemid=1"));
 			Assert.Contains("您已经收藏该主题了", ForumServer.Get(client, "additem.aspx?item=topic&itemid=1"));
 			for (int i = 2; i <= 20; i++) // the members' group allows 20 (pop_strategy FavouriteCount)

@@ -105,6 +105,49 @@ namespace Galraria.Tests
 			return new HttpClient(h) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(120) };
 		}
 
+		// a member who has just registered, and so is signed in
+		public HttpClient NewMember(string name)
+		{
+			var client = NewClient();
+			Post(client, "user_reg.aspx", new Dictionary<string, string> { { "IsAllow", "1" }, { "name", name },
+				{ "password", "secret12" }, { "email", name + "@example.com" }, { "sex", "1" } });
+			return client;
+		}
+
+		// the administrator, signed in through the user API's link (web/api/1.0/pdo.config holds the key)
+		public HttpClient NewAdmin()
+		{
+			var client = NewClient();
+			string key = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes("admin" + "galraria-pdo-key"))).ToLowerInvariant();
+			Get(client, "API/PDO/pdo.aspx?syskey=" + key + "&username=admin&password=admin888");
+			Get(client, "online.aspx"); // turns the API's short login into the full one
+			return client;
+		}
+
+		// a topic of type pt (0 topic, 1 poll, 4 reward, 6 PK) posted through the editor's form with the fields the member filled in
+		public static string PostTopic(HttpClient client, string title, string body, string pt = "0", params string[] fields)
+		{
+			var form = Hidden(Get(client, "board_addtopic.aspx?boardid=2&pt=" + pt));
+			form["title"] = title;
+			form["body"] = body;
+			for (int i = 0; i < fields.Length; i += 2)
+				form[fields[i]] = fields[i + 1];
+			return Post(client, "board_addtopic.aspx?boardid=2&pt=" + pt, form);
+		}
+
+		// the new topic's id, from the prompt's link to it
+		public static int NewTopicId(string html)
+		{
+			return int.Parse(Regex.Match(html, "topic\\.aspx\\?topicid=(\\d+)").Groups[1].Value);
+		}
+
+		public static string Reply(HttpClient client, int topic, string body)
+		{
+			var form = Hidden(Get(client, "topic_addreply.aspx?topicid=" + topic));
+			form["body"] = body;
+			return Post(client, "topic_addreply.aspx?topicid=" + topic, form);
+		}
+
 		// the HTML that comes back, whatever the status (an error page shows why)
 		public static string Get(HttpClient client, string path)
 		{

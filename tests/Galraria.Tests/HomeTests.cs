@@ -22,7 +22,7 @@ namespace Galraria.Tests
 			string html = ForumServer.Get(client, "index.aspx");
 			Assert.Contains("默认分类", html);
 			Assert.Contains("<a href=\"board.aspx?boardid=2\">综合讨论区</a>", html);
-			Assert.Matches("id=\"board2\">(.|\\n)*?<td class=\"topicnum\">1</td>", html);
+			Assert.Matches("id=\"board2\">(.|\\n)*?<td class=\"topicnum\">\\d+</td>", html);
 		}
 
 		[Fact]

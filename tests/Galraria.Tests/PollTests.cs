@@ -19,25 +19,12 @@ namespace Galraria.Tests
 			this.forum = forum;
 		}
 
-		HttpClient Member(string name)
-		{
-			var client = forum.NewClient();
-			ForumServer.Post(client, "user_reg.aspx", new Dictionary<string, string> { { "IsAllow", "1" }, { "name", name },
-				{ "password", "secret12" }, { "email", name + "@example.com" }, { "sex", "1" } });
-			return client;
-		}
-
-		// the editor's form for a topic of type pt (1 poll, 4 reward, 6 PK) with what the member filled in; answers with the new topic's id
+		// a topic of type pt posted by the member; its id
 		static int PostTopic(HttpClient client, string pt, string title, params string[] fields)
 		{
-			var form = ForumServer.Hidden(ForumServer.Get(client, "board_addtopic.aspx?boardid=2&pt=" + pt));
-			form["title"] = title;
-			form["body"] = title + "，请参与";
-			for (int i = 0; i < fields.Length; i += 2)
-				form[fields[i]] = fields[i + 1];
-			string html = ForumServer.Post(client, "board_addtopic.aspx?boardid=2&pt=" + pt, form);
+			string html = ForumServer.PostTopic(client, title, title + "，请参与", pt, fields);
 			Assert.Contains("您已成功发表新的主题", html);
-			return int.Parse(Regex.Match(html, "topic\\.aspx\\?topicid=(\\d+)").Groups[1].Value);
+			return ForumServer.NewTopicId(html);
 		}
 
 		static int Money(HttpClient client, string name)
@@ -87,13 +74,13 @@ namespace Galraria.Tests
 		[Fact]
 		public void VoteCountsInThePollsResult()
 		{
-			using var author = Member("poll_ann");
+			using var author = forum.NewMember("poll_ann");
 			int topic = PostTopic(author, "1", "[投票]颜色", "vote", "你喜欢哪种颜色@@红$$绿$$蓝$$@@1$$1$$1$$", "votetimeout", "7", "votetype", "0", "lockvote", "1");
 			int vote = VoteId(author, topic);
 			string ballot = ForumServer.Get(author, Result(topic, vote));
 			Assert.Contains("<input type=\"radio\" name=\"radio_0\" value=\"0_2\" />蓝", ballot);
 
-			using var voter = Member("poll_ben");
+			using var voter = forum.NewMember("poll_ben");
 			Assert.Contains("您已投票成功", Submit(voter, ballot, "radio_0", "0_2"));
 			string result = ForumServer.Get(voter, Result(topic, vote));
 			Assert.Equal("1", Tickets(result, "蓝"));
@@ -114,10 +101,10 @@ namespace Galraria.Tests
 		[Fact]
 		public void OnlyVotersSeeTheResultAndOnlyMembersVote()
 		{
-			using var author = Member("poll_cy");
+			using var author = forum.NewMember("poll_cy");
 			int topic = PostTopic(author, "1", "[投票]季节", "vote", "最喜欢的季节@@春$$秋$$@@1$$1$$", "votetimeout", "7", "votetype", "0", "lockvote", "1");
 			int vote = VoteId(author, topic);
-			using var member = Member("poll_di");
+			using var member = forum.NewMember("poll_di");
 			Assert.Contains("请勿非法查看投票信息", ForumServer.Get(member, Result(topic, vote)));
 			using var guest = forum.NewClient();
 			Assert.Contains("请勿非法查看投票信息", ForumServer.Get(guest, Result(topic, vote)));
@@ -128,11 +115,11 @@ namespace Galraria.Tests
 		[Fact]
 		public void QuestionnaireScoresEachAnswer()
 		{
-			using var author = Member("poll_ed");
+			using var author = forum.NewMember("poll_ed");
 			int topic = PostTopic(author, "1", "[问卷]运动", "votetype", "2", "lockvote", "1", "votetimeout", "7",
 				"vote", "喜欢的运动@@0@@足球$$篮球$$@@5$$3$$\r\n常用的设备@@1@@电脑$$手机$$@@2$$1$$\r\n建议@@2@@无$$@@0$$");
 			int vote = VoteId(author, topic);
-			using var member = Member("poll_fay");
+			using var member = forum.NewMember("poll_fay");
 			Assert.Contains("您已完成此次问卷调查", Submit(member, ForumServer.Get(author, Result(topic, vote)),
 				"radio_0", "0_1", "ckbox_1", "1_0,1_1", "text_2", "多办活动"));
 
@@ -168,9 +155,9 @@ namespace Galraria.Tests
 		[Fact]
 		public void BetTakesTheMoneyAndShowsInTheBets()
 		{
-			using var author = Member("pk_gil");
+			using var author = forum.NewMember("pk_gil");
 			int topic = PostPk(author, "猫和狗");
-			using var bettor = Member("pk_hu");
+			using var bettor = forum.NewMember("pk_hu");
 			int before = Money(bettor, "pk_hu");
 			Assert.Contains("恭喜，您下注成功。你支持<b>正方</b>，下注金钱<b>5</b>金钱", Bet(bettor, topic, "1", "5"));
 			Assert.Equal(before - 5, Money(bettor, "pk_hu"));
@@ -181,10 +168,10 @@ namespace Galraria.Tests
 		[Fact]
 		public void WinnerCollectsAfterTheAuthorCloses()
 		{
-			using var author = Member("pk_ivy");
+			using var author = forum.NewMember("pk_ivy");
 			int topic = PostPk(author, "咖啡和茶");
-			using var winner = Member("pk_jo");
-			using var loser = Member("pk_kai");
+			using var winner = forum.NewMember("pk_jo");
+			using var loser = forum.NewMember("pk_kai");
 			Bet(winner, topic, "1", "5");
 			Bet(loser, topic, "2", "4");
 			string close = ForumServer.Get(author, Pk("1", topic));
@@ -206,9 +193,9 @@ namespace Galraria.Tests
 		[Fact]
 		public void BetsKeepToTheMoneyTheLimitsAndTheRights()
 		{
-			using var author = Member("pk_lu");
+			using var author = forum.NewMember("pk_lu");
 			int topic = PostPk(author, "冬天和夏天");
-			using var bettor = Member("pk_mo");
+			using var bettor = forum.NewMember("pk_mo");
 			int money = Money(bettor, "pk_mo");
 			Assert.Contains("当前最大下注金额为：8，你下注金钱：9不符合规则", Bet(bettor, topic, "1", "9"));
 			Assert.Contains("您没有这么多金钱下注。您当前只有" + money + "金钱", Bet(bettor, topic, "1", (money + 1).ToString()));
@@ -250,20 +237,13 @@ namespace Galraria.Tests
 			return WebUtility.HtmlDecode(Regex.Match(html, "<a href=\"([^\"]*)\">" + text + "</a>").Groups[1].Value);
 		}
 
-		static void Reply(HttpClient client, int topic, string body)
-		{
-			var form = ForumServer.Hidden(ForumServer.Get(client, "topic_addreply.aspx?topicid=" + topic));
-			form["body"] = body;
-			Assert.Contains("您已成功发表了回帖", ForumServer.Post(client, "topic_addreply.aspx?topicid=" + topic, form));
-		}
-
 		[Fact]
 		public void RewardGoesToTheReplyAndTheRestBackToTheAuthor()
 		{
-			using var author = Member("rw_nan");
+			using var author = forum.NewMember("rw_nan");
 			int topic = PostTopic(author, "4", "求助：怎么学编程", "reword_money", "6");
-			using var helper = Member("rw_oz");
-			Reply(helper, topic, "多写多练");
+			using var helper = forum.NewMember("rw_oz");
+			ForumServer.Reply(helper, topic, "多写多练");
 			int first = FirstPost(author, topic);
 
 			string list = ForumServer.Get(author, Rewards(topic, first));
@@ -286,13 +266,13 @@ namespace Galraria.Tests
 		[Fact]
 		public void RewardChecksTheAmountAndWhoCollects()
 		{
-			using var author = Member("rw_pia");
+			using var author = forum.NewMember("rw_pia");
 			var form = ForumServer.Hidden(ForumServer.Get(author, "board_addtopic.aspx?boardid=2&pt=4"));
 			form["title"] = "悬赏太多"; form["body"] = "悬赏太多的主题"; form["reword_money"] = "5000";
 			Assert.Contains("不够支付 5000 金钱的悬赏", ForumServer.Post(author, "board_addtopic.aspx?boardid=2&pt=4", form));
 			int topic = PostTopic(author, "4", "求助：哪里有书", "reword_money", "6");
-			using var helper = Member("rw_quin");
-			Reply(helper, topic, "去图书馆");
+			using var helper = forum.NewMember("rw_quin");
+			ForumServer.Reply(helper, topic, "去图书馆");
 			int first = FirstPost(author, topic);
 			string give = Link(ForumServer.Get(author, Rewards(topic, first)), "悬赏");
 			Assert.Contains("请输入正整数", ForumServer.Post(author, give, Form("SendMoney", "x")));
@@ -301,7 +281,7 @@ namespace Galraria.Tests
 			Assert.Contains("悬赏完成", ForumServer.Post(author, give, Form("SendMoney", "3")));
 
 			string collect = Link(ForumServer.Get(helper, Rewards(topic, first)), "领取");
-			using var other = Member("rw_ray");
+			using var other = forum.NewMember("rw_ray");
 			int otherMoney = Money(other, "rw_ray");
 			Assert.Equal("", ForumServer.Get(other, collect)); // not his post
 			Assert.Equal("", ForumServer.Get(author, collect));

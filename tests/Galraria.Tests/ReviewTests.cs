@@ -15,7 +15,6 @@ namespace Galraria.Tests
 	[Collection("forum")]
 	public class ReviewTests
 	{
-		const string SysKey = "galraria-pdo-key"; // web/api/1.0/pdo.config
 		const string Banned = "审核禁词"; // the word the tests' review scheme holds posts for
 		readonly ForumServer forum;
 
@@ -24,39 +23,11 @@ namespace Galraria.Tests
 			this.forum = forum;
 		}
 
-		HttpClient Member(string name)
-		{
-			var client = forum.NewClient();
-			ForumServer.Post(client, "user_reg.aspx", new Dictionary<string, string> { { "IsAllow", "1" }, { "name", name },
-				{ "password", "secret12" }, { "email", name + "@example.com" }, { "sex", "1" } });
-			return client;
-		}
-
-		HttpClient Admin()
-		{
-			var client = forum.NewClient();
-			string key = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("admin" + SysKey))).ToLowerInvariant();
-			ForumServer.Get(client, "API/PDO/pdo.aspx?syskey=" + key + "&username=admin&password=admin888");
-			ForumServer.Get(client, "online.aspx"); // turns the API's short login into the full one
-			return client;
-		}
-
-		// posts through the editor's form; answers the new topic's id (from the prompt's link to it)
 		static int PostTopic(HttpClient client, string title, string body)
 		{
-			var form = ForumServer.Hidden(ForumServer.Get(client, "board_addtopic.aspx?boardid=2"));
-			form["title"] = title;
-			form["body"] = body;
-			string html = ForumServer.Post(client, "board_addtopic.aspx?boardid=2&pt=0", form);
+			string html = ForumServer.PostTopic(client, title, body);
 			Assert.Contains("您已成功发表新的主题", html);
-			return int.Parse(Regex.Match(html, "topic\\.aspx\\?topicid=(\\d+)").Groups[1].Value);
-		}
-
-		static string Reply(HttpClient client, int topic, string body)
-		{
-			var form = ForumServer.Hidden(ForumServer.Get(client, "topic_addreply.aspx?topicid=" + topic));
-			form["body"] = body;
-			return ForumServer.Post(client, "topic_addreply.aspx?topicid=" + topic, form);
+			return ForumServer.NewTopicId(html);
 		}
 
 		static string BoardRow(HttpClient client, int topic)
@@ -113,9 +84,9 @@ namespace Galraria.Tests
 		[Fact]
 		public void AppraisingATopicWithOneOfTheTypes()
 		{
-			using var author = Member("rev_ava");
+			using var author = forum.NewMember("rev_ava");
 			int topic = PostTopic(author, "待鉴定的主题", "请鉴定");
-			using var judge = Member("rev_ben");
+			using var judge = forum.NewMember("rev_ben");
 			string page = ForumServer.Get(judge, "topic_signed.aspx?topicid=" + topic + "&boardid=2");
 			Assert.Contains("<option value=\"1\">精华</option>", page);
 			Assert.Contains("<option value=\"2\">原创</option>", page);
@@ -128,12 +99,12 @@ namespace Galraria.Tests
 		[Fact]
 		public void AnAppraisalIsChangedOnlyByTheAdministrator()
 		{
-			using var author = Member("rev_cal");
+			using var author = forum.NewMember("rev_cal");
 			int topic = PostTopic(author, "已鉴定的主题", "鉴定过了");
 			Appraise(author, topic.ToString(), "1");
-			using var other = Member("rev_dot");
+			using var other = forum.NewMember("rev_dot");
 			Assert.Contains("需要管理员身份才能重新更改以下鉴定类型。Topicid => " + topic, Appraise(other, topic.ToString(), "4"));
-			using var admin = Admin();
+			using var admin = forum.NewAdmin();
 			string changed = Appraise(admin, topic.ToString(), "4");
 			Assert.Contains("恭喜，鉴定完成。", changed);
 			Assert.DoesNotContain("需要管理员身份", changed);
@@ -145,10 +116,10 @@ namespace Galraria.Tests
 		public void ApprovingAHeldTopicShowsItInTheBoard()
 		{
 			using var scheme = new Scheme(forum.WebRoot);
-			using var member = Member("rev_eli");
+			using var member = forum.NewMember("rev_eli");
 			int topic = PostTopic(member, "被扣留的主题", "内容里有" + Banned);
 			Assert.Equal("", BoardRow(member, topic));
-			using var admin = Admin();
+			using var admin = forum.NewAdmin();
 			string list = ForumServer.Get(admin, "accesstopic.aspx");
 			Assert.Contains("id=\"audit" + topic + "\"", list);
 			string detail = ForumServer.Get(admin, "accesstopic.aspx?Act=list&mboardid=2&PostBBS=Dv_topic&DealID=" + topic + "&topicid=" + topic);
@@ -162,12 +133,12 @@ namespace Galraria.Tests
 		public void RemovingHeldPostsTakesThemOut()
 		{
 			using var scheme = new Scheme(forum.WebRoot);
-			using var author = Member("rev_fay");
+			using var author = forum.NewMember("rev_fay");
 			int topic = PostTopic(author, "有待审回复的主题", "干净的内容");
-			using var replier = Member("rev_gus");
-			Reply(replier, topic, "回复里有" + Banned);
+			using var replier = forum.NewMember("rev_gus");
+			ForumServer.Reply(replier, topic, "回复里有" + Banned);
 			Assert.Contains("<td class=\"replies\">1/", BoardRow(author, topic));
-			using var admin = Admin();
+			using var admin = forum.NewAdmin();
 			string replies = ReviewList(admin, "Dv_bbs1");
 			string reply = Regex.Match(replies, "DealID=(\\d+)&amp;topicid=" + topic + "\"").Groups[1].Value;
 			Assert.NotEqual("", reply);
@@ -175,7 +146,7 @@ namespace Galraria.Tests
 			Assert.DoesNotContain("id=\"audit" + reply + "\"", ReviewList(admin, "Dv_bbs1"));
 			Assert.Contains("<td class=\"replies\">0/", BoardRow(author, topic));
 
-			using var poster = Member("rev_gwen");
+			using var poster = forum.NewMember("rev_gwen");
 			int held = PostTopic(poster, "要删除的待审主题", Banned + "在内容里");
 			Assert.Contains("id=\"audit" + held + "\"", ForumServer.Get(admin, "accesstopic.aspx"));
 			Assert.Contains("操作完毕。", Deal(admin, "Dv_topic", held.ToString(), "DeleteAll"));
@@ -185,9 +156,9 @@ namespace Galraria.Tests
 		[Fact]
 		public void TheReviewListChecksRightsChoicesAndDates()
 		{
-			using var member = Member("rev_hal");
+			using var member = forum.NewMember("rev_hal");
 			Assert.Contains("你没有操作权限。", ForumServer.Get(member, "accesstopic.aspx"));
-			using var admin = Admin();
+			using var admin = forum.NewAdmin();
 			Assert.Contains("请选择操作的项。", Deal(admin, "Dv_topic", "", "Success"));
 			Assert.Contains("参数 OptionID 不合法。", Deal(admin, "Dv_topic", "1;2", "Success"));
 			Assert.Contains("没有找到数据。", Deal(admin, "Dv_topic", "99999", "Success"));
@@ -201,12 +172,12 @@ namespace Galraria.Tests
 		[Fact]
 		public void RecommendingATopicWaitsForTheAdministratorsAudit()
 		{
-			using var author = Member("rev_ivy");
+			using var author = forum.NewMember("rev_ivy");
 			int topic = PostTopic(author, "值得推荐的主题", "好内容");
 			var recommend = new Dictionary<string, string> { { "event", "recommend" }, { "chkbox", topic.ToString() } };
 			// a member without moderation rights only gets the board back
 			Assert.DoesNotContain("被推荐", ForumServer.Post(author, "board.aspx?boardid=2", recommend));
-			using var admin = Admin();
+			using var admin = forum.NewAdmin();
 			Assert.Contains("操作成功！有1个主题被推荐，等待管理员审核，谢谢维护。", ForumServer.Post(admin, "board.aspx?boardid=2", recommend));
 			Assert.Contains("所选主题已经推荐过了，不必重复推荐。", ForumServer.Post(admin, "board.aspx?boardid=2", recommend));
 			// the list shows audited recommendations only
