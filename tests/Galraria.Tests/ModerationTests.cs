@@ -344,15 +344,23 @@ namespace Galraria.Tests
 		}
 
 		[Fact]
-		public void PinningUntilATimeShowsTheTopicOnTop()
+		public void PinningUntilATimeShowsTheTopicOnTopUntilThen()
 		{
 			using var author = forum.NewMember("mod_until_a");
 			PostTopic(author, "限时置顶的主题");
 			using var admin = forum.NewAdmin();
 			int topic = TopicId(admin, "限时置顶的主题");
-			string week = DateTime.Now.AddDays(7).ToString("yyyy-MM-dd HH:mm");
-			Assert.Contains("操作成功！有1个主题被置顶，谢谢维护。", Submit(admin, "topic_SetTopTime.aspx?topicid=" + topic, Pin("top", week)));
+			string soon = DateTime.Now.AddSeconds(5).ToString("yyyy-MM-dd HH:mm:ss");
+			Assert.Contains("操作成功！有1个主题被置顶，谢谢维护。", Submit(admin, "topic_SetTopTime.aspx?topicid=" + topic, Pin("top", soon)));
 			Assert.StartsWith("<tr class=\"topic top\"", Row(author, topic));
+			// the forum's timer (Global.asax, every 30 seconds) takes the pin off once it ends
+			string row = Row(author, topic);
+			for (int i = 0; i < 30 && row.StartsWith("<tr class=\"topic top\""); i++)
+			{
+				Thread.Sleep(2000);
+				row = Row(author, topic);
+			}
+			Assert.StartsWith("<tr class=\"topic\"", row);
 
 			using var second = forum.NewMember("mod_until_b");
 			PostTopic(second, "限时总置顶的主题");

@@ -1,0 +1,11 @@
+<%@ Application Language="C#" %>
+<script runat="server">
+	// 论坛的定时任务 (Stats.Timer_Start): 到期的置顶主题取消置顶、重建首页数据的缓存文件、写入流量统计
+	static System.Threading.Timer statsTimer;
+
+	void Application_Start(object sender, EventArgs e)
+	{
+		Galraria.bbs.Entity.Stats stats = new Galraria.bbs.Entity.Stats(Galraria.Utils.Fetch.GetCurrentForumSystemConfigInfo());
+		statsTimer = new System.Threading.Timer(delegate { stats.Timer_Start(); }, null, 30000, 30000);
+	}
+</script>
