@@ -8,4 +8,15 @@
 		Galraria.bbs.Entity.Stats stats = new Galraria.bbs.Entity.Stats(Galraria.Utils.Fetch.GetCurrentForumSystemConfigInfo());
 		statsTimer = new System.Threading.Timer(delegate { stats.Timer_Start(); }, null, 30000, 30000);
 	}
+
+	// 页面构造时调用的提示 (UtilityHandler.Prompt) 在 Mono 上不会中止请求, 页面随后出的错不再显示, 仍转到提示页
+	void Application_Error(object sender, EventArgs e)
+	{
+		string url = Context.Items["PromptUrl"] as string;
+		if (url != null)
+		{
+			Server.ClearError();
+			Response.Redirect(url, false);
+		}
+	}
 </script>

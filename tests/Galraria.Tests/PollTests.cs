@@ -110,6 +110,8 @@ namespace Galraria.Tests
 			Assert.Contains("请勿非法查看投票信息", ForumServer.Get(guest, Result(topic, vote)));
 			Assert.Contains("您当前没有参与投票的权限", Submit(guest, ForumServer.Get(author, Result(topic, vote)), "radio_0", "0_0"));
 			Assert.Contains("请以正确的参数进入本页面", ForumServer.Get(member, Result(topic, vote, "delete")));
+			// the page checks its ids while it is being made: the prompt still wins over what fails after it
+			Assert.Contains("请以正确的参数进入本页面", ForumServer.Get(member, "vote_content.aspx?voteid=x"));
 		}
 
 		[Fact]

@@ -72,6 +72,8 @@ namespace Galraria.bbs.Handlers
 				+ "&Prompt_Title=" + Encode(title) + "&Prompt_Links=" + Encode(links)
 				+ "&Prompt_AutoJump=" + Encode(autojump) + "&Prompt_IsShowBack=" + (showback ? "1" : "0")
 				+ "&__HTTP_REFERER__=" + Encode(Fetch.Referrer) + "&GetPdoUrl=" + Encode(pdoUrl);
+			// Global.asax 据此在请求出错时仍转到提示页 (Mono 在页面构造时不会中止请求)
+			HttpContext.Current.Items["PromptUrl"] = url;
 			response.Redirect(url, true);
 		}
 
