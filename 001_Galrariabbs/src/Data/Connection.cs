@@ -9,7 +9,7 @@ namespace Galraria.Data
 	/// <summary>
 	/// 数据库连接, 提供者与连接串来自 Web.config 的 connectionStrings["Galraria"]
 	/// </summary>
-	public class Connection : IDisposable
+	public class Connection
 	{
 		private DbProviderFactory mFactory;
 		private DbConnection mConnection;
@@ -76,11 +76,6 @@ namespace Galraria.Data
 		public void Close()
 		{
 			mConnection.Close();
-		}
-
-		public void Dispose()
-		{
-			Close();
 		}
 
 		private DbCommand CreateCommand(string sql, IDataParameter[] parameters)

@@ -318,14 +318,12 @@ namespace Galraria.bbs.Entity
 		public void InitUserLimit(uint boardid)
 		{
 			mUserBaseStrategy = new groupstrategy();
-			using (Connection conn = new Connection())
+			Connection conn = Connection.Current;
+			mUserBaseStrategy.InitUserRole(conn, boardid, (uint)mRoleId, (uint)mUserID, mExperience);
+			if (mUserBaseStrategy.UserRole_pop_strategy == null)
 			{
-				mUserBaseStrategy.InitUserRole(conn, boardid, (uint)mRoleId, (uint)mUserID, mExperience);
-				if (mUserBaseStrategy.UserRole_pop_strategy == null)
-				{
-					mUserBaseStrategy.InitExp_Pop_strategy(conn, (uint)mRoleId);
-					mUserBaseStrategy.UserRole_exp_strategy = mUserBaseStrategy.InitExp_strategy(conn, (uint)mRoleId);
-				}
+				mUserBaseStrategy.InitExp_Pop_strategy(conn, (uint)mRoleId);
+				mUserBaseStrategy.UserRole_exp_strategy = mUserBaseStrategy.InitExp_strategy(conn, (uint)mRoleId);
 			}
 		}
 
