@@ -17,7 +17,7 @@
 		<% } else { %>
 			欢迎您，<b class="username"><%= Server.HtmlEncode(user.Name) %></b>
 			<% if (mInMessage != null && mInMessage.Length > 0 && mInMessage[0] != null) { %>
-				<a href="message_inbox.aspx">您有新的短消息</a>
+				<a href="message_inbox.aspx">您有 <b class="newmessages"><%= mInMessage.Length %></b> 条新的短消息</a>
 			<% } %>
 			<a href="user_switchfade.aspx"><%= user.IsFade ? "正常登录" : "隐身登录" %></a> <a href="user_abandon.aspx?action=logout">退出</a>
 		<% } %>

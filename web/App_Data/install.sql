@@ -481,6 +481,7 @@ CREATE TABLE Dv_usermsg (
 	userid int NOT NULL DEFAULT 0,
 	username nvarchar(50) NOT NULL DEFAULT '',
 	oweruserid int NOT NULL DEFAULT 0,
+	title nvarchar(100) NOT NULL DEFAULT '',
 	content ntext NOT NULL DEFAULT '',
 	addtime datetime NOT NULL DEFAULT getdate()
 )

@@ -75,6 +75,13 @@ namespace Galraria.bbs.Entity
 			}
 		}
 
+		/// <summary>
+		/// 来自登录 Cookie 的会员
+		/// </summary>
+		public User() : this(Cookie.Get("user"))
+		{
+		}
+
 		private User(HttpCookie cookie)
 		{
 			if (cookie == null || cookie.Values["name"] == null || cookie.Values["token1"] == null)

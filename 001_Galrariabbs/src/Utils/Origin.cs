@@ -79,6 +79,11 @@ namespace Galraria.Utils
 			return Text.HtmlEncode(text);
 		}
 
+		protected string HtmlEncode(object text)
+		{
+			return Text.HtmlEncode(Convert.ToString(text));
+		}
+
 		protected string TextEncode(object text)
 		{
 			return Text.TextEncode(text == null ? null : text.ToString());

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Security.Cryptography;
 using Galraria.Data;
-using Galraria.Modules;
 using Galraria.Utils;
 using Galraria;
 using Galraria.bbs.Handlers;

@@ -56,7 +56,7 @@ namespace Galraria.bbs.UI.Forum
             }
             else
             {
-                if (Request["recipient"] == null)
+                if (Request["recipient"] == "")
                 {
                     Prompt("没有填写接收者的昵称");
                 }
@@ -68,11 +68,11 @@ namespace Galraria.bbs.UI.Forum
                 {
                     Prompt("不要自言自语，接收者不能是自己");
                 }
-                if (Request["title"] == null)
+                if (Request["title"] == "")
                 {
                     Prompt("没有填写短消息标题");
                 }
-                if (Request["content"] == null)
+                if (Request["content"] == "")
                 {
                     Prompt("没有填写短消息内容");
                 }

@@ -1,9 +1,7 @@
 using System.Web.SessionState;
 using Galraria.Data;
 using Galraria.bbs.Entity;
-using Galraria.Modules;
 using Galraria.bbs.Handlers;
-using Galraria.Logs.Attachment;
 using Galraria.Utils;
 
 
