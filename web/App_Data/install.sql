@@ -630,7 +630,7 @@ INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, or
 GO
 INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, topicnum_common, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, setting_id, ads_id, audit_settings_id) VALUES (2, N'综合讨论区', 1, '1', 1, 1, 1, 0, N'欢迎在这里发帖', 1, 0, 0, 1, 1, N'欢迎使用 Galraria BBS', 'admin', getdate(), 0, 2, 1, 3)
 GO
-INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, setting_id, ads_id) VALUES (3, N'管理区', 1, '1', 1, 1, 2, 0, N'管理人员的版面', 0, 0, 0, 0, '', '', getdate(), 1, 2, 1)
+INSERT INTO Dv_board (boardid, boardtype, parentid, parentstr, depth, rootid, orders, child, readme, topicnum, postnum, todaynum, lasttopicid, lasttopictitle, lasttopicuser, lasttopictime, ishidden, browserequire, setting_id, ads_id) VALUES (3, N'管理区', 1, '1', 1, 1, 2, 0, N'管理人员的版面', 0, 0, 0, 0, '', '', getdate(), 1, 1, 2, 1)
 GO
 
 INSERT INTO Dv_topic (topicid, boardid, title, content, PostUserName, PostUserID, DateAndTime, lastposttime, lastreplyuser, child, hits, istop, istopall, isclassical, LockTopic, isdelete, isaudit, class_label, posttable) VALUES (1, 2, N'欢迎使用 Galraria BBS', N'欢迎使用 Galraria BBS！这是论坛的第一个主题。管理员可以登录后台管理版面、用户组和论坛设置。', 'admin', 1, getdate(), getdate(), 'admin', 0, 0, 0, 0, 0, 0, 0, 0, 0, 'Dv_bbs1')

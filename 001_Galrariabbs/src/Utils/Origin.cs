@@ -156,6 +156,14 @@ namespace Galraria.Utils
 			return view != null ? view.Row : item as System.Data.DataRow;
 		}
 
+		/// <summary>
+		/// 重复控件当前项绑定的 DataRowView (页眉页脚为 null)
+		/// </summary>
+		protected System.Data.DataRowView GetDataRowViewFromRepeaterItemEventArgs(System.Web.UI.WebControls.RepeaterItemEventArgs e)
+		{
+			return e.Item.DataItem as System.Data.DataRowView;
+		}
+
 		protected bool IsRobots
 		{
 			get { return Fetch.IsRobots; }

@@ -198,6 +198,14 @@ namespace Galraria.bbs.Handlers
 		}
 
 		/// <summary>
+		/// 所有版面的置顶主题 (无图版的主题列表用)
+		/// </summary>
+		public static System.Data.DataTable GetToppedTopics(Connection conn)
+		{
+			return conn.GetDataTable("select topicid, boardid, istop, istopall, title, PostUserName, hits, Child, LastPostTime from " + Fetch.TablePrefix + "topic where (istop<>0 or istopall<>0) and isdelete=0 order by LastPostTime desc");
+		}
+
+		/// <summary>
 		/// 建立上传附件的目录, 返回按月分的子目录名 (如 200812/)
 		/// </summary>
 		public static string CreateAttachFolder()

@@ -48,6 +48,14 @@ namespace Galraria.Web.Configuration
 			get { return Setting("SqlFulltextSearch", "false"); }
 		}
 
+		/// <summary>
+		/// 改写后地址的文件名后缀, 空为 .aspx
+		/// </summary>
+		public string URLRewriterExtension
+		{
+			get { return Setting("URLRewriterExtension", string.Empty); }
+		}
+
 		public string GetForumPhysicalRootPath()
 		{
 			return HttpRuntime.AppDomainAppPath;

@@ -92,8 +92,8 @@ namespace Galraria.bbs.UI.Archiver.XML {
       Span clicks = (Span)e.Item.FindControl("clicks");
       Span replies = (Span)e.Item.FindControl("replies");
       Span istop = (Span)e.Item.FindControl("istop");
-      bool isTop = (bool)dr["istop"];
-      bool isTopAll = (bool)dr["istopall"];
+      bool isTop = Convert.ToBoolean(dr["istop"]);
+      bool isTopAll = Convert.ToBoolean(dr["istopall"]);
       istop.Text = isTopAll ? "2" : isTop ? "1" : "0";
       topicid.Text = dr["topicid"].ToString();
       title.Text = TextEncode(dr["title"]);
