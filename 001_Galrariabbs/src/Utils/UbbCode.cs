@@ -19,7 +19,9 @@ namespace Galraria.Utils
 			{ @"\[email\]([\w\.\-]+@[\w\.\-]+)\[/email\]", "<a href=\"mailto:$1\">$1</a>" },
 			{ @"\[img\](https?://[^\[\]""]+|[\w/\.\-]+)\[/img\]", "<img src=\"$1\" alt=\"\" />" },
 			{ @"\[quote\](.*?)\[/quote\]", "<blockquote>$1</blockquote>" },
-			{ @"\[code\](.*?)\[/code\]", "<pre>$1</pre>" }
+			{ @"\[code\](.*?)\[/code\]", "<pre>$1</pre>" },
+			{ @"\[uploadimage(?:=left|=right)?\](\d+),[^\[\]]*\[/uploadimage\]", "<img src=\"attach.aspx?attachid=$1\" alt=\"\" />" },
+			{ @"\[uploadfile\](\d+),([^\[\]]*),([^,\[\]]*)\[/uploadfile\]", "<a href=\"attach.aspx?attachid=$1\">$2</a> ($3)" }
 		};
 
 		private string mContent = string.Empty;

@@ -26,7 +26,7 @@ namespace Galraria.bbs.UI.Forum
 			{
 				Response.AddHeader("Content-Disposition","attachment; filename=" + HttpUtility.UrlEncode("worn.gif", System.Text.Encoding.UTF8));
 				Response.ContentType="image/gif";
-				Response.WriteFile(".\\..\\images\\worn.gif");
+				Response.WriteFile(Fetch.MapPath("images/worn.gif"));
 			}
 		}
         bool atachfuns()
