@@ -26,6 +26,7 @@
 	</table>
 	<p><%= search %> <%= message %> <a href="<%= addfriendurl %>">加为好友</a></p>
 	<% if (groups.Length > 0) { %><p>加入的圈子：<% foreach (Galraria.bbs.Kernel.userGroup g in groups) { %><a href="my_group_list.aspx?GroupId=<%= g.GroupId %>"><%= g.GroupName %></a> <% } %></p><% } %>
+	<% if (arr != null && arr.Length > 0) { %><p class="albums">相册：<% foreach (Galraria.bbs.UI.Forum.ALBUM a in arr) { %><a href="album_show.aspx?albumid=<%= a.id %>"><%= a.albumtitle %></a> <% } %><a href="album_list.aspx?userid=<%= userid %>">更多</a></p><% } %>
 	<div class="usermsg">
 		<h4>留言本</h4>
 		<% foreach (Galraria.bbs.Kernel.UserMsg msg in Msgs) { %>

@@ -543,7 +543,8 @@ CREATE TABLE Dv_album (
 	photonum int NOT NULL DEFAULT 0,
 	albumsize int NOT NULL DEFAULT 0,
 	albummaxsize int NOT NULL DEFAULT 0,
-	createdate datetime NOT NULL DEFAULT getdate()
+	createdate datetime NOT NULL DEFAULT getdate(),
+	UNIQUE (userid, albumtitle)
 )
 GO
 
@@ -561,7 +562,8 @@ CREATE TABLE Dv_albumimg (
 	imgfile nvarchar(255) NOT NULL DEFAULT '',
 	zoomfile nvarchar(255) NOT NULL DEFAULT '',
 	filesize int NOT NULL DEFAULT 0,
-	uploaddate datetime NOT NULL DEFAULT getdate()
+	uploaddate datetime NOT NULL DEFAULT getdate(),
+	UNIQUE (albumid, imgtitle)
 )
 GO
 
@@ -579,7 +581,8 @@ CREATE TABLE Dv_albumfav (
 	username nvarchar(50) NOT NULL DEFAULT '',
 	favtype int NOT NULL DEFAULT 0,
 	favid int NOT NULL DEFAULT 0,
-	recdate datetime NOT NULL DEFAULT getdate()
+	recdate datetime NOT NULL DEFAULT getdate(),
+	UNIQUE (userid, favtype, favid)
 )
 GO
 
@@ -704,6 +707,10 @@ INSERT INTO Dv_stats (type, subtype, counts) VALUES
 	(6, 1, 0),
 	(6, 2, 0),
 	(6, 3, 0)
+GO
+
+-- album pages (album_edit, album_list, album_index): the album types a new album is filed under
+INSERT INTO Dv_AlbumType (id, albumtype) VALUES (1, N'风景'), (2, N'人物'), (3, N'生活'), (4, N'其他')
 GO
 
 -- Dv_vote: polls of the vote topics (Article.SaveAsNewVote, VoteInfo, vote_content, action)

@@ -39,6 +39,10 @@ namespace Galraria.bbs.Entity
 		private string mPassword = string.Empty;
 		private DateTime mJoinTime = DateTime.Now;
 		private groupstrategy mUserBaseStrategy;
+		private string mFace = string.Empty;
+		private int mAlbumTotal;
+		private int mFavAlbumTotal;
+		private int mFavPhotoTotal;
 
 		/// <summary>
 		/// 本次请求的当前用户
@@ -60,9 +64,20 @@ namespace Galraria.bbs.Entity
 		/// <summary>
 		/// 按用户名从数据库读取的会员 (不是当前用户)
 		/// </summary>
-		public User(string name, Connection conn)
+		public User(string name, Connection conn) : this(conn, "UserName='" + Text.SqlEncode(name) + "'")
 		{
-			using (IDataReader reader = conn.GetReader("select UserID, UserName, UserGroupID, UserEP, UserMoney, JoinDate from " + Fetch.TablePrefix + "user where UserName='" + Text.SqlEncode(name) + "' and isdelete=0"))
+		}
+
+		/// <summary>
+		/// 按用户 ID 从数据库读取的会员 (不是当前用户), 如相册的主人
+		/// </summary>
+		public User(int userid, Connection conn) : this(conn, "UserID=" + userid)
+		{
+		}
+
+		private User(Connection conn, string filter)
+		{
+			using (IDataReader reader = conn.GetReader("select UserID, UserName, UserGroupID, UserEP, UserMoney, JoinDate, UserFace, albumtotal, favalbumtotal, favphotototal from " + Fetch.TablePrefix + "user where " + filter + " and isdelete=0"))
 			{
 				if (!reader.Read())
 					return;
@@ -72,6 +87,10 @@ namespace Galraria.bbs.Entity
 				mExperience = (int)reader["UserEP"];
 				mMoney = (int)reader["UserMoney"];
 				mJoinTime = (DateTime)reader["JoinDate"];
+				mFace = reader["UserFace"].ToString();
+				mAlbumTotal = (int)reader["albumtotal"];
+				mFavAlbumTotal = (int)reader["favalbumtotal"];
+				mFavPhotoTotal = (int)reader["favphotototal"];
 			}
 		}
 
@@ -95,6 +114,10 @@ namespace Galraria.bbs.Entity
 				mPower = CookieInt("power");
 				mExperience = CookieInt("experience");
 				mMoney = CookieInt("money");
+				mFace = cookie.Values["face"];
+				mAlbumTotal = CookieInt("albumtotal");
+				mFavAlbumTotal = CookieInt("favalbumtotal");
+				mFavPhotoTotal = CookieInt("favphotototal");
 			}
 			catch (FormatException)
 			{
@@ -263,6 +286,29 @@ namespace Galraria.bbs.Entity
 			get { return CookieInt("userpower"); }
 		}
 
+		public string Face
+		{
+			get { return mFace; }
+		}
+
+		/// <summary>
+		/// 相册数、收藏的相册数、收藏的相片数 (user 表的 albumtotal、favalbumtotal、favphotototal)
+		/// </summary>
+		public int AlbumTotal
+		{
+			get { return mAlbumTotal; }
+		}
+
+		public int FavAlbumTotal
+		{
+			get { return mFavAlbumTotal; }
+		}
+
+		public int FavPhotoTotal
+		{
+			get { return mFavPhotoTotal; }
+		}
+
 		/// <summary>
 		/// 是否隐身
 		/// </summary>
@@ -407,6 +453,31 @@ namespace Galraria.bbs.Entity
 		{
 			mExperience += experience;
 			SaveCookie("experience", mExperience.ToString());
+		}
+
+		public void UpdateAlbumTotal(Connection conn, int offset)
+		{
+			mAlbumTotal = UpdateTotal(conn, "albumtotal", mAlbumTotal, offset);
+		}
+
+		public void UpdateFavAlbumTotal(Connection conn, int offset)
+		{
+			mFavAlbumTotal = UpdateTotal(conn, "favalbumtotal", mFavAlbumTotal, offset);
+		}
+
+		public void UpdateFavPhotoTotal(Connection conn, int offset)
+		{
+			mFavPhotoTotal = UpdateTotal(conn, "favphotototal", mFavPhotoTotal, offset);
+		}
+
+		/// <summary>
+		/// 相册的计数加上 offset, 写入数据库与 Cookie
+		/// </summary>
+		private int UpdateTotal(Connection conn, string column, int total, int offset)
+		{
+			conn.Execute("update " + Fetch.TablePrefix + "user set " + column + "=" + column + "+" + offset + " where userid=" + mUserID);
+			SaveCookie(column, (total + offset).ToString());
+			return total + offset;
 		}
 
 		/// <summary>

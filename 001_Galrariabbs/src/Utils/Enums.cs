@@ -49,4 +49,12 @@ namespace Galraria.Utils
 		/// <summary>逗号分隔的整数列表</summary>
 		SuperNumberList = 5
 	}
+
+	/// <summary>
+	/// 翻页的模块 (TempPager._module)
+	/// </summary>
+	public enum CheckModuleEnum
+	{
+		Module_Album = 2
+	}
 }

@@ -214,6 +214,16 @@ namespace Galraria.bbs.Kernel
         }
 
         /// <summary>
+        /// 按给定的当前页计算页数
+        /// </summary>
+        public void Calculate(int currentPage)
+        {
+            _maxpage = Math.Max((_total + _per - 1) / _per, 1);
+            _currentPage = Math.Max(Math.Min(currentPage, _maxpage), 1);
+            SetItem("total", _total);
+        }
+
+        /// <summary>
         /// 依中断参数输出翻页
         /// </summary>
         public string InitPager()

@@ -215,6 +215,23 @@ namespace Galraria.bbs.Handlers
 		}
 
 		/// <summary>
+		/// 建立会员相片的目录 (picuploadfiles 下按会员 ID 分), 返回子目录名 (如 12/)
+		/// </summary>
+		public static string CreatePicAttachFolder(string userid)
+		{
+			string folder = userid + "/";
+			try
+			{
+				System.IO.Directory.CreateDirectory(Fetch.MapPath(Config.Settings["picuploadfiles"] + folder));
+			}
+			catch (System.IO.IOException)
+			{
+				return string.Empty;
+			}
+			return folder;
+		}
+
+		/// <summary>
 		/// 没有权限时把 IP 的后两段换成 *
 		/// </summary>
 		public static string HiddenIp(string ip, bool show)

@@ -2,7 +2,6 @@ using System;
 using Galraria;
 using Galraria.Data;
 using System.Data.SqlClient;
-using Galraria.Web.UI.WebControls;
 using System.Web.UI.WebControls;
 using Galraria.bbs.Entity;
 using Galraria.bbs.Handlers;
@@ -157,8 +156,8 @@ namespace Galraria.bbs.UI.Forum
                 _photo.album.UpdatePhotonumCount(conn, -1);
                 Galraria.bbs.UI.Forum.Album_DataLayer.DeletePhotoFile(_photo.imgfile);
                 Galraria.bbs.UI.Forum.Album_DataLayer.DeletePhotoFile(_photo.zoomfile);
-                Galraria.bbs.Entity.PHOTO_BBS.DeleteAllBbs(conn, _photo.id);
-                Galraria.bbs.Entity.ALBUM_FAV.DeleteAllFav(conn, 2, _photo.id);
+                PHOTO_BBS.DeleteAllBbs(conn, _photo.id);
+                ALBUM_FAV.DeleteAllFav(conn, 2, _photo.id);
                 Prompt("操作成功:相片已删除！", null, "返回上一页," + Galraria.Utils.Fetch.PathUpSeek + "/album_list.aspx", Galraria.Utils.Fetch.PathUpSeek + "/album_list.aspx", false);
             }
 
@@ -170,7 +169,7 @@ namespace Galraria.bbs.UI.Forum
                     Prompt("操作失败:没有权限删除评论！");
                 }
 
-                Galraria.bbs.Entity.PHOTO_BBS objbbs = new Galraria.bbs.Entity.PHOTO_BBS();
+                PHOTO_BBS objbbs = new PHOTO_BBS();
                 objbbs.id = int.Parse(Get("delbbs", Utils.CheckGetEnum.Int));
 
                 if (!objbbs.Delete(conn))

@@ -92,7 +92,7 @@ namespace Galraria.bbs.UI.Forum
         public bool DeleteFavPhoto(int _photoid)
         {
             ALBUM_PHOTO photo_ = new ALBUM_PHOTO(_photoid);
-            bool _yes = Galraria.bbs.Entity.ALBUM_FAV.DeleteFav(conn, user.UserID, 2, _photoid);
+            bool _yes = ALBUM_FAV.DeleteFav(conn, user.UserID, 2, _photoid);
             if (_yes)
             {
                 _yes = photo_.UpdatePhotoFavCount(conn, -1);
@@ -103,7 +103,7 @@ namespace Galraria.bbs.UI.Forum
         {
             ALBUM album_ = new ALBUM(_albumid);
 
-            bool _yes = Galraria.bbs.Entity.ALBUM_FAV.DeleteFav(conn, user.UserID, 1, _albumid);
+            bool _yes = ALBUM_FAV.DeleteFav(conn, user.UserID, 1, _albumid);
             if (_yes)
             {
                 _yes = album_.UpdateFavCount(conn, -1);
@@ -157,8 +157,8 @@ namespace Galraria.bbs.UI.Forum
                     Prompt("操作错误:没有权限删除不于您的相册！");
                 }
 
-                Galraria.bbs.Entity.ALBUM_FAV.DeleteAllFav(conn, 1, _delalbumid);
-                Galraria.bbs.Entity.ALBUM_FAV.DeleteAllFavForAlbum(conn, _delalbumid);
+                ALBUM_FAV.DeleteAllFav(conn, 1, _delalbumid);
+                ALBUM_FAV.DeleteAllFavForAlbum(conn, _delalbumid);
                 album_.DeleteBbs(conn);
                 album_.DeletePhotos(conn, true);
 

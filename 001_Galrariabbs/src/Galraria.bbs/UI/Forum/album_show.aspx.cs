@@ -3,7 +3,6 @@ using Galraria;
 using Galraria.Data;
 using Galraria.bbs.Kernel;
 using System.Data.SqlClient;
-using Galraria.Web.UI.WebControls;
 using System.Web.UI.WebControls;
 using Galraria.bbs.Handlers;
 using Galraria.bbs.Entity;
@@ -106,8 +105,8 @@ namespace Galraria.bbs.UI.Forum
                     Prompt("操作失败:没有权限删除相册！");
                 }
 
-                Galraria.bbs.Entity.ALBUM_FAV.DeleteAllFav(conn, 1, _albumid);
-                Galraria.bbs.Entity.ALBUM_FAV.DeleteAllFavForAlbum(conn, _albumid);
+                ALBUM_FAV.DeleteAllFav(conn, 1, _albumid);
+                ALBUM_FAV.DeleteAllFavForAlbum(conn, _albumid);
                 _Album.DeleteBbs(conn);
                 _Album.DeletePhotos(conn, true);
 
@@ -133,7 +132,7 @@ namespace Galraria.bbs.UI.Forum
             {
                 _pagenum = int.Parse(Request.Params["page"]);
             }
-            Galraria.bbs.Entity.ALBUM_PHOTO.GetPhoto(conn, ref _HotPhotoArr, "clickcount", " WHERE albumid=" + _albumid.ToString(), 4);
+            ALBUM_PHOTO.GetPhoto(conn, ref _HotPhotoArr, "clickcount", " WHERE albumid=" + _albumid.ToString(), 4);
             _Album.QueryPhotos(conn, _pagenum, PerOfPage);
             _Album.QueryFav(conn);
             _albumOwner = new User2(conn, _Album.userid);

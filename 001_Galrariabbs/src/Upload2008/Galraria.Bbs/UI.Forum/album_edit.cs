@@ -10,7 +10,6 @@ namespace Galraria.bbs.UI.Forum
 	using Galraria.Data;
 	using Galraria.Utils;
 	using Galraria.bbs.Entity;
-	using Galraria.bbs.Data;
 	using Galraria.bbs.Kernel;
 	using Galraria.bbs.Handlers;
 	/// <summary>
