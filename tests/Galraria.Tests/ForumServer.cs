@@ -124,6 +124,23 @@ namespace Galraria.Tests
 			return client;
 		}
 
+		// the administrator, also signed in to the admin console (admin_login.aspx with the admin table's name and password)
+		public HttpClient NewConsoleAdmin()
+		{
+			var client = NewAdmin();
+			Post(client, "admin_login.aspx", new Dictionary<string, string> { { "do_action", "do_admin_login" }, { "admin", "admin" }, { "password", "admin888" } });
+			return client;
+		}
+
+		// a server form posted back as a browser does: the page's hidden fields and the given name/value pairs
+		public static string PostBack(HttpClient client, string path, params string[] fields)
+		{
+			var form = Hidden(Get(client, path));
+			for (int i = 0; i < fields.Length; i += 2)
+				form[fields[i]] = fields[i + 1];
+			return Post(client, path, form);
+		}
+
 		// a topic of type pt (0 topic, 1 poll, 4 reward, 6 PK) posted through the editor's form with the fields the member filled in
 		public static string PostTopic(HttpClient client, string title, string body, string pt = "0", params string[] fields)
 		{

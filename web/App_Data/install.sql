@@ -804,6 +804,17 @@ CREATE TABLE Dv_upfile (
 )
 GO
 
+-- admin console: categories (admin_category_add, admin_category_alter, admin_category_sort); a category's id is
+-- the rootid of its boards (deleting it parks them with rootid -1)
+CREATE TABLE Dv_category (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	categoryname nvarchar(100) NOT NULL DEFAULT '',
+	sortid int NOT NULL DEFAULT 0
+)
+GO
+INSERT INTO Dv_category (categoryname, sortid) VALUES (N'默认分类', 1)
+GO
+
 -- stored procedures
 
 -- Dv_transaction_newtopic: a new topic and its first post (Article.SaveAsNewTopic); returns the new topic id.

@@ -31,9 +31,12 @@ namespace Galraria.bbs.Entity
 			mSettings.Load(file);
 		}
 
-		private string Setting(string name)
+		/// <summary>
+		/// 方案的一项设置 (如 visenable、scope/newtopic), 没有读到方案时为空
+		/// </summary>
+		public string Setting(string name)
 		{
-			XmlNode node = mSettings.SelectSingleNode("settings/" + name);
+			XmlNode node = mSettings == null ? null : mSettings.SelectSingleNode("settings/" + name);
 			return node == null ? string.Empty : node.InnerText.Trim();
 		}
 

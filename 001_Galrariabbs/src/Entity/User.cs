@@ -348,6 +348,32 @@ namespace Galraria.bbs.Entity
 		{
 			return UserBaseStrategy.GetLimitValue(true, index);
 		}
+
+		/// <summary>
+		/// 把用户组与版面角色的权限写成 InitUserLimit 读取的设置文件 (files/localfiles 下的
+		/// usergroups_pop_{组}.xml 与 board_id-{版面}-usergroups_id-{组}.xml): 设置方式、pop_strategy、exp_strategy、0 各占一行
+		/// </summary>
+		public static void CreateAllUserLimit()
+		{
+			Connection conn = Connection.Current;
+			foreach (DataRow row in conn.GetDataTable("select id, pop_strategy, exp_strategy from " + Fetch.TablePrefix + "usergroups").Rows)
+				WriteUserLimit("usergroups_pop_" + row["id"], BaseStrategy.AlloType, row);
+			foreach (DataRow row in conn.GetDataTable("select boardid, roleid, pop_strategy, exp_strategy from " + Fetch.TablePrefix + "board_role").Rows)
+				WriteUserLimit("board_id-" + row["boardid"] + "-usergroups_id-" + row["roleid"], BaseStrategy.AlloBoard, row);
+		}
+
+		private static void WriteUserLimit(string name, BaseStrategy strategy, DataRow row)
+		{
+			System.IO.File.WriteAllText(Fetch.MapPath("files/localfiles/" + name + ".xml"), (int)strategy + "\r\n" + row["pop_strategy"] + "\r\n" + row["exp_strategy"] + "\r\n0");
+		}
+
+		/// <summary>
+		/// 版面不再单独设置该用户组的权限时删除它的设置文件
+		/// </summary>
+		public static void DeleteUserLimitForBoardRole(int boardid, string roleid)
+		{
+			System.IO.File.Delete(Fetch.MapPath("files/localfiles/board_id-" + boardid + "-usergroups_id-" + roleid + ".xml"));
+		}
 		#endregion
 
 		#region 更新

@@ -116,7 +116,8 @@ namespace Galraria.bbs.Kernel
 	}
 
 	/// <summary>
-	/// 版面权限 (board_role.strategy) 的下标
+	/// 版面权限 (board_role.strategy, StrategyLength.BoardStrategy 项) 的下标; Allow 开头的是开关 (1/0),
+	/// 其余是数值: 发帖时能设的阅读积分与金钱上限 (board_addtopic 读第 6、7 项)
 	/// </summary>
 	public enum BoardStrategyEnum
 	{
@@ -126,11 +127,14 @@ namespace Galraria.bbs.Kernel
 		AllowNewVote = 3,
 		AllowQuote = 4,
 		AllowUpload = 5,
-		AllowHide = 6,
-		AllowCode = 7,
-		AllowFlash = 8,
-		AllowMedia = 9,
-		AllowElite = 10
+		BrowseRequireLimit = 6,
+		BrowseMoneyLimit = 7,
+		AllowHide = 8,
+		AllowCode = 9,
+		AllowFlash = 10,
+		AllowMedia = 11,
+		AllowElite = 12,
+		AllowVote = 13
 	}
 
 	/// <summary>

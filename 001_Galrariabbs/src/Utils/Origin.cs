@@ -63,6 +63,11 @@ namespace Galraria.Utils
 			return Text.IsNumeric(text);
 		}
 
+		protected bool IsNumeric(object value)
+		{
+			return value != null && Text.IsNumeric(value.ToString());
+		}
+
 		protected string SqlEncode(string text)
 		{
 			return Text.SqlEncode(text);
@@ -156,6 +161,11 @@ namespace Galraria.Utils
 			return view != null ? view.Row : item as System.Data.DataRow;
 		}
 
+		protected System.Data.DataRowView GetDataRowViewFromRepeaterItemEventArgs(System.Web.UI.WebControls.RepeaterItemEventArgs e)
+		{
+			return e.Item.DataItem as System.Data.DataRowView;
+		}
+
 		protected bool IsRobots
 		{
 			get { return Fetch.IsRobots; }
@@ -186,6 +196,11 @@ namespace Galraria.Utils
 		protected void Throw(string message)
 		{
 			Throw(message, null, null, null, true);
+		}
+
+		protected void Throw(string message, string title, string links)
+		{
+			Throw(message, title, links, null, true);
 		}
 
 		protected void Throw(string message, string title, string links, string autojump, bool showback)

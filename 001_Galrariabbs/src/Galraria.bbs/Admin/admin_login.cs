@@ -1,4 +1,3 @@
-using Galraria.bbs.Templates;
 using System;
 using System.Data;
 using Galraria.Utils;

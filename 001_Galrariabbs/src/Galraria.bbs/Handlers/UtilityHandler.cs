@@ -198,6 +198,14 @@ namespace Galraria.bbs.Handlers
 		}
 
 		/// <summary>
+		/// 论坛结构 (分类与版面) 改动后重写版面缓存文件
+		/// </summary>
+		public static void RewriteBoardStructureCacheFile(Connection conn)
+		{
+			ForumCaching.RebuildBoardCacheFile(conn);
+		}
+
+		/// <summary>
 		/// 建立上传附件的目录, 返回按月分的子目录名 (如 200812/)
 		/// </summary>
 		public static string CreateAttachFolder()

@@ -1,7 +1,5 @@
 using System;
 using System.Web;
-using Galraria.Utils.Security;
-using Galraria.Entity;
 using Galraria.bbs.Entity;
 using Galraria.bbs.Kernel;
 using Galraria.Data;

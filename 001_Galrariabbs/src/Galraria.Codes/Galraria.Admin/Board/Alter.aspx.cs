@@ -344,7 +344,7 @@ namespace Galraria.bbs.UI.Admin
             //*****************************************
             //更改板块信息
             //*****************************************
-            conn.Execute("update "+ Fetch.TablePrefix + "board set ads_id=" + int.Parse(new_ads_id) );
+            conn.Execute("update "+ Fetch.TablePrefix + "board set ads_id=" + int.Parse(new_ads_id) + " where boardid=" + _boardid);
             if(oldParentid!=NewParent)
             {
                 #region 版面移动处理

@@ -15,7 +15,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.Configuration;
 using System.Web.UI;
 using System.Web.SessionState;
-using Galraria.Base;
 using Galraria.Controls;
 using Galraria.bbs.Kernel;
 

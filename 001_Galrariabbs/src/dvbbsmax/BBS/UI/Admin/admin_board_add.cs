@@ -10,10 +10,7 @@ using System.Web.UI.HtmlControls;
 using Galraria;
 using Galraria.Data;
 using Galraria.Utils;
-using Galraria.Utils.IO;
-using Galraria.Utils.Net;
 using Galraria.bbs.Kernel;
-using Galraria.AppCode;
 using Galraria.bbs.Entity;
 using URLRewriter;
 
