@@ -63,6 +63,11 @@ namespace Galraria.Utils
 			return Text.IsNumeric(text);
 		}
 
+		protected bool IsNumeric(object value)
+		{
+			return value != null && Text.IsNumeric(value.ToString());
+		}
+
 		protected string SqlEncode(string text)
 		{
 			return Text.SqlEncode(text);
@@ -199,6 +204,11 @@ namespace Galraria.Utils
 		protected void Throw(string message)
 		{
 			Throw(message, null, null, null, true);
+		}
+
+		protected void Throw(string message, string title, string links)
+		{
+			Throw(message, title, links, null, true);
 		}
 
 		protected void Throw(string message, string title, string links, string autojump, bool showback)
