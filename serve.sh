@@ -39,7 +39,8 @@ stop() {
 trap 'stop; exit 0' INT TERM
 trap stop EXIT
 
-TMPDIR=$run/aspnet fastcgi-mono-server4 /applications=/:"$root" /socket=tcp:127.0.0.1:"$fcgi" /printlog /loglevels=Standard &
+# /tenpay: the payment gateway stand-in (stubs/TenPay), where the forum's TenPay_PayGateUrl setting points
+TMPDIR=$run/aspnet fastcgi-mono-server4 /applications=/:"$root",/tenpay:"$repo/stubs/TenPay" /socket=tcp:127.0.0.1:"$fcgi" /printlog /loglevels=Standard &
 mono_pid=$!
 nginx -p "$run" -c "$run/nginx.conf" -e stderr &
 nginx_pid=$!

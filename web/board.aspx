@@ -17,6 +17,7 @@
 	<asp:Panel id="announcePanel" runat="server" Visible="false"><gal:Span id="announce" runat="server" /></asp:Panel>
 	<p><a href="board_addtopic.aspx?boardid=<%= BoardStatus.BoardId %>"><gal:Img id="addtopic" runat="server" alt="发表新主题" />发表新主题</a>
 		<a href="board_addtopic.aspx?boardid=<%= BoardStatus.BoardId %>&amp;pt=1"><gal:Img id="addvote" runat="server" alt="发起新投票" />发起新投票</a>
+		<a href="board_addtopic.aspx?boardid=<%= BoardStatus.BoardId %>&amp;pt=3">发布商品</a> <a href="board_addtopic.aspx?boardid=<%= BoardStatus.BoardId %>&amp;pt=2">发起活动</a>
 		<gal:Anchor id="classical" runat="server" /> <gal:Anchor id="collect" runat="server" />
 		<a href="search.aspx?boardid=<%= BoardStatus.BoardId %>">搜索</a></p>
 	<asp:Repeater id="boardlist" runat="server" /><asp:Repeater id="classlist" runat="server" /><asp:Repeater id="userlist" runat="server" /><asp:Repeater id="topiclist" runat="server" />

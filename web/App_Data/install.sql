@@ -493,10 +493,15 @@ CREATE TABLE Dv_group_topic (
 )
 GO
 
--- Dv_procounter: shop counters of merchandise topics (Stats)
+-- Dv_procounter: shop counters of merchandise topics (Stats, Article.product, trade)
 CREATE TABLE Dv_procounter (
 	id int IDENTITY(1,1) PRIMARY KEY,
-	topicid int NOT NULL DEFAULT 0
+	topicid int NOT NULL DEFAULT 0,
+	counterid nvarchar(50) NOT NULL DEFAULT '',
+	username nvarchar(50) NOT NULL DEFAULT '',
+	userid int NOT NULL DEFAULT 0,
+	productdesc ntext NOT NULL DEFAULT '',
+	counterdesc ntext NOT NULL DEFAULT ''
 )
 GO
 
@@ -510,11 +515,23 @@ CREATE TABLE Dv_product (
 	procount int NOT NULL DEFAULT 0,
 	prooldprice int NOT NULL DEFAULT 0,
 	pronowprice int NOT NULL DEFAULT 0,
-	prodate datetime NOT NULL DEFAULT getdate()
+	prodate datetime NOT NULL DEFAULT getdate(),
+	productid nvarchar(50) NOT NULL DEFAULT '',
+	protype nvarchar(50) NOT NULL DEFAULT '',
+	proaddress nvarchar(255) NOT NULL DEFAULT '',
+	protrasport int NOT NULL DEFAULT 0,
+	propostage_mail int NOT NULL DEFAULT 0,
+	propostage_express int NOT NULL DEFAULT 0,
+	propostage_ems int NOT NULL DEFAULT 0,
+	proenddate datetime NULL,
+	trapaytype int NOT NULL DEFAULT 0,
+	traingcount int NOT NULL DEFAULT 0,
+	trasucesscount int NOT NULL DEFAULT 0
 )
 GO
 
--- Dv_protrade: merchandise trades (Stats)
+-- Dv_protrade: merchandise trades (Stats, trade); trafusername is the seller, tratusername the buyer,
+-- trastat the trade's state (0 ordered, then the payment gateway's status), PayResultStr its text
 CREATE TABLE Dv_protrade (
 	id int IDENTITY(1,1) PRIMARY KEY,
 	productid int NOT NULL DEFAULT 0,
@@ -522,7 +539,70 @@ CREATE TABLE Dv_protrade (
 	trafusername nvarchar(50) NOT NULL DEFAULT '',
 	tramoney int NOT NULL DEFAULT 0,
 	tracount int NOT NULL DEFAULT 0,
-	trastat int NOT NULL DEFAULT 0
+	trastat int NOT NULL DEFAULT 0,
+	protradeid nvarchar(50) NOT NULL DEFAULT '',
+	trafuserid int NOT NULL DEFAULT 0,
+	tratusername nvarchar(50) NOT NULL DEFAULT '',
+	tratuserid int NOT NULL DEFAULT 0,
+	tratuser nvarchar(50) NOT NULL DEFAULT '',
+	trataddress nvarchar(255) NOT NULL DEFAULT '',
+	tratzip nvarchar(50) NOT NULL DEFAULT '',
+	trattel nvarchar(50) NOT NULL DEFAULT '',
+	tratmobi nvarchar(50) NOT NULL DEFAULT '',
+	trafmsg ntext NOT NULL DEFAULT '',
+	trauseport int NOT NULL DEFAULT 0,
+	tragivemoney int NOT NULL DEFAULT 0,
+	trasclosedesc ntext NOT NULL DEFAULT '',
+	traiscredit int NOT NULL DEFAULT 0,
+	cft_tid nvarchar(50) NOT NULL DEFAULT '',
+	pay_cftid nvarchar(50) NOT NULL DEFAULT '',
+	PayResultStr nvarchar(255) NOT NULL DEFAULT ''
+)
+GO
+
+-- trade, newcredit, creditlist and the activity topics (pt=2) of board_addtopic
+-- Dv_procredit: the ratings of the trade partners (credtype 1: the seller rates the buyer, 0: the buyer the seller;
+-- credstat 1 good, 2 neutral, 3 bad)
+CREATE TABLE Dv_procredit (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	protradeid nvarchar(50) NOT NULL DEFAULT '',
+	credtype int NOT NULL DEFAULT 0,
+	credfusername nvarchar(50) NOT NULL DEFAULT '',
+	credtusername nvarchar(50) NOT NULL DEFAULT '',
+	credfdesc ntext NOT NULL DEFAULT '',
+	credproName nvarchar(255) NOT NULL DEFAULT '',
+	credsucessmoney int NOT NULL DEFAULT 0,
+	credstat int NOT NULL DEFAULT 0,
+	creddate datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_prostore: a member's ratings counted by kind and age (c0-c23, Article.product.CreateCredeCache)
+CREATE TABLE Dv_prostore (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	username nvarchar(50) NOT NULL DEFAULT '',
+	c0 int NOT NULL DEFAULT 0, c1 int NOT NULL DEFAULT 0, c2 int NOT NULL DEFAULT 0, c3 int NOT NULL DEFAULT 0,
+	c4 int NOT NULL DEFAULT 0, c5 int NOT NULL DEFAULT 0, c6 int NOT NULL DEFAULT 0, c7 int NOT NULL DEFAULT 0,
+	c8 int NOT NULL DEFAULT 0, c9 int NOT NULL DEFAULT 0, c10 int NOT NULL DEFAULT 0, c11 int NOT NULL DEFAULT 0,
+	c12 int NOT NULL DEFAULT 0, c13 int NOT NULL DEFAULT 0, c14 int NOT NULL DEFAULT 0, c15 int NOT NULL DEFAULT 0,
+	c16 int NOT NULL DEFAULT 0, c17 int NOT NULL DEFAULT 0, c18 int NOT NULL DEFAULT 0, c19 int NOT NULL DEFAULT 0,
+	c20 int NOT NULL DEFAULT 0, c21 int NOT NULL DEFAULT 0, c22 int NOT NULL DEFAULT 0, c23 int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_activity_convene: the activity of an activity topic (Article.convene)
+CREATE TABLE Dv_activity_convene (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	topicid int NOT NULL DEFAULT 0,
+	class nvarchar(50) NOT NULL DEFAULT '',
+	start_time_from nvarchar(50) NOT NULL DEFAULT '',
+	start_time_to nvarchar(50) NOT NULL DEFAULT '',
+	expiration nvarchar(50) NOT NULL DEFAULT '',
+	sex int NOT NULL DEFAULT 0,
+	place nvarchar(255) NOT NULL DEFAULT '',
+	address nvarchar(255) NOT NULL DEFAULT '',
+	dimensions int NOT NULL DEFAULT 0,
+	payment int NOT NULL DEFAULT 0
 )
 GO
 

@@ -206,6 +206,22 @@ namespace Galraria.bbs.Entity
 			get { return mCookie == null ? null : mCookie.Values["trafutong"]; }
 		}
 
+		/// <summary>
+		/// 买家信用
+		/// </summary>
+		public string buycredit
+		{
+			get { return mCookie == null ? null : mCookie.Values["buycredit"]; }
+		}
+
+		/// <summary>
+		/// 卖家信用
+		/// </summary>
+		public string sellcredit
+		{
+			get { return mCookie == null ? null : mCookie.Values["sellcredit"]; }
+		}
+
 		public string Password
 		{
 			get { return mPassword; }

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using Galraria.bbs.Entity.Article;
+using static Galraria.bbs.Entity.Article;
 
 namespace Galraria.bbs.UI.Forum
 {

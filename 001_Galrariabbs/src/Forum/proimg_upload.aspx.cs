@@ -11,7 +11,6 @@ using Galraria.bbs.Handlers;
 using Galraria.Data;
 using Galraria.Utils;
 using Galraria.Web;
-using Galraria.bbs.Entity.Article;
 
 namespace Galraria.bbs.UI.Forum
 {

@@ -41,6 +41,12 @@ namespace Galraria.bbs.UI.Forum
 		}
 
 		#region Web 窗体设计器生成的代码
+		protected override void OnInit(EventArgs e)
+		{
+			InitializeComponent();
+			base.OnInit(e);
+		}
+
 		/// <summary>
 		/// 设计器支持所需的方法 - 不要使用代码编辑器修改
 		/// 此方法的内容。

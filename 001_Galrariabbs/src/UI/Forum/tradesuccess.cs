@@ -6,7 +6,6 @@ using Galraria.bbs.Handlers;
 using Galraria.Data;
 using Galraria.Utils;
 using Galraria.bbs.Entity;
-using Galraria.bbs.Entity.Article;
 
 namespace Galraria.bbs.UI.Forum
 {

@@ -48,6 +48,22 @@ namespace Galraria.Web.Configuration
 			get { return Setting("SqlFulltextSearch", "false"); }
 		}
 
+		/// <summary>
+		/// 财付通支付网关地址 (交易参数接在其后)
+		/// </summary>
+		public string TenPay_PayGateUrl
+		{
+			get { return Setting("TenPay_PayGateUrl", string.Empty); }
+		}
+
+		/// <summary>
+		/// 财付通支付后返回论坛的页面
+		/// </summary>
+		public string TenPay_ReturnUrl
+		{
+			get { return Setting("TenPay_ReturnUrl", "tradesuccess.aspx"); }
+		}
+
 		public string GetForumPhysicalRootPath()
 		{
 			return HttpRuntime.AppDomainAppPath;
