@@ -63,6 +63,22 @@ namespace Galraria.bbs.Entity
 			}
 
 			/// <summary>
+			/// 列出的会员人数 (power 大于 0)
+			/// </summary>
+			public int UserCount
+			{
+				get { return mDataSource.Select("power > 0").Length; }
+			}
+
+			/// <summary>
+			/// 列出的游客人数
+			/// </summary>
+			public int GuestCount
+			{
+				get { return Total - UserCount; }
+			}
+
+			/// <summary>
 			/// 全部在线人数
 			/// </summary>
 			public int OnlineTotal

@@ -206,6 +206,14 @@ namespace Galraria.bbs.Entity
 			get { return mCookie == null ? null : mCookie.Values["trafutong"]; }
 		}
 
+		/// <summary>
+		/// 头像 (图片地址, 登录时存入 cookie)
+		/// </summary>
+		public string Face
+		{
+			get { return mCookie == null ? null : mCookie.Values["face"]; }
+		}
+
 		public string Password
 		{
 			get { return mPassword; }

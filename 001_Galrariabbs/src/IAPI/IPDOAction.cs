@@ -15,6 +15,8 @@ namespace Galraria.bbs.IAPI
 
 		void Login(string name, string password, int expires, ref string retValue);
 
+		void Login(string name, string password, int expires);
+
 		void Logout(string name, ref string retValue);
 
 		void checkEmail(string name, string email);

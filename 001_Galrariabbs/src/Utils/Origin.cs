@@ -63,6 +63,11 @@ namespace Galraria.Utils
 			return Text.IsNumeric(text);
 		}
 
+		protected bool IsNumeric(object value)
+		{
+			return value != null && Text.IsNumeric(value.ToString());
+		}
+
 		protected string SqlEncode(string text)
 		{
 			return Text.SqlEncode(text);
@@ -154,6 +159,11 @@ namespace Galraria.Utils
 			object item = e.Item.DataItem;
 			System.Data.DataRowView view = item as System.Data.DataRowView;
 			return view != null ? view.Row : item as System.Data.DataRow;
+		}
+
+		protected System.Data.DataRowView GetDataRowViewFromRepeaterItemEventArgs(System.Web.UI.WebControls.RepeaterItemEventArgs e)
+		{
+			return e.Item.DataItem as System.Data.DataRowView;
 		}
 
 		protected bool IsRobots

@@ -189,6 +189,20 @@ namespace Galraria.bbs.Handlers
 		}
 
 		/// <summary>
+		/// 改写论坛基本设置 (files/config/settings.config) 中一项的值, 设置都存在 add 节点的 value 里
+		/// </summary>
+		public static void ResetConfig(string key, string value, System.Xml.XmlNodeType nodeType)
+		{
+			string path = Fetch.MapPath("files/config/settings.config");
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			doc.PreserveWhitespace = true;
+			doc.Load(path);
+			((System.Xml.XmlElement)doc.SelectSingleNode("//add[@key='" + key + "']")).SetAttribute("value", value);
+			doc.Save(path);
+			HttpRuntime.Cache.Remove("ForumSettings");
+		}
+
+		/// <summary>
 		/// 记录搜索引擎的来访 (log 表, l_type 为 7)
 		/// </summary>
 		public static void CatchRobotsAdvent(string page, Connection conn)

@@ -38,11 +38,11 @@ namespace Galraria.bbs.UI.Forum {
 		protected string gv2;
 
 		protected string gv3;
-		protected void page_load(object k, System.EventArgs e) {
+		protected void Page_Load(object k, System.EventArgs e) {
 			testUrl = Request.Url.ToString();
 			testUrl = testUrl.Substring(0, testUrl.LastIndexOf("/") + 1);
 			filePath = Request.PhysicalPath.Substring(0, Request.PhysicalPath.LastIndexOf("\\") + 1);
-			CLRVersion = machineCfgPathArr[machineCfgPathArr.Length - 2];
+			CLRVersion = "v" + Environment.Version.ToString(3);
 			testPath = Server.MapPath("files/");
 			testWord = "'" + testPath + "' was successfully accessed.\r\n\r\nat " + DateTime.Now.ToString("g");
 			CLRNotOK = appName + "要求.NET Framework版本为v1.1.4322，您所安装的版本为{0}，可能无法正常运行。<br /><span style='color:red'>请下载并安装</span> <a href='http://www.microsoft.com/downloads/info.aspx?na=90&p=&SrcDisplayLang=zh-cn&SrcCategoryId=&SrcFamilyId=262D25E3-F589-4842-8157-034D1E7CF3A3&u=http%3a%2f%2fdownload.microsoft.com%2fdownload%2f7%2fb%2f9%2f7b90644d-1af0-42b9-b76d-a2770319a568%2fdotnetfx.exe'>dotnetfx1.1</a>(23M)。";

@@ -11,6 +11,11 @@ namespace Galraria.bbs.UI.Forum
 	/// </summary>
 	public class restart : Main
 	{	
+		// 论坛关闭时也要能打开本页 (不检查 ServiceDown, 同提示页)
+		public restart() : base(TemplateContentHolder)
+		{
+		}
+
 		protected string adminname;
 		
 		protected string adminpass ;
