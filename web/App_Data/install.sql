@@ -452,7 +452,7 @@ CREATE TABLE Dv_NodeDTL (
 )
 GO
 
--- Dv_group_Name: circles (IndexModuleHelper, group)
+-- Dv_group_Name: circles (IndexModuleHelper, group; CallGroup, the README example)
 CREATE TABLE Dv_group_Name (
 	id int IDENTITY(1,1) PRIMARY KEY,
 	GroupName nvarchar(50) NOT NULL DEFAULT '',
@@ -463,7 +463,12 @@ CREATE TABLE Dv_group_Name (
 	LimitUser int NOT NULL DEFAULT 0,
 	GroupInfo ntext NOT NULL DEFAULT '',
 	PostNum int NOT NULL DEFAULT 0,
-	UserNum int NOT NULL DEFAULT 0
+	UserNum int NOT NULL DEFAULT 0,
+	Stats int NOT NULL DEFAULT 0,
+	TopicNum int NOT NULL DEFAULT 0,
+	TodayNum int NOT NULL DEFAULT 0,
+	YesterdayNum int NOT NULL DEFAULT 0,
+	PassDate datetime NOT NULL DEFAULT getdate()
 )
 GO
 

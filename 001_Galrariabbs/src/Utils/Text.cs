@@ -104,6 +104,14 @@ namespace Galraria.Utils
 		}
 
 		/// <summary>
+		/// MD5 的一段 (如 8, 16: 中间 16 位)
+		/// </summary>
+		public static string MD5(string text, System.Text.Encoding encoding, int startIndex, int length)
+		{
+			return MD5(text, encoding).Substring(startIndex, length);
+		}
+
+		/// <summary>
 		/// 防止 Cookie 被篡改的校验串
 		/// </summary>
 		public static string GenerateToken(string text)

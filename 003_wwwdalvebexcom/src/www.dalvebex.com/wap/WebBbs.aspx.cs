@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Web.Security;
-using System.Web.Mobile;
 using System.Web.UI;
 using System.Web.UI.MobileControls;
 using Galraria.Utils;
