@@ -17,9 +17,9 @@ class Example
 
 		foreach (CallBoard b in CallBoard.GetBoards(conn, "SELECT boardid, depth, boardtype, readme, child, postnum, topicnum, todaynum, rules FROM " + p + "board ORDER BY boardid"))
 			Console.WriteLine("board: " + b.Boardid + " " + b.BoardType + " topics " + b.TopicNum);
-		foreach (CallTopic t in CallTopic.Gettopics(conn, "SELECT TOP 10 t.topicid, t.boardid, t.title, a.body, t.postusername, t.dateandtime, t.lastreplyuser, t.lastposttime, b.boardtype, b.readme, t.expression, a.announceid AS replyid FROM " + p + "topic t INNER JOIN " + p + "bbs1 a ON a.rootid=t.topicid AND a.parentid=0 INNER JOIN " + p + "board b ON b.boardid=t.boardid ORDER BY t.topicid"))
+		foreach (CallTopic t in CallTopic.Gettopics(conn, "SELECT TOP 10 t.topicid, t.boardid, t.title, a.body, t.postusername, t.dateandtime, t.lastreplyuser, t.lastposttime, b.boardtype, b.readme, t.expression, a.announceid AS replyid FROM " + p + "topic t INNER JOIN " + p + "bbs1 a ON a.rootid=t.topicid AND a.parentid=0 INNER JOIN " + p + "board b ON b.boardid=t.boardid ORDER BY t.topicid DESC"))
 			Console.WriteLine("topic: " + t.Topicid + " " + t.Title + " by " + t.PostUserName + " in " + t.BoardName);
-		foreach (CallUser u in CallUser.GetUsers(conn, "SELECT TOP 10 userid, username, usertopic, userpost, userep, usersex, joindate, userlogins, userdel, usermoney, userisclassical, userpower FROM " + p + "user ORDER BY userid"))
+		foreach (CallUser u in CallUser.GetUsers(conn, "SELECT TOP 10 userid, username, usertopic, userpost, userep, usersex, joindate, userlogins, userdel, usermoney, userisclassical, userpower FROM " + p + "user ORDER BY userid DESC"))
 			Console.WriteLine("user: " + u.UserID + " " + u.UserName + " topics " + u.UserTopic);
 		Console.WriteLine("notices " + CallNotice.GetNotices(conn, "SELECT n.id, n.boardid, n.title, n.username, n.addtime, b.boardtype FROM " + p + "bbsnews n LEFT JOIN " + p + "board b ON b.boardid=n.boardid").Length
 			+ ", files " + CallFile.Getfiles(conn, "SELECT F_ID, F_AnnounceID, F_BoardID, F_DownNum, F_Username, F_Filename, F_FileType, F_AddTime, F_Viewname, F_FileSize FROM " + p + "upfile").Length
