@@ -9,7 +9,7 @@ CREATE TABLE Dv_usergroups (
 	titlepic nvarchar(255) NOT NULL DEFAULT '',
 	grouppic nvarchar(255) NOT NULL DEFAULT '',
 	enabled bit NOT NULL DEFAULT 1,
-	required int NOT NULL DEFAULT 0,
+	required bit NOT NULL DEFAULT 0,
 	type int NOT NULL DEFAULT 3,
 	limexp int NOT NULL DEFAULT 0,
 	rank int NOT NULL DEFAULT 0,
@@ -463,7 +463,11 @@ CREATE TABLE Dv_group_Name (
 	LimitUser int NOT NULL DEFAULT 0,
 	GroupInfo ntext NOT NULL DEFAULT '',
 	PostNum int NOT NULL DEFAULT 0,
-	UserNum int NOT NULL DEFAULT 0
+	UserNum int NOT NULL DEFAULT 0,
+	TopicNum int NOT NULL DEFAULT 0,
+	Stats int NOT NULL DEFAULT 0,
+	Locked int NOT NULL DEFAULT 0,
+	ViewFlag int NOT NULL DEFAULT 0
 )
 GO
 
@@ -473,7 +477,9 @@ CREATE TABLE Dv_group_user (
 	GroupID int NOT NULL DEFAULT 0,
 	UserID int NOT NULL DEFAULT 0,
 	IsLock int NOT NULL DEFAULT 0,
-	dateandtime datetime NOT NULL DEFAULT getdate()
+	dateandtime datetime NOT NULL DEFAULT getdate(),
+	UserName nvarchar(50) NOT NULL DEFAULT '',
+	Intro nvarchar(255) NOT NULL DEFAULT ''
 )
 GO
 CREATE TABLE Dv_usermsg (
@@ -901,6 +907,30 @@ CREATE TABLE Dv_category (
 )
 GO
 INSERT INTO Dv_category (categoryname, sortid) VALUES (N'默认分类', 1)
+GO
+
+-- admin console: members, groups, invitations (admin_setting_Invite, user_reg, InviteCode.AddCode) and circles (admin_group)
+-- Dv_inviteRegsetting: the invitation settings of a user group: codes a member may have, days a code lasts (InDate),
+-- what a code costs (submoney, subEP) and what the inviter and the invited get on registration
+CREATE TABLE Dv_inviteRegsetting (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	usergroupid int NOT NULL DEFAULT 0,
+	codenum int NOT NULL DEFAULT 0,
+	InDate int NOT NULL DEFAULT 0,
+	submoney int NOT NULL DEFAULT 0,
+	subEP int NOT NULL DEFAULT 0,
+	InvitorAddMoney int NOT NULL DEFAULT 0,
+	InvitorAddEP int NOT NULL DEFAULT 0,
+	InvitedAddMoney int NOT NULL DEFAULT 0,
+	InvitedAddEP int NOT NULL DEFAULT 0
+)
+GO
+
+-- Dv_group_board: the sections of a circle (admin_group refuses to delete a circle that has any)
+CREATE TABLE Dv_group_board (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	RootID int NOT NULL DEFAULT 0
+)
 GO
 
 -- stored procedures

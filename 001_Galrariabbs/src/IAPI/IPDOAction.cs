@@ -20,5 +20,9 @@ namespace Galraria.bbs.IAPI
 		void checkEmail(string name, string email);
 
 		void UpdateUser(string name, string password, string answer, string email, string question, string truename, string info, string face, string sex);
+
+		void DeleteUsers(string users);
+
+		void LockUser(string name, int locked);
 	}
 }

@@ -109,10 +109,24 @@ namespace Galraria.bbs.Kernel
 	}
 
 	/// <summary>
-	/// 管理权限 (usergroups.mng_strategy) 的下标
+	/// 管理权限 (usergroups.mng_strategy, StrategyLength.ManagerStrategy 项, 1 允许 0 不允许) 的下标, admin_manager_strategy 以其名称为表单项
 	/// </summary>
 	public enum ManagerStrategyEnum
 	{
+		AllowDeleteTopic = 0,
+		AllowDeleteReply = 1,
+		AllowMoveTopic = 2,
+		AllowLockTopic = 3,
+		AllowTopTopic = 4,
+		AllowEliteTopic = 5,
+		AllowEditPost = 6,
+		AllowCheckPost = 7,
+		AllowViewIp = 8,
+		AllowLockUser = 9,
+		AllowAppraise = 10,
+		AllowRecommend = 11,
+		AllowManageAttach = 12,
+		AllowManageAnnounce = 13
 	}
 
 	/// <summary>

@@ -5,7 +5,7 @@ namespace Galraria.bbs.UI.Admin
 	using System.Data.SqlClient;
 	using System.Web.UI;
 	using System.Web.UI.WebControls;
-	using Controls;
+	using Galraria.Controls;
 	using Galraria.Utils;
 	using Galraria.Data;
 	using Galraria.bbs.UI;

@@ -43,6 +43,7 @@ namespace Galraria.bbs.UI.Admin
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			string sqlstring;
             mHtmlMark = Request.QueryString["HtmlMark"];            
 			if(HtmlMark=="view")
 			{
@@ -101,7 +102,7 @@ namespace Galraria.bbs.UI.Admin
                     pager.Total = (int)conn.GetScalar("select count(*) from "+ Fetch.TablePrefix +"group_user as b, "+ Fetch.TablePrefix+"group_Name as a "+stype);                    
             	}
                 pager.Calculate();
-                string sqlstring="select top "+pager.Per+" b.id,b.UserName,b.Intro,a.GroupName,b.IsLock from "+Fetch.TablePrefix+"group_user as b, "+ Fetch.TablePrefix+"group_Name as a"+stype;
+                sqlstring="select top "+pager.Per+" b.id,b.UserName,b.Intro,a.GroupName,b.IsLock from "+Fetch.TablePrefix+"group_user as b, "+ Fetch.TablePrefix+"group_Name as a"+stype;
                 if (pager.CurrentPage> 1) 
                 {
                     sqlstring += " and a.id not in (select top " + pager.Per*(pager.CurrentPage-1)  + " id from "+Fetch.TablePrefix+ "group_user as b, "+Fetch.TablePrefix+"group_Name as a " + stype + " order by id asc) ";
@@ -182,7 +183,7 @@ namespace Galraria.bbs.UI.Admin
                 }
 			}
 			string orderstring ="";
-			string sqlstring = "";
+			sqlstring = "";
 			if ( keyword.CompareTo("") != 0) 
 			{
 				orderstring = orderstring+" GroupName='"+Text.SqlEncode(keyword.Trim())+"'";

@@ -29,7 +29,7 @@ namespace Galraria.bbs.UI.Admin
         }
 		private void RepeatGroups()
 		{
-			list.DataSource = conn.GetDataTable("select * from " + Fetch.TablePrefix + "UserGroups");
+			list.DataSource = conn.GetDataTable("select *, id as UserGroupID from " + Fetch.TablePrefix + "UserGroups");
 			list.DataBind();
 		}
 		private void Roll(object sender, RepeaterItemEventArgs e)

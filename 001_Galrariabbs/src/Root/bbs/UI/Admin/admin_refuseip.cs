@@ -14,7 +14,6 @@ using Galraria.Utils;
 using Galraria.Model;
 using Galraria.Web;
 
-using Galraria.Base;
 using Galraria.Controls;
 using Galraria.bbs.Kernel;
 
