@@ -463,7 +463,13 @@ CREATE TABLE Dv_group_Name (
 	LimitUser int NOT NULL DEFAULT 0,
 	GroupInfo ntext NOT NULL DEFAULT '',
 	PostNum int NOT NULL DEFAULT 0,
-	UserNum int NOT NULL DEFAULT 0
+	UserNum int NOT NULL DEFAULT 0,
+	TopicNum int NOT NULL DEFAULT 0,
+	hits int NOT NULL DEFAULT 0,
+	Stats int NOT NULL DEFAULT 1,
+	Locked int NOT NULL DEFAULT 0,
+	ViewFlag int NOT NULL DEFAULT 1,
+	group_typeid int NOT NULL DEFAULT 0
 )
 GO
 
@@ -472,6 +478,8 @@ CREATE TABLE Dv_group_user (
 	id int IDENTITY(1,1) PRIMARY KEY,
 	GroupID int NOT NULL DEFAULT 0,
 	UserID int NOT NULL DEFAULT 0,
+	UserName nvarchar(50) NOT NULL DEFAULT '',
+	Intro nvarchar(255) NOT NULL DEFAULT '',
 	IsLock int NOT NULL DEFAULT 0,
 	dateandtime datetime NOT NULL DEFAULT getdate()
 )
@@ -490,7 +498,51 @@ GO
 -- Dv_group_topic: topics of a circle (group)
 CREATE TABLE Dv_group_topic (
 	topicid int IDENTITY(1,1) PRIMARY KEY,
-	GroupID int NOT NULL DEFAULT 0
+	GroupID int NOT NULL DEFAULT 0,
+	BoardID int NOT NULL DEFAULT 0,
+	Title nvarchar(255) NOT NULL DEFAULT '',
+	PostUserName nvarchar(50) NOT NULL DEFAULT '',
+	PostUserID int NOT NULL DEFAULT 0,
+	DateAndTime datetime NOT NULL DEFAULT getdate(),
+	LastPostUserName nvarchar(50) NOT NULL DEFAULT '',
+	LastPostTime datetime NOT NULL DEFAULT getdate(),
+	ReplyNum int NOT NULL DEFAULT 0,
+	Hits int NOT NULL DEFAULT 0,
+	IsBest int NOT NULL DEFAULT 0,
+	IsLock int NOT NULL DEFAULT 0,
+	isgoodpost int NOT NULL DEFAULT 0
+)
+GO
+
+-- circles' boards, posts and types (my_group_index, my_group_topic, my_group_post, my_group_manage, quan, quan_1, quan_admin_type)
+CREATE TABLE Dv_group_board (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	RootID int NOT NULL DEFAULT 0,
+	BoardName nvarchar(50) NOT NULL DEFAULT '',
+	BoardInfo nvarchar(255) NOT NULL DEFAULT '',
+	IndexIMG nvarchar(255) NOT NULL DEFAULT '',
+	BoardStats int NOT NULL DEFAULT 1,
+	TopicNum int NOT NULL DEFAULT 0,
+	PostNum int NOT NULL DEFAULT 0
+)
+GO
+CREATE TABLE Dv_group_bbs (
+	AnnounceID int IDENTITY(1,1) PRIMARY KEY,
+	TopicID int NOT NULL DEFAULT 0,
+	GroupID int NOT NULL DEFAULT 0,
+	BoardID int NOT NULL DEFAULT 0,
+	Title nvarchar(255) NOT NULL DEFAULT '',
+	Body ntext NOT NULL DEFAULT '',
+	UserName nvarchar(50) NOT NULL DEFAULT '',
+	PostUserID int NOT NULL DEFAULT 0,
+	DateAndTime datetime NOT NULL DEFAULT getdate(),
+	ishide bit NOT NULL DEFAULT 0
+)
+GO
+CREATE TABLE Dv_group_type (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	title nvarchar(50) NOT NULL DEFAULT '',
+	createdate datetime NOT NULL DEFAULT getdate()
 )
 GO
 

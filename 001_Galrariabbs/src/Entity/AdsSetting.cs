@@ -27,6 +27,22 @@ namespace Galraria.bbs.Entity
 		}
 
 		/// <summary>
+		/// 是否开启帖子内的随机广告 (第 16 项)
+		/// </summary>
+		public bool IsEnableRand
+		{
+			get { return "1" == Item(16); }
+		}
+
+		/// <summary>
+		/// 帖子内的随机广告, 每行一条 (第 17 项)
+		/// </summary>
+		public string[] GetCodeRandArray()
+		{
+			return Item(17).Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+		}
+
+		/// <summary>
 		/// 是否开启文字广告 (第 19 项)
 		/// </summary>
 		public bool IsEnableText

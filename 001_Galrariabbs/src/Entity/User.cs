@@ -355,6 +355,15 @@ namespace Galraria.bbs.Entity
 		{
 			return UserBaseStrategy.GetLimitValue(true, index);
 		}
+
+		/// <summary>
+		/// 用户组在版面上的一项权限的值
+		/// </summary>
+		public string GetUserLimitValue(uint boardid, int index)
+		{
+			InitUserLimit(boardid);
+			return mUserBaseStrategy.GetLimitValue(true, index);
+		}
 		#endregion
 
 		#region 更新

@@ -10,7 +10,6 @@ using Galraria.bbs.Handlers;
 using Galraria.bbs.Kernel;
 using Galraria.bbs.UI;
 using Galraria.bbs.UI.Forum;
-using Galraria.bbs.Enums;
 
 namespace Galraria.bbs.UI.Forum
 {

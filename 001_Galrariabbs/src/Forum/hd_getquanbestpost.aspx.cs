@@ -12,7 +12,6 @@ using Galraria.Web;
 using Galraria.bbs.Handlers;
 using Galraria.Data;
 using Galraria.bbs.Entity;
-using Galraria.bbs.Entity.Article;
 using Galraria.Utils;
 
 namespace Galraria.bbs.UI.Forum

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.IO;
 using Galraria.bbs.Kernel;
 using Galraria.bbs.Handlers;
-using Galraria.bbs.Enums;
 using Galraria.bbs.UI;
 using Galraria.bbs.UI.Forum;
 using Galraria.bbs.Entity;

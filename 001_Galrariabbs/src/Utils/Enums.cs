@@ -46,7 +46,7 @@ namespace Galraria.Utils
 		/// <summary>只留下字母、数字、下划线、空格和逗号</summary>
 		RegExp = 4,
 		Regex = RegExp,
-		/// <summary>逗号分隔的整数列表</summary>
+		/// <summary>只含字母、数字、下划线与逗号 (操作名, 编号列表)</summary>
 		SuperNumberList = 5
 	}
 }

@@ -65,7 +65,7 @@ namespace Galraria.Utils
 				case CheckGetEnum.RegExp:
 					return Regex.Replace(value, @"[^\w ,]", string.Empty);
 				case CheckGetEnum.SuperNumberList:
-					if (value.Length > 0 && !Text.IsNumberList(value))
+					if (!Regex.IsMatch(value, @"^[\w,]*$"))
 						Galraria.bbs.Handlers.UtilityHandler.Prompt("参数错误, 请返回。");
 					return value;
 				default:
@@ -81,7 +81,7 @@ namespace Galraria.Utils
 			string root = HttpRuntime.AppDomainAppPath;
 			if (path.StartsWith(root))
 				return path;
-			return System.IO.Path.Combine(root, path.TrimStart('~', '/'));
+			return System.IO.Path.Combine(root, path.Replace('\\', '/').TrimStart('~', '/'));
 		}
 
 		/// <summary>

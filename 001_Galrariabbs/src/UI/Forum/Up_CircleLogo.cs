@@ -9,7 +9,6 @@ using Galraria.bbs.Kernel;
 using Galraria.bbs.Handlers;
 using Galraria.Data;
 using Galraria.Utils;
-using Galraria.bbs.Skins;
 
 namespace Galraria.bbs.UI.Forum
 {

@@ -6,18 +6,12 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Galraria.Data;
-using Galraria.Modules;
 using Galraria.Utils;
-using Galraria.Services.Forum;
 using Galraria;
 using Galraria.bbs.Entity;
 using Galraria.bbs.Kernel;
 using Galraria.bbs.Handlers;
-using Galraria.bbs.Config;
-using Galraria.bbs.Log;
 using System.Web.Security;
-using Galraria.Services.Account;
-using Galraria.Logs.Files;
 /// <summary>
 /// my_group_board 的摘要说明。
 /// </summary>

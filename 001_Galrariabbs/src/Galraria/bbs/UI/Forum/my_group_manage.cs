@@ -8,12 +8,10 @@ namespace Galraria.bbs.UI.Forum
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using System.Web.UI.HtmlControls;
-    using Galraria.Entity;
     using Galraria.Data;
     using Galraria.Utils;
     using Galraria.Web;
     using Galraria.bbs.Entity;	
-    using Galraria.Forum;
     using Galraria.bbs.Kernel;
 
 	/// <summary>

@@ -9,12 +9,10 @@ namespace Galraria.bbs.UI.Forum
     using System.Web.UI.WebControls;
     using System.Web.UI.HtmlControls;
 
-    using Galraria.Entity;
     using Galraria.Data;
     using Galraria.Utils;
     using Galraria.Web;
     using Galraria.bbs.Entity;	
-    using Galraria.Forum;
     using Galraria.bbs.Kernel;
 	/// <summary>
 	/// Summary description for my_group_post.
@@ -25,8 +23,8 @@ namespace Galraria.bbs.UI.Forum
         public DataTable mBoardList;
         public DataTable mTopicList;
         protected TempPager _TplPager;
-        protected HtmlEditor editor;
-        protected HtmlEditor _TplEditor_
+        protected Kernel.HtmlEditor editor;
+        protected Kernel.HtmlEditor _TplEditor_
         {
             get
             {
@@ -89,7 +87,7 @@ namespace Galraria.bbs.UI.Forum
             }
             mGroupManagers = new group().GetGroupManagers(conn, mGroupInfos.GroupId);
             IsUseManagerBar = -1 != Array.IndexOf(mGroupManagers, user.Name) || user.IsMaster || user.IsSuperMaster;
-            editor = new HtmlEditor();
+            editor = new Kernel.HtmlEditor();
             if (__HTMLAction__ == null || "NewTo" == __HTMLAction__)
             {
                 editor.Mode = EditorModeEnum.NewGroupTopic;
