@@ -42,11 +42,14 @@ namespace Galraria.Tests
 			return int.Parse(Regex.Match(html, "my_group_list\\.aspx\\?GroupId=(\\d+)").Groups[1].Value);
 		}
 
+		// the base page takes any boardid in the address for a forum board's: circle board 3 would meet
+		// the hidden staff board in my_group_manage's BoardId, so the tests' circles never use it
 		static int NewBoard(HttpClient owner, int group, string name)
 		{
 			Assert.Contains("恭喜，栏目添加成功。", Post(owner, "my_group_manage.aspx?GroupID=" + group + "&Action=AddChild", "BoardName", name, "BoardInfo", "", "IndexIMG", "", "BoardStats", "1", "NewChild", "添加"));
 			var ids = Regex.Matches(Get(owner, "my_group_manage.aspx?GroupID=" + group + "&Action=ManageChild"), "ManageChildACE&amp;BoardId=(\\d+)");
-			return int.Parse(ids[ids.Count - 1].Groups[1].Value);
+			int id = int.Parse(ids[ids.Count - 1].Groups[1].Value);
+			return id == 3 ? NewBoard(owner, group, name) : id;
 		}
 
 		// the member asks to join, the owner lets the newest applicant in
@@ -125,6 +128,30 @@ namespace Galraria.Tests
 			first = Regex.Match(Get(owner, "my_group_topic.aspx?TopicID=" + mine), "id=\"post(\\d+)\"").Groups[1].Value;
 			Assert.Contains("帖子已删除。", Get(owner, "my_group_post.aspx?Action=DelSump&deltop=1&AnnounceID=" + first));
 			Assert.DoesNotContain(">日落</a>", Get(owner, "my_group_index.aspx?GBoardId=" + board));
+		}
+
+		[Fact]
+		public void OwnerKeepsBoardsAndMembers()
+		{
+			using var owner = forum.NewMember("q_keeper");
+			using var member = forum.NewMember("q_helper");
+			int group = NewCircle(owner, "园艺圈");
+			int full = NewBoard(owner, group, "花草");
+			int empty = NewBoard(owner, group, "空栏目");
+			string manage = "my_group_manage.aspx?GroupID=" + group + "&Action=";
+			Post(owner, manage + "ManageChildACE&BoardId=" + full, "BoardName", "花草树木", "BoardInfo", "", "IndexIMG", "", "BoardStats", "1", "EditChild", "保存");
+			Assert.Contains(">花草树木</a>", Get(owner, manage + "ManageChild"));
+			Join(owner, member, group);
+			TopicId(Write(member, "GBoardId=" + full, "月季", "开了"));
+			Assert.Contains("该栏目下还有主题，不能删除。", Get(owner, manage + "ManageChildACD&BoardId=" + full));
+			Assert.Contains("栏目已删除。", Get(owner, manage + "ManageChildACD&BoardId=" + empty));
+			Assert.DoesNotContain(">空栏目</a>", Get(owner, manage + "ManageChild"));
+
+			string user = Regex.Match(Get(owner, manage + "ManageUser"), "ManageUser__HAM&amp;GroupUserId=(\\d+)").Groups[1].Value;
+			Get(owner, manage + "ManageUser__HAM&GroupUserId=" + user);
+			Assert.Contains("<h3>成员管理</h3>", Get(member, manage + "ManageUser"));
+			Get(owner, manage + "ManageUser__HADM&GroupUserId=" + user);
+			Assert.Contains("您还不是该圈子的成员，不能发帖。", Write(member, "GBoardId=" + full, "再发", "内容"));
 		}
 
 		[Fact]
@@ -210,6 +237,7 @@ namespace Galraria.Tests
 			Assert.Contains(">跑步圈</a>", Get(member, "quan_1.aspx?typeid=" + type + "&keyword=跑步"));
 			Assert.DoesNotContain(">跑步圈</a>", Get(member, "quan_1.aspx?typeid=" + type + "&keyword=游泳"));
 			Assert.Contains("目前已有圈子使用此分类，无法删除。", Get(member, "quan_admin_type.aspx?delete_id=" + type));
+			Assert.Contains("href=\"ad2group.aspx\">申请圈子</a>", Get(member, "hd_quan_2.aspx"));
 		}
 	}
 
