@@ -464,13 +464,15 @@ CREATE TABLE Dv_group_Name (
 	GroupInfo ntext NOT NULL DEFAULT '',
 	PostNum int NOT NULL DEFAULT 0,
 	UserNum int NOT NULL DEFAULT 0,
-	Stats int NOT NULL DEFAULT 0,
+	Stats int NOT NULL DEFAULT 1,
 	TopicNum int NOT NULL DEFAULT 0,
 	TodayNum int NOT NULL DEFAULT 0,
 	YesterdayNum int NOT NULL DEFAULT 0,
 	PassDate datetime NOT NULL DEFAULT getdate(),
+	hits int NOT NULL DEFAULT 0,
 	Locked int NOT NULL DEFAULT 0,
-	ViewFlag int NOT NULL DEFAULT 0
+	ViewFlag int NOT NULL DEFAULT 1,
+	group_typeid int NOT NULL DEFAULT 0
 )
 GO
 
@@ -479,10 +481,10 @@ CREATE TABLE Dv_group_user (
 	id int IDENTITY(1,1) PRIMARY KEY,
 	GroupID int NOT NULL DEFAULT 0,
 	UserID int NOT NULL DEFAULT 0,
-	IsLock int NOT NULL DEFAULT 0,
-	dateandtime datetime NOT NULL DEFAULT getdate(),
 	UserName nvarchar(50) NOT NULL DEFAULT '',
-	Intro nvarchar(255) NOT NULL DEFAULT ''
+	Intro nvarchar(255) NOT NULL DEFAULT '',
+	IsLock int NOT NULL DEFAULT 0,
+	dateandtime datetime NOT NULL DEFAULT getdate()
 )
 GO
 CREATE TABLE Dv_usermsg (
@@ -499,7 +501,52 @@ GO
 -- Dv_group_topic: topics of a circle (group)
 CREATE TABLE Dv_group_topic (
 	topicid int IDENTITY(1,1) PRIMARY KEY,
-	GroupID int NOT NULL DEFAULT 0
+	GroupID int NOT NULL DEFAULT 0,
+	BoardID int NOT NULL DEFAULT 0,
+	Title nvarchar(255) NOT NULL DEFAULT '',
+	PostUserName nvarchar(50) NOT NULL DEFAULT '',
+	PostUserID int NOT NULL DEFAULT 0,
+	DateAndTime datetime NOT NULL DEFAULT getdate(),
+	LastPostUserName nvarchar(50) NOT NULL DEFAULT '',
+	LastPostTime datetime NOT NULL DEFAULT getdate(),
+	ReplyNum int NOT NULL DEFAULT 0,
+	Hits int NOT NULL DEFAULT 0,
+	IsBest int NOT NULL DEFAULT 0,
+	IsLock int NOT NULL DEFAULT 0,
+	isgoodpost int NOT NULL DEFAULT 0
+)
+GO
+
+-- circles' boards, posts and types (my_group_index, my_group_topic, my_group_post, my_group_manage, quan, quan_1, quan_admin_type;
+-- admin_group refuses to delete a circle that has boards)
+CREATE TABLE Dv_group_board (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	RootID int NOT NULL DEFAULT 0,
+	BoardName nvarchar(50) NOT NULL DEFAULT '',
+	BoardInfo nvarchar(255) NOT NULL DEFAULT '',
+	IndexIMG nvarchar(255) NOT NULL DEFAULT '',
+	BoardStats int NOT NULL DEFAULT 1,
+	TopicNum int NOT NULL DEFAULT 0,
+	PostNum int NOT NULL DEFAULT 0
+)
+GO
+CREATE TABLE Dv_group_bbs (
+	AnnounceID int IDENTITY(1,1) PRIMARY KEY,
+	TopicID int NOT NULL DEFAULT 0,
+	GroupID int NOT NULL DEFAULT 0,
+	BoardID int NOT NULL DEFAULT 0,
+	Title nvarchar(255) NOT NULL DEFAULT '',
+	Body ntext NOT NULL DEFAULT '',
+	UserName nvarchar(50) NOT NULL DEFAULT '',
+	PostUserID int NOT NULL DEFAULT 0,
+	DateAndTime datetime NOT NULL DEFAULT getdate(),
+	ishide bit NOT NULL DEFAULT 0
+)
+GO
+CREATE TABLE Dv_group_type (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	title nvarchar(50) NOT NULL DEFAULT '',
+	createdate datetime NOT NULL DEFAULT getdate()
 )
 GO
 
@@ -926,13 +973,6 @@ CREATE TABLE Dv_inviteRegsetting (
 	InvitorAddEP int NOT NULL DEFAULT 0,
 	InvitedAddMoney int NOT NULL DEFAULT 0,
 	InvitedAddEP int NOT NULL DEFAULT 0
-)
-GO
-
--- Dv_group_board: the sections of a circle (admin_group refuses to delete a circle that has any)
-CREATE TABLE Dv_group_board (
-	id int IDENTITY(1,1) PRIMARY KEY,
-	RootID int NOT NULL DEFAULT 0
 )
 GO
 

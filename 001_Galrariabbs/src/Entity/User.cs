@@ -443,6 +443,15 @@ namespace Galraria.bbs.Entity
 		{
 			System.IO.File.Delete(Fetch.MapPath("files/localfiles/board_id-" + boardid + "-usergroups_id-" + roleid + ".xml"));
 		}
+
+		/// <summary>
+		/// 用户组在版面上的一项权限的值
+		/// </summary>
+		public string GetUserLimitValue(uint boardid, int index)
+		{
+			InitUserLimit(boardid);
+			return mUserBaseStrategy.GetLimitValue(true, index);
+		}
 		#endregion
 
 		#region 更新
