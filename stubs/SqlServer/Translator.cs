@@ -120,9 +120,18 @@ namespace SqlServerStandIn
 				}
 				else if (char.IsDigit(c) || (c == '.' && i + 1 < sql.Length && char.IsDigit(sql[i + 1])))
 				{
+					// a number ends where a word starts, as SQL Server reads it: "boardid=2order by" is 2, then order
 					int start = i;
-					while (i < sql.Length && (char.IsLetterOrDigit(sql[i]) || sql[i] == '.' || ((sql[i] == '+' || sql[i] == '-') && (sql[i - 1] == 'e' || sql[i - 1] == 'E'))))
-						i++;
+					if (c == '0' && i + 1 < sql.Length && (sql[i + 1] == 'x' || sql[i + 1] == 'X'))
+						for (i += 2; i < sql.Length && Uri.IsHexDigit(sql[i]); ) i++;
+					else
+					{
+						while (i < sql.Length && (char.IsDigit(sql[i]) || sql[i] == '.'))
+							i++;
+						int e = i + 1 < sql.Length && (sql[i + 1] == '+' || sql[i + 1] == '-') ? i + 2 : i + 1;
+						if (i < sql.Length && (sql[i] == 'e' || sql[i] == 'E') && e < sql.Length && char.IsDigit(sql[e]))
+							for (i = e; i < sql.Length && char.IsDigit(sql[i]); ) i++;
+					}
 					t.Kind = Kind.Number;
 					t.Text = sql.Substring(start, i - start);
 				}
@@ -133,6 +142,7 @@ namespace SqlServerStandIn
 						i++;
 					t.Kind = Kind.Word;
 					t.Text = sql.Substring(start, i - start);
+					t.Space = t.Space || (tokens.Count > 0 && tokens[tokens.Count - 1].Kind == Kind.Number);
 				}
 				else
 				{

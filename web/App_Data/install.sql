@@ -493,14 +493,15 @@ CREATE TABLE Dv_group_topic (
 )
 GO
 
--- Dv_procounter: shop counters of merchandise topics (Stats)
+-- Dv_procounter: shop counters of merchandise topics (Stats, my)
 CREATE TABLE Dv_procounter (
 	id int IDENTITY(1,1) PRIMARY KEY,
-	topicid int NOT NULL DEFAULT 0
+	topicid int NOT NULL DEFAULT 0,
+	username nvarchar(50) NOT NULL DEFAULT ''
 )
 GO
 
--- Dv_product: merchandise (IndexModuleHelper, Stats)
+-- Dv_product: merchandise (IndexModuleHelper, Stats, my)
 CREATE TABLE Dv_product (
 	id int IDENTITY(1,1) PRIMARY KEY,
 	counterid int NOT NULL DEFAULT 0,
@@ -510,11 +511,14 @@ CREATE TABLE Dv_product (
 	procount int NOT NULL DEFAULT 0,
 	prooldprice int NOT NULL DEFAULT 0,
 	pronowprice int NOT NULL DEFAULT 0,
-	prodate datetime NOT NULL DEFAULT getdate()
+	prodate datetime NOT NULL DEFAULT getdate(),
+	proenddate datetime NOT NULL DEFAULT getdate(),
+	trasucesscount int NOT NULL DEFAULT 0,
+	traingcount int NOT NULL DEFAULT 0
 )
 GO
 
--- Dv_protrade: merchandise trades (Stats)
+-- Dv_protrade: merchandise trades (Stats, my)
 CREATE TABLE Dv_protrade (
 	id int IDENTITY(1,1) PRIMARY KEY,
 	productid int NOT NULL DEFAULT 0,
@@ -522,7 +526,10 @@ CREATE TABLE Dv_protrade (
 	trafusername nvarchar(50) NOT NULL DEFAULT '',
 	tramoney int NOT NULL DEFAULT 0,
 	tracount int NOT NULL DEFAULT 0,
-	trastat int NOT NULL DEFAULT 0
+	trastat int NOT NULL DEFAULT 0,
+	protradeid nvarchar(50) NOT NULL DEFAULT '',
+	tratusername nvarchar(50) NOT NULL DEFAULT '',
+	traiscredit int NOT NULL DEFAULT 0
 )
 GO
 
@@ -935,4 +942,64 @@ BEGIN
 	COMMIT TRANSACTION;
 	SELECT @topicid;
 END
+GO
+
+-- Tables of the member's pages and the forum's lists (my, help, appuser_collection)
+-- Dv_activity_convene: the activities of a convene topic (Article.convene, my.aspx?a=11)
+CREATE TABLE Dv_activity_convene (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	topicid int NOT NULL DEFAULT 0,
+	class nvarchar(50) NOT NULL DEFAULT '',
+	start_time_from nvarchar(50) NOT NULL DEFAULT '',
+	start_time_to nvarchar(50) NOT NULL DEFAULT '',
+	expiration nvarchar(50) NOT NULL DEFAULT '',
+	sex nvarchar(10) NOT NULL DEFAULT '',
+	place nvarchar(100) NOT NULL DEFAULT '',
+	address nvarchar(255) NOT NULL DEFAULT '',
+	dimensions nvarchar(50) NOT NULL DEFAULT '',
+	payment nvarchar(50) NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_help: the help sections (H_ParentID 0) and their entries (help.aspx)
+CREATE TABLE Dv_help (
+	H_ID int IDENTITY(1,1) PRIMARY KEY,
+	H_ParentID int NOT NULL DEFAULT 0,
+	H_Type int NOT NULL DEFAULT 0,
+	H_Title nvarchar(255) NOT NULL DEFAULT '',
+	H_Content ntext NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_collection: the forum sites that use the program (appuser_collection.aspx)
+CREATE TABLE Dv_collection (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	bbsurl nvarchar(255) NOT NULL DEFAULT '',
+	bbsname nvarchar(100) NOT NULL DEFAULT '',
+	version nvarchar(50) NOT NULL DEFAULT '',
+	addtime datetime NOT NULL DEFAULT getdate(),
+	signintime datetime NOT NULL DEFAULT getdate(),
+	users int NOT NULL DEFAULT 0,
+	topics int NOT NULL DEFAULT 0,
+	replies int NOT NULL DEFAULT 0
+)
+GO
+
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (1, 0, 0, N'注册与登录', '')
+GO
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (2, 0, 0, N'发帖与回复', '')
+GO
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (3, 1, 0, N'如何注册成为会员？', N'点击页面上方的“注册”，填写用户名、密码和电子邮件即可。')
+GO
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (4, 1, 0, N'忘记密码怎么办？', N'在“找回密码”页面填写注册时的用户名和电子邮件，按提示重设密码。')
+GO
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (5, 2, 0, N'如何发表新主题？', N'进入版面后点击“发表新主题”，填写标题和内容后提交。')
+GO
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (6, 2, 0, N'什么是悬赏主题？', N'悬赏主题是带金钱奖励的提问，作者可以把最满意的回复设为最佳答案。')
+GO
+INSERT INTO Dv_collection (bbsurl, bbsname, version, addtime, signintime, users, topics, replies) VALUES ('http://bbs.example.com/', N'示例论坛', '8.2.0', '2008-01-05', '2009-06-01', 120, 300, 900)
+GO
+INSERT INTO Dv_collection (bbsurl, bbsname, version, addtime, signintime, users, topics, replies) VALUES ('http://forum.example.org/', N'读书论坛', '8.1.0', '2007-03-10', '2007-04-01', 10, 20, 30)
+GO
+INSERT INTO Dv_collection (bbsurl, bbsname, version, addtime, signintime, users, topics, replies) VALUES ('http://club.example.net/', N'旅行俱乐部', '8.2.0', '2008-11-20', '2009-08-15', 2000, 5000, 30000)
 GO

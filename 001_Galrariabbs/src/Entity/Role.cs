@@ -11,6 +11,7 @@ namespace Galraria.bbs.Entity
 		private string mName = string.Empty;
 		private string mColor = string.Empty;
 		private string mBadge = string.Empty;
+		private string mExpStrategy = string.Empty;
 
 		public Role()
 		{
@@ -21,6 +22,7 @@ namespace Galraria.bbs.Entity
 			mName = row["title"].ToString();
 			mColor = row["color"].ToString();
 			mBadge = row["badge"].ToString();
+			mExpStrategy = row["exp_strategy"].ToString();
 		}
 
 		public string Name
@@ -36,6 +38,14 @@ namespace Galraria.bbs.Entity
 		public string Badge
 		{
 			get { return mBadge; }
+		}
+
+		/// <summary>
+		/// 经验策略 (usergroups.exp_strategy, 分号分隔)
+		/// </summary>
+		public string ExpStrategy
+		{
+			get { return mExpStrategy; }
 		}
 	}
 }

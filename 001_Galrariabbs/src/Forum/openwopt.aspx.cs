@@ -12,7 +12,7 @@ using Galraria.bbs.Handlers;
 using Galraria.Data;
 using Galraria.Utils;
 using Galraria.Web;
-using Galraria.bbs.Entity.Article;
+using static Galraria.bbs.Entity.Article;
 
 namespace Galraria.bbs.UI.Forum
 {

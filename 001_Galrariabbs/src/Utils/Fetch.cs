@@ -182,8 +182,8 @@ namespace Galraria.Utils
 		{
 			get
 			{
-				HttpCookie cookie = Cookie.Get("tplskin");
-				return cookie != null && cookie.Values["tpl"] != null ? cookie.Values["tpl"] : "default";
+				HttpCookie cookie = Cookie.Get("tplname");
+				return cookie != null && cookie.Value != string.Empty ? cookie.Value : "default";
 			}
 		}
 
@@ -192,7 +192,7 @@ namespace Galraria.Utils
 			get
 			{
 				HttpCookie cookie = Cookie.Get("tplskin");
-				return cookie != null && cookie.Values["skin"] != null ? cookie.Values["skin"] : Config.Settings["DefaultSkin"];
+				return cookie != null && cookie.Value != string.Empty ? cookie.Value : Config.Settings["DefaultSkin"];
 			}
 		}
 	}

@@ -156,6 +156,11 @@ namespace Galraria.Utils
 			return view != null ? view.Row : item as System.Data.DataRow;
 		}
 
+		protected System.Data.DataRowView GetDataRowViewFromRepeaterItemEventArgs(System.Web.UI.WebControls.RepeaterItemEventArgs e)
+		{
+			return e.Item.DataItem as System.Data.DataRowView;
+		}
+
 		protected bool IsRobots
 		{
 			get { return Fetch.IsRobots; }

@@ -99,7 +99,7 @@ namespace Galraria.bbs.UI.Forum
 			{
 				mCount=(int)this.conn.GetScalar("select count(id) from "+Galraria.Utils.Fetch.TablePrefix+"online");
 				mAllcount=mCount;
-				list.Tables.Add(conn.GetDataTable("SELECT  b.power,d.title,count(b.id) as c FROM "+Galraria.Utils.Fetch.TablePrefix+"online AS b, "+Galraria.Utils.Fetch.TablePrefix+"user AS c, "+Galraria.Utils.Fetch.TablePrefix+"UserGroups AS d WHERE b.username = c.UserName AND c.UserGroupID = d.UserGroupID group by b.power,d.title"));
+				list.Tables.Add(conn.GetDataTable("SELECT  b.power,d.title,count(b.id) as c FROM "+Galraria.Utils.Fetch.TablePrefix+"online AS b, "+Galraria.Utils.Fetch.TablePrefix+"user AS c, "+Galraria.Utils.Fetch.TablePrefix+"UserGroups AS d WHERE b.username = c.UserName AND c.UserGroupID = d.id group by b.power,d.title"));
 				this._barmsg="当前论坛共有"+this.mAllcount.ToString()+"位用户在线";
 			}
 			mCount=(mCount<=0?1:mCount);

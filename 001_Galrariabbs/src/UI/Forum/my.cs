@@ -6,14 +6,12 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Galraria.Data;
-using Galraria.Modules;
 using Galraria.Utils;
 using Galraria.bbs.Kernel;
 using Galraria;
 using Galraria.bbs.Entity;
-using Galraria.bbs.Entity.Credit;
 using Galraria.bbs.Handlers;
-using Galraria.bbs.Entity.Article;
+using static Galraria.bbs.Entity.Article;
 
 
 namespace Galraria.bbs.UI.Forum

@@ -158,16 +158,55 @@ namespace Galraria.bbs.Entity
             {
             }
 
+            /// <summary>
+            /// 悬赏主题: 只有作者可以操作 (ext_info: 最佳答案的回复ID; 0 悬赏已取消; -1 已结帖)
+            /// </summary>
+            private DataRow GetMyRewardTopic(Data.Connection conn, int topicid)
+            {
+                DataTable dt = conn.GetDataTable("select top 1 PostUserID, class_label, posttable, ext_info from " + Utils.Fetch.TablePrefix + "Topic where isdelete=0 and topicid=" + topicid);
+                if (dt.Rows.Count <= 0)
+                {
+                    Handlers.UtilityHandler.Prompt("没有找到该主题，可能已被管理员删除或转移");
+                }
+                if ((int)dt.Rows[0]["class_label"] != 4)
+                {
+                    Handlers.UtilityHandler.Prompt("该主题不是悬赏主题。");
+                }
+                if ((int)dt.Rows[0]["PostUserID"] != Entity.User.Current.UserID)
+                {
+                    Handlers.UtilityHandler.Prompt("只有主题作者才能进行该操作。");
+                }
+                if ("-1" == dt.Rows[0]["ext_info"].ToString())
+                {
+                    Handlers.UtilityHandler.Prompt("该主题已结帖。");
+                }
+                return dt.Rows[0];
+            }
+
             public void SetReward(Data.Connection conn, int announceid, int topicid)
             {
+                DataRow topic = GetMyRewardTopic(conn, topicid);
+                if ("0" == topic["ext_info"].ToString())
+                {
+                    Handlers.UtilityHandler.Prompt("该悬赏已取消，请先启动悬赏。");
+                }
+                if (conn.GetScalar("select top 1 announceid from " + topic["posttable"] + " where ParentID<>0 and rootid=" + topicid + " and announceid=" + announceid) == null)
+                {
+                    Handlers.UtilityHandler.Prompt("没有找到该回复，可能已被管理员删除或转移");
+                }
+                conn.Execute("update " + Utils.Fetch.TablePrefix + "Topic set ext_info='" + announceid + "' where topicid=" + topicid);
             }
 
             public void ReSetReward(Data.Connection conn, int topicid)
             {
+                GetMyRewardTopic(conn, topicid);
+                conn.Execute("update " + Utils.Fetch.TablePrefix + "Topic set ext_info='0' where topicid=" + topicid);
             }
 
             public void ActiveReward(Data.Connection conn, int topicid)
             {
+                GetMyRewardTopic(conn, topicid);
+                conn.Execute("update " + Utils.Fetch.TablePrefix + "Topic set ext_info='' where topicid=" + topicid);
             }
 
             public void AddReward(Data.Connection conn, int topicid, Entity.User user, bool ischeck)

@@ -349,6 +349,42 @@ namespace Galraria.bbs.Entity
                
                 return dt;
             }
+
+            /// <summary>
+            /// PK实体/我发起的PK
+            /// </summary>
+            public DataTable GetMyPk(Connection conn, User user, TempPager _TplPager)
+            {
+                if (!_TplPager.GetTotal()) {
+                    _TplPager.Total = (int)conn.GetScalar("select count(*) from " + Fetch.TablePrefix + "topic where class_label=6 and postusername='" + Text.SqlEncode(user.Name) + "'");
+                }
+                _TplPager.Calculate();
+                StringBuilder sqlstr = new StringBuilder("select top " + _TplPager.Per + " a.topicid,a.title,c.zhltitle,c.fantitle,c.zhetitle,c.endtime,c.allmoney,c.closed from " + Fetch.TablePrefix + "topic as a, " + Fetch.TablePrefix + "appraise as c where a.class_label=6 and a.topicid=c.topicid and a.postusername='" + Text.SqlEncode(user.Name) + "'");
+                if (_TplPager.CurrentPage > 1)
+                {
+                    sqlstr.Append(" and a.topicid > (select max(topicid) from (select top " + _TplPager.PreviousRecords + " topicid from " + Fetch.TablePrefix + "topic where class_label=6 and postusername='" + Text.SqlEncode(user.Name) + "' order by topicid asc) as Previous ) ");
+                }
+                sqlstr.Append(" order by a.topicid asc");
+                return conn.GetDataTable(sqlstr.ToString());
+            }
+
+            /// <summary>
+            /// 悬赏实体/我发起的悬赏（ext_info: 最佳答案的回复ID，-1 已结帖）
+            /// </summary>
+            public DataTable GetMyReward(Connection conn, User user, TempPager _TplPager)
+            {
+                if (!_TplPager.GetTotal()) {
+                    _TplPager.Total = (int)conn.GetScalar("select count(*) from " + Fetch.TablePrefix + "topic where class_label=4 and postusername='" + Text.SqlEncode(user.Name) + "'");
+                }
+                _TplPager.Calculate();
+                StringBuilder sqlstr = new StringBuilder("select top " + _TplPager.Per + " topicid,title,repostmoney,child,ext_info from " + Fetch.TablePrefix + "topic where class_label=4 and postusername='" + Text.SqlEncode(user.Name) + "'");
+                if (_TplPager.CurrentPage > 1)
+                {
+                    sqlstr.Append(" and topicid > (select max(topicid) from (select top " + _TplPager.PreviousRecords + " topicid from " + Fetch.TablePrefix + "topic where class_label=4 and postusername='" + Text.SqlEncode(user.Name) + "' order by topicid asc) as Previous ) ");
+                }
+                sqlstr.Append(" order by topicid asc");
+                return conn.GetDataTable(sqlstr.ToString());
+            }
         }
         #endregion
     }

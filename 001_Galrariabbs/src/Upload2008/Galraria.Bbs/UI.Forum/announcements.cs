@@ -112,7 +112,7 @@ namespace Galraria.bbs.UI.Forum
 		{
 			if(BoardJumpList == "")
 				Prompt("请选择版面。");
-			if(name.Trim() == "")
+			if(title.Trim() == "")
 				Prompt("请填写标题。");
 			if(content.Trim() == "")
 				Prompt("请填写内容。");
@@ -140,7 +140,7 @@ namespace Galraria.bbs.UI.Forum
 				Prompt("错误的参数。");
 			if(BoardJumpList == "")
 				Prompt("请选择版面。");
-			if(name == "")
+			if(title == "")
 				Prompt("请填写标题.");
 			if(content == "")
 				Prompt("请填写内容。");
