@@ -15,7 +15,7 @@
 </head>
 <body>
 	<p class="emotes">
-	<% foreach (string file in System.IO.Directory.GetFiles(Server.MapPath(CurrentSkinPath + "emot"), "*.gif")) { string src = CurrentSkinPath + "emot/" + System.IO.Path.GetFileName(file); %>
+	<% string dir = Server.MapPath(CurrentSkinPath + "emot"); if (System.IO.Directory.Exists(dir)) foreach (string file in System.IO.Directory.GetFiles(dir, "*.gif")) { string src = CurrentSkinPath + "emot/" + System.IO.Path.GetFileName(file); %>
 		<a href="#" onclick="return emote('[img]<%= src %>[/img]')"><img src="<%= src %>" alt="<%= System.IO.Path.GetFileNameWithoutExtension(file) %>" /></a>
 	<% } %>
 	</p>
