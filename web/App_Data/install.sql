@@ -562,7 +562,7 @@ CREATE TABLE Dv_procounter (
 )
 GO
 
--- Dv_product: merchandise (IndexModuleHelper, Stats)
+-- Dv_product: merchandise (IndexModuleHelper, Stats, my)
 CREATE TABLE Dv_product (
 	id int IDENTITY(1,1) PRIMARY KEY,
 	counterid int NOT NULL DEFAULT 0,
@@ -1107,4 +1107,48 @@ BEGIN
 	COMMIT TRANSACTION;
 	SELECT @topicid;
 END
+GO
+
+-- Tables of the member's pages and the forum's lists (my, help, appuser_collection)
+-- Dv_help: the help sections (H_ParentID 0) and their entries (help.aspx)
+CREATE TABLE Dv_help (
+	H_ID int IDENTITY(1,1) PRIMARY KEY,
+	H_ParentID int NOT NULL DEFAULT 0,
+	H_Type int NOT NULL DEFAULT 0,
+	H_Title nvarchar(255) NOT NULL DEFAULT '',
+	H_Content ntext NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_collection: the forum sites that use the program (appuser_collection.aspx)
+CREATE TABLE Dv_collection (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	bbsurl nvarchar(255) NOT NULL DEFAULT '',
+	bbsname nvarchar(100) NOT NULL DEFAULT '',
+	version nvarchar(50) NOT NULL DEFAULT '',
+	addtime datetime NOT NULL DEFAULT getdate(),
+	signintime datetime NOT NULL DEFAULT getdate(),
+	users int NOT NULL DEFAULT 0,
+	topics int NOT NULL DEFAULT 0,
+	replies int NOT NULL DEFAULT 0
+)
+GO
+
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (1, 0, 0, N'注册与登录', '')
+GO
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (2, 0, 0, N'发帖与回复', '')
+GO
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (3, 1, 0, N'如何注册成为会员？', N'点击页面上方的“注册”，填写用户名、密码和电子邮件即可。')
+GO
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (4, 1, 0, N'忘记密码怎么办？', N'在“找回密码”页面填写注册时的用户名和电子邮件，按提示重设密码。')
+GO
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (5, 2, 0, N'如何发表新主题？', N'进入版面后点击“发表新主题”，填写标题和内容后提交。')
+GO
+INSERT INTO Dv_help (H_ID, H_ParentID, H_Type, H_Title, H_Content) VALUES (6, 2, 0, N'什么是悬赏主题？', N'悬赏主题是带金钱奖励的提问，作者可以把最满意的回复设为最佳答案。')
+GO
+INSERT INTO Dv_collection (bbsurl, bbsname, version, addtime, signintime, users, topics, replies) VALUES ('http://bbs.example.com/', N'示例论坛', '8.2.0', '2008-01-05', '2009-06-01', 120, 300, 900)
+GO
+INSERT INTO Dv_collection (bbsurl, bbsname, version, addtime, signintime, users, topics, replies) VALUES ('http://forum.example.org/', N'读书论坛', '8.1.0', '2007-03-10', '2007-04-01', 10, 20, 30)
+GO
+INSERT INTO Dv_collection (bbsurl, bbsname, version, addtime, signintime, users, topics, replies) VALUES ('http://club.example.net/', N'旅行俱乐部', '8.2.0', '2008-11-20', '2009-08-15', 2000, 5000, 30000)
 GO
