@@ -17,6 +17,7 @@
 		<input type="hidden" name="audit_settings_id" value="<%= _TplEditor_.audit_settings_id %>" />
 		<input type="hidden" name="UsingTag" value="1" />
 		<p>标题：<input type="text" name="title" size="60" value="<%= Server.HtmlEncode(_TplEditor_.Title) %>" /></p>
+		<% if (_TplEditor_.BoardClass != null && _TplEditor_.BoardClass.Rows.Count > 0) { %><p>分类：<select name="class"><option value="0">不分类</option><% foreach (System.Data.DataRow c in _TplEditor_.BoardClass.Rows) { %><option value="<%= c["id"] %>"><%= Server.HtmlEncode(c["classname"].ToString()) %></option><% } %></select></p><% } %>
 		<% if (_HtmlAction_ == "1") { %>
 		<p>投票项目 (每行一项)：<br /><textarea name="vote" rows="4" cols="40"></textarea> 天数 <input type="text" name="votetimeout" value="7" size="3" /></p>
 		<p>投票方式：<select name="votetype"><option value="0">单选投票</option><option value="1">多选投票</option><option value="2">问卷调查</option></select>

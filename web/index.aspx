@@ -49,6 +49,11 @@
 	<div class="groups">
 	<% foreach (UserGroupInfo group in UserGroupList) { if (group.IsEnable) { %><span><%= group.Title %></span> <% } } %>
 	</div>
+	<% if (ModuleHelper.GetFriendLinks().Length > 0) { %>
+	<div class="friendlinks">友情链接：
+	<% foreach (Galraria.bbs.UI.Forum.IndexModuleHelper.FriendLinkInfo link in ModuleHelper.GetFriendLinks()) { %><a href="<%= link.Url %>" target="_blank"><% if (link.Logo != null && link.Logo.Length > 0) { %><img src="<%= link.Logo %>" width="<%= link.Width %>" height="<%= link.Height %>" alt="<%= link.Title %>" /><% } else { %><%= link.Title %><% } %></a> <% } %>
+	</div>
+	<% } %>
 	<div id="footer">
 		<%= _TplFooter_.CompanyName %> <%= _TplFooter_.BbsVersion %> <%= _TplFooter_.BbsIcp %>
 		查询 <%= _TplFooter_.Queries %> 次，用时 <%= _TplFooter_.ProcessedTime.ToString("0") %> 毫秒

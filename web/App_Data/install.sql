@@ -428,8 +428,9 @@ CREATE TABLE Dv_Commend (
 	topicid int NOT NULL DEFAULT 0,
 	boardid int NOT NULL DEFAULT 0,
 	userid int NOT NULL DEFAULT 0,
-	isaudit int NOT NULL DEFAULT 0,
-	DateAndTime datetime NOT NULL DEFAULT getdate()
+	isaudit bit NOT NULL DEFAULT 0,
+	DateAndTime datetime NOT NULL DEFAULT getdate(),
+	AliasTitle nvarchar(100) NOT NULL DEFAULT ''
 )
 GO
 
@@ -901,6 +902,85 @@ CREATE TABLE Dv_category (
 )
 GO
 INSERT INTO Dv_category (categoryname, sortid) VALUES (N'默认分类', 1)
+GO
+
+
+-- admin console, issue 17 (admin_robotsadvent, admin_function_search, admin_template_custom_label, admin_template)
+-- Dv_robotsadvent: the search robots' visits, written by UtilityHandler.CatchRobotsAdvent
+CREATE TABLE Dv_robotsadvent (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	agentinfo nvarchar(255) NOT NULL DEFAULT '',
+	pagetitle nvarchar(255) NOT NULL DEFAULT '',
+	realurl nvarchar(255) NOT NULL DEFAULT '',
+	rawurl nvarchar(255) NOT NULL DEFAULT '',
+	happentime datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+-- Dv_admin_menu: the console's pages by name, for the menu's search box (admin_function_search)
+CREATE TABLE Dv_admin_menu (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	name nvarchar(50) NOT NULL DEFAULT '',
+	link nvarchar(255) NOT NULL DEFAULT '',
+	parent nvarchar(50) NOT NULL DEFAULT ''
+)
+GO
+
+-- Dv_custom_tpl_label: custom labels {$label_name} of the templates (label_type 1: built in, not edited or deleted);
+-- Dv_custom_tpl_label_files: the template files that use them (TemplateInfo.SaveTemplateFile)
+CREATE TABLE Dv_custom_tpl_label (
+	label_id int IDENTITY(1,1) PRIMARY KEY,
+	label_type int NOT NULL DEFAULT 0,
+	label_name nvarchar(50) NOT NULL DEFAULT '',
+	description nvarchar(255) NOT NULL DEFAULT '',
+	content ntext NOT NULL DEFAULT '',
+	creation_date datetime NOT NULL DEFAULT getdate()
+)
+GO
+
+CREATE TABLE Dv_custom_tpl_label_files (
+	id int IDENTITY(1,1) PRIMARY KEY,
+	label_id int NOT NULL DEFAULT 0,
+	tpl_name nvarchar(50) NOT NULL DEFAULT '',
+	file_name nvarchar(100) NOT NULL DEFAULT ''
+)
+GO
+
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'版面管理', 'admin_board.aspx', N'版面管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'添加版面', 'admin_board_add.aspx', N'版面管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'审核方案', 'admin_board_check.aspx', N'版面管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'添加分类', 'admin_category_add.aspx', N'分类管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'批量删除', 'admin_batch_delete.aspx', N'帖子管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'附件管理', 'admin_attach_list.aspx', N'帖子管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'回收站回帖', 'admin_reply.aspx', N'帖子管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'会员推荐', 'admin_commend.aspx', N'帖子管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'鉴定类型', 'admin_postsigned.aspx', N'帖子管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'友情链接', 'admin_friendlink.aspx', N'论坛设置')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'随机广告', 'admin_randadvertise.aspx', N'论坛设置')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'模板管理', 'admin_template.aspx', N'论坛设置')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'自定义标签', 'admin_template_custom_label.aspx', N'论坛设置')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'上传图片', 'admin_upimg.aspx', N'论坛设置')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'缓存管理', 'admin_cache_remove.aspx', N'数据管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'数据修复', 'admin_data_fix.aspx', N'数据管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'数据统计', 'admin_data_counter.aspx', N'数据管理')
+GO
+INSERT INTO Dv_admin_menu (name, link, parent) VALUES (N'搜索引擎来访', 'admin_robotsadvent.aspx', N'数据管理')
 GO
 
 -- stored procedures

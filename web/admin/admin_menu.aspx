@@ -26,5 +26,47 @@
 		<li><a href="admin_category_alter.aspx" target="main">修改分类</a></li>
 		<li><a href="admin_category_sort.aspx" target="main">分类排序</a></li>
 	</ul>
+	<h4>帖子管理</h4>
+	<ul class="adminmenu">
+		<li><a href="admin_batch_delete.aspx" target="main">批量删除</a></li>
+		<li><a href="admin_attach_list.aspx" target="main">附件管理</a></li>
+		<li><a href="admin_reply.aspx" target="main">回帖回收站</a></li>
+		<li><a href="admin_commend.aspx" target="main">会员推荐</a></li>
+		<li><a href="admin_postsigned.aspx" target="main">鉴定类型</a></li>
+	</ul>
+	<h4>论坛设置</h4>
+	<ul class="adminmenu">
+		<li><a href="admin_friendlink.aspx" target="main">友情链接</a></li>
+		<li><a href="admin_randadvertise.aspx" target="main">随机广告</a></li>
+		<li><a href="admin_template.aspx" target="main">模板管理</a></li>
+		<li><a href="admin_template_custom_label.aspx" target="main">自定义标签</a></li>
+		<li><a href="admin_upimg.aspx" target="main">上传图片</a></li>
+	</ul>
+	<h4>数据管理</h4>
+	<ul class="adminmenu">
+		<li><a href="admin_cache_remove.aspx" target="main">缓存管理</a></li>
+		<li><a href="admin_data_fix.aspx" target="main">数据修复</a></li>
+		<li><a href="admin_data_counter.aspx" target="main">数据统计</a></li>
+		<li><a href="admin_robotsadvent.aspx" target="main">搜索引擎来访</a></li>
+	</ul>
+	<h4>功能搜索</h4>
+	<form onsubmit="return searchFunction(this.keyword.value)">
+		<input type="text" name="keyword" size="10" /> <input type="submit" value="搜索" />
+	</form>
+	<div id="searchresult"></div>
+	<script type="text/javascript">
+	// admin_function_search answers 0 (nothing), go&link (one page: opened) or the links found
+	function searchFunction(keyword) {
+		var x = new XMLHttpRequest();
+		x.open("GET", "admin_function_search.aspx?keyword=" + encodeURIComponent(keyword), true);
+		x.onload = function () {
+			var t = x.responseText, r = document.getElementById("searchresult");
+			if (t.indexOf("go&") == 0) { parent.frames["main"].location.href = t.substring(3); r.innerHTML = ""; }
+			else r.innerHTML = t == "0" ? "没有找到。" : t.replace(/target="frmright"/g, 'target="main"');
+		};
+		x.send();
+		return false;
+	}
+	</script>
 </body>
 </html>

@@ -16,6 +16,10 @@ namespace Galraria.bbs.Entity
 		{
 		}
 
+		public Online(Connection conn, bool refresh) : this(conn, refresh, string.Empty)
+		{
+		}
+
 		/// <summary>
 		/// 在线名单; refresh 为真时重新读取, filterName 不为空时只列出名字含有它的用户
 		/// </summary>
@@ -60,6 +64,19 @@ namespace Galraria.bbs.Entity
 			public int Total
 			{
 				get { return mDataSource.Rows.Count; }
+			}
+
+			/// <summary>
+			/// 列出的注册会员 (power 不为 0) 人数
+			/// </summary>
+			public int UserCount
+			{
+				get { return mDataSource.Select("power<>0").Length; }
+			}
+
+			public int GuestCount
+			{
+				get { return Total - UserCount; }
 			}
 
 			/// <summary>

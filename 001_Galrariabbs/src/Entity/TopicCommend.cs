@@ -52,12 +52,65 @@ namespace Galraria.bbs.Entity
 
 		public DataTable ReadRecommendation(int boardid, Connection conn)
 		{
-			string sql = "SELECT c.id AS commendid, c.topicid, c.boardid, t.title, t.postusername, t.postuserid, t.child, t.hits, t.lastposttime, c.DateAndTime FROM " + Fetch.TablePrefix + "Commend AS c INNER JOIN " + Fetch.TablePrefix + "topic AS t ON t.topicid=c.topicid WHERE c.isaudit=1 AND t.isdelete=0";
+			string sql = "SELECT c.id AS commendid, c.topicid, c.boardid, CASE WHEN c.AliasTitle<>'' THEN c.AliasTitle ELSE t.title END AS title, t.postusername, t.postuserid, t.child, t.hits, t.lastposttime, c.DateAndTime FROM " + Fetch.TablePrefix + "Commend AS c INNER JOIN " + Fetch.TablePrefix + "topic AS t ON t.topicid=c.topicid WHERE c.isaudit=1 AND t.isdelete=0";
 			if (boardid > 0)
 			{
 				sql += " AND c.boardid=" + boardid.ToString();
 			}
 			return conn.GetDataTable(sql + " ORDER BY c.DateAndTime DESC, c.id DESC");
+		}
+
+		/// <summary>
+		/// 等待审核的推荐 (后台 admin_commend), boardid 为 0 时为所有版面。
+		/// 列: CommendID, topicid, boardid, Title, AliasTitle, PostUserName, DateAndTime, isAudit
+		/// </summary>
+		public DataTable AuditRecommendation(int boardid, Connection conn)
+		{
+			return ReadAdminRecommendation(boardid, conn, " AND c.isaudit=0");
+		}
+
+		/// <summary>
+		/// 所有推荐, 已审核和未审核的
+		/// </summary>
+		public DataTable ReadAllRecommendation(int boardid, Connection conn)
+		{
+			return ReadAdminRecommendation(boardid, conn, string.Empty);
+		}
+
+		public DataTable ReadRecommendationByCommendID(int boardid, Connection conn, string commendid)
+		{
+			return ReadAdminRecommendation(boardid, conn, " AND c.id=" + int.Parse(commendid).ToString());
+		}
+
+		private DataTable ReadAdminRecommendation(int boardid, Connection conn, string filter)
+		{
+			string sql = "SELECT c.id AS CommendID, c.topicid, c.boardid, t.title AS Title, c.AliasTitle, t.postusername AS PostUserName, c.DateAndTime, c.isaudit AS isAudit FROM " + Fetch.TablePrefix + "Commend AS c INNER JOIN " + Fetch.TablePrefix + "topic AS t ON t.topicid=c.topicid WHERE t.isdelete=0" + filter;
+			if (boardid > 0)
+			{
+				sql += " AND c.boardid=" + boardid.ToString();
+			}
+			return conn.GetDataTable(sql + " ORDER BY c.id DESC");
+		}
+
+		/// <summary>
+		/// 审核一个推荐, 同时设定它在推荐列表中显示的标题 (为空时用主题标题)
+		/// </summary>
+		public void Audit(int commendid, Connection conn, string aliasTitle)
+		{
+			conn.Execute("UPDATE " + Fetch.TablePrefix + "Commend SET isaudit=1, AliasTitle='" + Text.SqlEncode(aliasTitle) + "' WHERE id=" + commendid.ToString());
+		}
+
+		/// <summary>
+		/// 审核推荐, commendids 为逗号分隔的推荐ID
+		/// </summary>
+		public void Audit(string commendids, Connection conn)
+		{
+			conn.Execute("UPDATE " + Fetch.TablePrefix + "Commend SET isaudit=1 WHERE id IN (" + commendids + ")");
+		}
+
+		public void DeleteCommend(string commendids, Connection conn)
+		{
+			conn.Execute("DELETE FROM " + Fetch.TablePrefix + "Commend WHERE id IN (" + commendids + ")");
 		}
 	}
 }

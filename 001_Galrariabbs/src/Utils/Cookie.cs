@@ -78,19 +78,27 @@ namespace Galraria.Utils
 	/// </summary>
 	public class Caching
 	{
+		/// <summary>
+		/// 缓存项的名字前加上论坛的 AppPrefix (后台 admin_cache_remove 按它列出论坛的缓存项)
+		/// </summary>
+		private static string Key(string key)
+		{
+			return Fetch.GetCurrentForumSystemConfigInfo().AppPrefix + key;
+		}
+
 		public static object Get(string key)
 		{
-			return HttpRuntime.Cache[key];
+			return HttpRuntime.Cache[Key(key)];
 		}
 
 		public static void Set(string key, object value)
 		{
-			HttpRuntime.Cache.Insert(key, value);
+			HttpRuntime.Cache.Insert(Key(key), value);
 		}
 
 		public static void Set(string key, object value, System.Web.Caching.CacheDependency dependency)
 		{
-			HttpRuntime.Cache.Insert(key, value, dependency);
+			HttpRuntime.Cache.Insert(Key(key), value, dependency);
 		}
 
 		public static void Set(string key, object value, System.Web.Caching.CacheDependency dependency, DateTime absoluteExpiration)
@@ -100,12 +108,12 @@ namespace Galraria.Utils
 
 		public static void Set(string key, object value, System.Web.Caching.CacheDependency dependency, DateTime absoluteExpiration, TimeSpan slidingExpiration)
 		{
-			HttpRuntime.Cache.Insert(key, value, dependency, absoluteExpiration, slidingExpiration);
+			HttpRuntime.Cache.Insert(Key(key), value, dependency, absoluteExpiration, slidingExpiration);
 		}
 
 		public static void Remove(string key)
 		{
-			HttpRuntime.Cache.Remove(key);
+			HttpRuntime.Cache.Remove(Key(key));
 		}
 	}
 }

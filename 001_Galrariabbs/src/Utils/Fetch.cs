@@ -233,6 +233,14 @@ namespace Galraria.Utils
 			return text != null && Regex.IsMatch(text, @"^\d+(\.\d+)?$");
 		}
 
+		/// <summary>
+		/// 相对于论坛根目录的地址 (不以 / 开头, 也没有 http: 之类的协议)
+		/// </summary>
+		public static bool IsRelativePath(string text)
+		{
+			return text != null && !Regex.IsMatch(text, @"^(/|\\|[a-zA-Z][\w+.\-]*:)");
+		}
+
 		public static bool isChinese(string text)
 		{
 			return text != null && Regex.IsMatch(text, @"^[\u4e00-\u9fa5]+$");

@@ -157,6 +157,15 @@ namespace Galraria.Utils
 		}
 
 		/// <summary>
+		/// 弹出提示并转到 url
+		/// </summary>
+		protected void Alert(string message, string url)
+		{
+			Finish();
+			Galraria.bbs.Handlers.UtilityHandler.UserAlert(message, "location.href='" + JavaScriptEncode(url) + "';");
+		}
+
+		/// <summary>
 		/// 重复控件当前项绑定的数据行
 		/// </summary>
 		protected System.Data.DataRow GetDataRowFromRepeaterItemEventArgs(System.Web.UI.WebControls.RepeaterItemEventArgs e)
@@ -209,6 +218,11 @@ namespace Galraria.Utils
 		protected void Throw(string message, string title, string links)
 		{
 			Throw(message, title, links, null, true);
+		}
+
+		protected void Throw(string message, string title, string links, string autojump)
+		{
+			Throw(message, title, links, autojump, true);
 		}
 
 		protected void Throw(string message, string title, string links, string autojump, bool showback)

@@ -189,12 +189,12 @@ namespace Galraria.bbs.Handlers
 		}
 
 		/// <summary>
-		/// 记录搜索引擎的来访 (log 表, l_type 为 7)
+		/// 记录搜索引擎的来访 (robotsadvent 表, 后台 admin_robotsadvent 列出)
 		/// </summary>
 		public static void CatchRobotsAdvent(string page, Connection conn)
 		{
 			if (Fetch.IsRobots)
-				InsertLog(page, Fetch.UserBrowser, 7, conn, string.Empty, 0, 0);
+				conn.Execute("insert into " + Fetch.TablePrefix + "robotsadvent(agentinfo, pagetitle, realurl, rawurl, happentime) values('" + Text.SqlEncode(Fetch.UserBrowser) + "', '" + Text.SqlEncode(page) + "', '" + Text.SqlEncode(Fetch.CurrentUrl) + "', '" + Text.SqlEncode(Fetch.webCurrentUrl) + "', " + conn.DbDateFunc + ")");
 		}
 
 		/// <summary>

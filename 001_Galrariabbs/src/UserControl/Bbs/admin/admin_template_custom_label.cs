@@ -5,7 +5,6 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using Galraria.Logs;
 
 namespace Galraria.bbs.UI.Admin
 {
@@ -141,6 +140,8 @@ namespace Galraria.bbs.UI.Admin
 
 		protected override void OnInit(EventArgs e)
 		{
+			base.OnInit(e);
+
 			string strAction = Fetch.Get("do_action");
 			if(strAction.Length == 0)
 			{
@@ -172,8 +173,6 @@ namespace Galraria.bbs.UI.Admin
 			}
 
 			Finish();
-
-			base.OnInit(e);
 		}
 		
 		protected System.Data.DataRow[] CustomLabelList

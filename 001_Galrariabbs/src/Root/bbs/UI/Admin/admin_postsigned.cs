@@ -9,14 +9,9 @@ using Galraria;
 using Galraria.Data;
 using Galraria.Utils;
 using Galraria.Controls;
-using Galraria.Base;
 using Galraria.Web;
 using Galraria.Model;
-using Galraria.bbs.Support;
-using Galraria.bbs.AdminControllers;
-using Galraria.bbs.Controllers;
 using Galraria.bbs.Kernel;
-using Galraria.bbs.Models;
 using Galraria.bbs.Handlers;
 
 namespace Galraria.bbs.UI.Admin
@@ -223,7 +218,7 @@ namespace Galraria.bbs.UI.Admin
             id.Text = rowv["id"].ToString();
             delete.Text = "<input type='checkbox' name='delete' value='" + rowv["id"].ToString() + "' class='smallbox'/>" + "<input type=\"hidden\" name=\"ads_name_" + rowv["id"] + "\" value=\"" + Server.HtmlEncode(rowv["title"].ToString()) + "\" />";
             title.Text = Server.HtmlEncode(rowv["title"].ToString());
-            title.Href = "admin_postsigned.aspx?action=edit&amp;id=" + rowv["id"].ToString();
+            title.Href = "admin_postsigned.aspx?action=edit&id=" + rowv["id"].ToString();
             pic.Text = "<a href=\"../" + Config.uploadfiles + rowv["pic"].ToString() + "\" target=\"_blank\"><img width=15 height=15 border=0 src=\"../" + Config.uploadfiles + rowv["pic"].ToString() + " \"></a>";
             usecount.Text = rowv["usecount"].ToString();
 		}

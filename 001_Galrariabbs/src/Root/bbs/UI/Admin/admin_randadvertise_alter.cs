@@ -8,14 +8,9 @@ using Galraria;
 using Galraria.Data;
 using Galraria.Utils;
 using Galraria.Controls;
-using Galraria.Base;
 using Galraria.Web;
 using Galraria.Model;
-using Galraria.bbs.Support;
-using Galraria.bbs.AdminControllers;
-using Galraria.bbs.Controllers;
 using Galraria.bbs.Kernel;
-using Galraria.bbs.Models;
 using Galraria.bbs.Handlers;
 using System.Xml;
 
