@@ -16,6 +16,10 @@ namespace Galraria.bbs.Entity
 		{
 		}
 
+		public Online(Connection conn, bool refresh) : this(conn, refresh, string.Empty)
+		{
+		}
+
 		/// <summary>
 		/// 在线名单; refresh 为真时重新读取, filterName 不为空时只列出名字含有它的用户
 		/// </summary>

@@ -162,7 +162,7 @@ namespace Galraria.Utils
 		protected void Alert(string message, string url)
 		{
 			Finish();
-			Galraria.bbs.Handlers.UtilityHandler.UserAlert(message, "location.href='" + url + "';");
+			Galraria.bbs.Handlers.UtilityHandler.UserAlert(message, "location.href='" + JavaScriptEncode(url) + "';");
 		}
 
 		/// <summary>
