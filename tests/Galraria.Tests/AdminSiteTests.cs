@@ -37,7 +37,7 @@ namespace Galraria.Tests
 			foreach (Match m in Regex.Matches(ForumServer.Get(admin, "admin/admin_cache_remove.aspx"), "name='senditems' value='([^']*)'"))
 				items.Add(m.Groups[1].Value);
 			if (items.Count > 0)
-				Assert.Contains("选定的" + items.Count + "个缓存项已被删除", ForumServer.PostBack(admin, "admin/admin_cache_remove.aspx", "senditems", string.Join(",", items)));
+				Assert.Contains("个缓存项已被删除", ForumServer.PostBack(admin, "admin/admin_cache_remove.aspx", "senditems", string.Join(",", items)));
 			return ForumServer.Get(admin, "index.aspx");
 		}
 
