@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Galraria.Tests.ForumServer;
 
 namespace Galraria.Tests
 {
@@ -17,14 +18,6 @@ namespace Galraria.Tests
 		public ForumListTests(ForumServer forum)
 		{
 			this.forum = forum;
-		}
-
-		static Dictionary<string, string> Form(params string[] pairs)
-		{
-			var form = new Dictionary<string, string>();
-			for (int i = 0; i < pairs.Length; i += 2)
-				form[pairs[i]] = pairs[i + 1];
-			return form;
 		}
 
 		static string Message(string html)

@@ -141,6 +141,15 @@ namespace Galraria.Tests
 			return Post(client, path, form);
 		}
 
+		// a form's fields from name, value, name, value, ...
+		public static Dictionary<string, string> Form(params string[] pairs)
+		{
+			var form = new Dictionary<string, string>();
+			for (int i = 0; i < pairs.Length; i += 2)
+				form[pairs[i]] = pairs[i + 1];
+			return form;
+		}
+
 		// a topic of type pt (0 topic, 1 poll, 4 reward, 6 PK) posted through the editor's form with the fields the member filled in
 		public static string PostTopic(HttpClient client, string title, string body, string pt = "0", params string[] fields)
 		{

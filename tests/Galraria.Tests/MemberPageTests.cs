@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Galraria.Tests.ForumServer;
 
 namespace Galraria.Tests
 {
@@ -17,14 +18,6 @@ namespace Galraria.Tests
 		public MemberPageTests(ForumServer forum)
 		{
 			this.forum = forum;
-		}
-
-		static Dictionary<string, string> Form(params string[] pairs)
-		{
-			var form = new Dictionary<string, string>();
-			for (int i = 0; i < pairs.Length; i += 2)
-				form[pairs[i]] = pairs[i + 1];
-			return form;
 		}
 
 		// the message of the prompt a page answers with (shown, or carried in the prompt form's fields)

@@ -8,6 +8,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using Xunit;
+using static Galraria.Tests.ForumServer;
 
 namespace Galraria.Tests
 {
@@ -23,14 +24,6 @@ namespace Galraria.Tests
 		public MemberTests(ForumServer forum)
 		{
 			this.forum = forum;
-		}
-
-		static Dictionary<string, string> Form(params string[] pairs)
-		{
-			var form = new Dictionary<string, string>();
-			for (int i = 0; i < pairs.Length; i += 2)
-				form[pairs[i]] = pairs[i + 1];
-			return form;
 		}
 
 		static string Register(HttpClient client, string name, string password = "secret12", string email = null)

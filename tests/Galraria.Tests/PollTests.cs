@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Galraria.Tests.ForumServer;
 
 namespace Galraria.Tests
 {
@@ -30,14 +31,6 @@ namespace Galraria.Tests
 		static int Money(HttpClient client, string name)
 		{
 			return int.Parse(Regex.Match(ForumServer.Get(client, "user_info.aspx?name=" + name), "class=\"money\">(-?\\d+)<").Groups[1].Value);
-		}
-
-		static Dictionary<string, string> Form(params string[] pairs)
-		{
-			var form = new Dictionary<string, string>();
-			for (int i = 0; i < pairs.Length; i += 2)
-				form[pairs[i]] = pairs[i + 1];
-			return form;
 		}
 
 		// a page's form: where it posts and its hidden fields, plus the choices made

@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Galraria.Tests.ForumServer;
 
 namespace Galraria.Tests
 {
@@ -33,14 +34,6 @@ namespace Galraria.Tests
 			var raw = new HttpClient(new SocketsHttpHandler { CookieContainer = cookies, AllowAutoRedirect = false, ResponseHeaderEncodingSelector = (_, _) => Encoding.UTF8 }) { BaseAddress = new Uri(forum.BaseUrl) };
 			ForumServer.Post(browser, "user_reg.aspx", Form("IsAllow", "1", "name", name, "password", "secret12", "email", name + "@example.com", "sex", "1"));
 			return (browser, raw);
-		}
-
-		static Dictionary<string, string> Form(params string[] pairs)
-		{
-			var form = new Dictionary<string, string>();
-			for (int i = 0; i < pairs.Length; i += 2)
-				form[pairs[i]] = pairs[i + 1];
-			return form;
 		}
 
 		static string Md5(string s)

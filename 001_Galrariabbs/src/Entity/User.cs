@@ -455,14 +455,14 @@ namespace Galraria.bbs.Entity
 		#endregion
 
 		#region 更新
-		/// <summary>
-		/// 与数据库核对登录状态: 会员被删除或密码已改时, 当前登录失效
-		/// </summary>
 		public void VerifyUserStatus()
 		{
 			VerifyUserStatus(Connection.Current);
 		}
 
+		/// <summary>
+		/// 与数据库核对登录状态: 会员被删除或密码已改时, 当前登录失效
+		/// </summary>
 		public void VerifyUserStatus(Connection conn)
 		{
 			if (IsGuest)

@@ -65,7 +65,7 @@ namespace Galraria.Utils
 
 		protected bool IsNumeric(object value)
 		{
-			return value != null && Text.IsNumeric(value.ToString());
+			return Text.IsNumeric(value);
 		}
 
 		protected string SqlEncode(string text)

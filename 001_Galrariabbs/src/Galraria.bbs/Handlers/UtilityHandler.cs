@@ -232,16 +232,7 @@ namespace Galraria.bbs.Handlers
 		/// </summary>
 		public static string CreateAttachFolder()
 		{
-			string folder = DateTime.Now.ToString("yyyyMM") + "/";
-			try
-			{
-				System.IO.Directory.CreateDirectory(Fetch.MapPath(Config.uploadfiles + folder));
-			}
-			catch (System.IO.IOException)
-			{
-				return string.Empty;
-			}
-			return folder;
+			return CreateFolder(Config.uploadfiles, DateTime.Now.ToString("yyyyMM") + "/");
 		}
 
 		/// <summary>
@@ -249,10 +240,17 @@ namespace Galraria.bbs.Handlers
 		/// </summary>
 		public static string CreatePicAttachFolder(string userid)
 		{
-			string folder = userid + "/";
+			return CreateFolder(Config.Settings["picuploadfiles"], userid + "/");
+		}
+
+		/// <summary>
+		/// 在上传目录 root 下建立子目录 folder, 不成功时返回空
+		/// </summary>
+		private static string CreateFolder(string root, string folder)
+		{
 			try
 			{
-				System.IO.Directory.CreateDirectory(Fetch.MapPath(Config.Settings["picuploadfiles"] + folder));
+				System.IO.Directory.CreateDirectory(Fetch.MapPath(root + folder));
 			}
 			catch (System.IO.IOException)
 			{
