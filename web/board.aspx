@@ -25,13 +25,21 @@
 		<tr id="topicclass" runat="server"><th>主题</th><th>作者</th><th>回复/查看</th><th>最后发表</th></tr>
 		<% foreach (Topic[] list in new Topic[][] { TopTopicList, TopicList }) { foreach (Topic topic in list) { %>
 		<tr class="topic<%= topic.IsTop || topic.IsTopAll ? " top" : "" %>" id="topic<%= topic.Id %>">
-			<td><a href="topic.aspx?topicid=<%= topic.Id %>"><%= topic.Title %></a></td>
+			<td><% if (ismanage) { %><input type="checkbox" name="chkbox" value="<%= topic.Id %>" form="manage" /><% } %><%= GetTopicIcon(topic) %><a <%= GetTitleColor(topic.TitleColor.ToString()) %> href="topic.aspx?topicid=<%= topic.Id %>"><%= topic.Title %></a></td>
 			<td class="author"><%= Server.HtmlEncode(topic.PostUserName) %></td>
 			<td class="replies"><%= topic.ReplyNum %>/<%= topic.Hits %></td>
 			<td class="last"><%= topic.LastPostTime.ToString("g") %> <%= Server.HtmlEncode(topic.LastReplyUserName) %></td>
 		</tr>
 		<% } } %>
 	</table>
+	<% if (ismanage) { %><form id="manage" method="post" action="board.aspx?boardid=<%= BoardStatus.BoardId %>"><p>管理选中的主题：<select name="event">
+		<option value="recommend">推荐</option><option value="mask">屏蔽</option><option value="dismask">解除屏蔽</option>
+		<option value="lock">锁定</option><option value="nolock">解除锁定</option><option value="top">置顶</option><option value="notop">取消置顶</option>
+		<option value="topall">总置顶</option><option value="notopall">取消总置顶</option><option value="classical">设为精华</option><option value="noclassical">取消精华</option>
+		<option value="go_down">沉底</option><option value="go_up">提升</option><option value="decoration0">取消标题修饰</option>
+		<option value="decoration1">红色</option><option value="decoration2">绿色</option><option value="decoration3">蓝色</option><option value="decoration4">橙色</option>
+		<option value="decoration5">红色加粗</option><option value="decoration6">绿色加粗</option><option value="decoration7">蓝色加粗</option><option value="decoration8">橙色加粗</option><option value="decoration9">灰色</option>
+	</select> <input type="submit" value="执行" /></p></form><% } %>
 	<p class="pages"><%= _TplPager.InitPager() %><% for (int i = 1; i <= _TplPager.MaxPage; i++) { %> <a href="<%= _TplPager.setPage(_TplPager.Url, i) %>"><%= i %></a><% } %></p>
 	<galbbs:TableHeader id="onlinelistheader" runat="server">快速发表新主题</galbbs:TableHeader>
 	<form method="post" action="board.aspx?boardid=<%= BoardStatus.BoardId %>">

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -196,6 +197,74 @@ namespace Galraria.Tests
 
 			Assert.Contains("该版面已被删除", ForumServer.PostBack(admin, "admin/admin_board_remove.aspx?boardid=" + board));
 			Assert.DoesNotContain("后台清理版面", ForumServer.Get(admin, "admin/admin_board_list.aspx"));
+		}
+
+		[Fact]
+		public void ChildBoardMovesOneStepUpOrDownAndStopsAtTheEnds()
+		{
+			using var admin = forum.NewConsoleAdmin();
+			int root = AddBoard(admin, "排序分类", "0");
+			var ids = new Dictionary<string, int>();
+			foreach (string name in new[] { "排序甲", "排序乙", "排序丙", "排序丁" })
+				ids[name] = AddBoard(admin, name, root.ToString());
+			string[] Children(string html)
+			{
+				var names = BoardNames(html);
+				return names[(System.Array.IndexOf(names, "排序分类") + 1)..(System.Array.IndexOf(names, "排序分类") + 5)];
+			}
+			Assert.Equal(new[] { "排序甲", "排序乙", "排序丁", "排序丙" }, Children(ForumServer.Get(admin, "admin/" + Move(admin, ids["排序丁"], "0"))));
+			Assert.Equal(new[] { "排序乙", "排序甲", "排序丁", "排序丙" }, Children(ForumServer.Get(admin, "admin/" + Move(admin, ids["排序甲"], "1"))));
+			Assert.Equal(new[] { "排序乙", "排序甲", "排序丁", "排序丙" }, Children(ForumServer.Get(admin, "admin/" + Move(admin, ids["排序乙"], "0"))));
+			Assert.Equal(new[] { "排序乙", "排序甲", "排序丁", "排序丙" }, Children(ForumServer.Get(admin, "admin/" + Move(admin, ids["排序丙"], "1"))));
+		}
+
+		[Fact]
+		public void ModeratorTicksTopicsOnTheBoardPageAndActsOnThem()
+		{
+			using var admin = forum.NewConsoleAdmin();
+			int board = AddBoard(admin, "版主工具版面");
+			using var first = forum.NewMember("tool_ann");
+			using var second = forum.NewMember("tool_ben");
+			Assert.Contains("您已成功发表新的主题", PostTopic(first, board, "工具甲"));
+			Assert.Contains("您已成功发表新的主题", PostTopic(second, board, "工具乙"));
+			string page = "board.aspx?boardid=" + board;
+			string member = ForumServer.Get(first, page);
+			Assert.DoesNotContain("name=\"event\"", member);
+			Assert.DoesNotContain("name=\"chkbox\"", member);
+
+			string list = ForumServer.Get(admin, page);
+			int a = int.Parse(Regex.Match(list, "topicid=(\\d+)\">工具甲<").Groups[1].Value), b = int.Parse(Regex.Match(list, "topicid=(\\d+)\">工具乙<").Groups[1].Value);
+			string action = Regex.Match(list, "<form id=\"manage\" method=\"post\" action=\"([^\"]+)\"").Groups[1].Value;
+			// the manager's form as a browser sends it: the chosen action and each ticked topic's box
+			string Act(string word, params int[] ticked)
+			{
+				var form = new List<KeyValuePair<string, string>> { new("event", Regex.Match(list, "<option value=\"(\\w+)\">" + word + "</option>").Groups[1].Value) };
+				foreach (int topic in ticked)
+				{
+					Assert.Contains("name=\"chkbox\" value=\"" + topic + "\"", list);
+					form.Add(new("chkbox", topic.ToString()));
+				}
+				string answer = ForumServer.Post(admin, action, form);
+				list = ForumServer.Get(admin, page);
+				return answer;
+			}
+			int[] Order() => Regex.Matches(list, "id=\"topic(\\d+)\"").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+
+			Assert.Contains("操作成功！有2个主题被推荐，等待管理员审核", Act("推荐", a, b));
+			string waiting = ForumServer.Get(admin, "admin/admin_commend.aspx");
+			Assert.Contains("topicid=" + a + "\"", waiting);
+			Assert.Contains("topicid=" + b + "\"", waiting);
+
+			Assert.Contains("有1个主题被锁定", Act("锁定", a));
+			Assert.Matches("id=\"topic" + a + "\">\\s*<td>[^\\n]*alt=\"锁定主题\"", list);
+			Assert.Contains("此主题已经被锁，你不能对它发表回帖。", ForumServer.Get(second, "topic_addreply.aspx?topicid=" + a));
+
+			Assert.Equal(new[] { b, a }, Order());
+			Assert.Contains("有1个主题被沉底", Act("沉底", b));
+			Assert.Equal(new[] { a, b }, Order());
+			Assert.Contains("有1个主题被置顶", Act("置顶", b));
+			Assert.Equal(new[] { b, a }, Order());
+			Assert.Contains("参数错误，请选择要管理的主题！", Act("锁定"));
 		}
 	}
 }

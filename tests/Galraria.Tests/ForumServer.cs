@@ -180,7 +180,7 @@ namespace Galraria.Tests
 			return Read(client.GetAsync(path.TrimStart('/')).Result);
 		}
 
-		public static string Post(HttpClient client, string path, IDictionary<string, string> form)
+		public static string Post(HttpClient client, string path, IEnumerable<KeyValuePair<string, string>> form)
 		{
 			return Read(client.PostAsync(path.TrimStart('/'), new FormUrlEncodedContent(form)).Result);
 		}

@@ -201,7 +201,7 @@ public class admin_board_list:Kernel.AdminMain
 									i=dr.Length;
 								}
 							}
-							neworders=(newparentid<land)?land:neworders;
+							neworders=(neworders<land)?land:neworders;
 
 							//根据previd、nSortID重新查找出父版面
 							dr=dtOrders.Select("Orders ="+neworders+" or Orders="+int.Parse(orders));
@@ -299,7 +299,7 @@ public class admin_board_list:Kernel.AdminMain
 									land=int.Parse(dr[i][2].ToString());
 								}
 							}
-							neworders=(newparentid<land)?land:neworders;
+							neworders=(neworders>land)?land:neworders;
 							//根据previd、nSortID重新查找出父版面
 							dr=dtOrders.Select("Orders ="+neworders+" or Orders="+orders);
 							//如果查找正确则开始下面的循环交换结点位置

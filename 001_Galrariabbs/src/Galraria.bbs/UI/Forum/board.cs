@@ -649,7 +649,7 @@ namespace Galraria.bbs.UI.Forum
 		/// 保存管理操作
 		/// </summary>
 		private void SaveAdminOperate() {
-			if (!ismanage || Post("event") == string.Empty || Post("chkbox") == string.Empty) return;
+			if (!ismanage || Post("event") == string.Empty) return;
 			this.GetBoardSettings((uint)this._boardid,"isRead");
 			string _event = Galraria.Utils.Text.SqlEncode(Post("event").ToLower());
 			string chkbox = Galraria.Utils.Text.SqlEncode(Post("chkbox"));
