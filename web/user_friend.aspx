@@ -16,7 +16,7 @@
 		<% foreach (System.Data.DataRow row in list.Tables[0].Rows) { %>
 		<tr class="friend"><td><input type="checkbox" name="chkbox" value="<%= row["id"] %>" /></td>
 			<td><a href="user_info.aspx?name=<%= Server.UrlEncode(row["friendname"].ToString()) %>"><%= Server.HtmlEncode(row["friendname"].ToString()) %></a><%= row["isonline"] is bool && (bool)row["isonline"] ? " (在线)" : "" %></td>
-			<td><%= row["sex"] is bool && (bool)row["sex"] ? "男" : "女" %></td><td><%= row["experience"] %></td><td><%= row["lasttime"] %></td><td><%= row["addtime"] %></td></tr>
+			<td><%= row["sex"] is bool && (bool)row["sex"] ? "女" : "男" %></td><td><%= row["experience"] %></td><td><%= row["lasttime"] %></td><td><%= row["addtime"] %></td></tr>
 		<% } %>
 	</table>
 	<p><input type="submit" value="删除选中的好友" /></p>

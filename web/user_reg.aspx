@@ -21,7 +21,7 @@
 		<p>会员名：<input type="text" name="name" maxlength="<%= limit %>" /> (3-<%= limit %> 个字母及数字<%= RegChnOnly ? "，只能用汉字" : "" %>)</p>
 		<p>密码：<input type="password" name="password" maxlength="20" /> (6-20 位)</p>
 		<p>电子邮件：<input type="text" name="email" /></p>
-		<p>性别：<label><input type="radio" name="sex" value="1" checked="checked" />男</label> <label><input type="radio" name="sex" value="0" />女</label></p>
+		<p>性别：<label><input type="radio" name="sex" value="0" checked="checked" />男</label> <label><input type="radio" name="sex" value="1" />女</label></p>
 		<p>密码问题：<input type="text" name="question" /> 答案：<input type="text" name="answer" /></p>
 		<p>真实姓名：<input type="text" name="truename" /></p>
 		<p>主页：<input type="text" name="homepage" /> QQ：<input type="text" name="qq" /> MSN：<input type="text" name="msn" /></p>

@@ -109,6 +109,28 @@ namespace Galraria.Tests
 		}
 
 		[Fact]
+		public void AReplysAttachmentIsTiedToItAndGoesWhenTheBinRemovesIt()
+		{
+			using var author = forum.NewMember("ap_ivy");
+			int topic = ForumServer.NewTopicId(ForumServer.PostTopic(author, "回帖带附件的主题", "主题内容"));
+			using var replier = forum.NewMember("ap_jon");
+			replier.DefaultRequestHeaders.Referrer = new Uri(forum.BaseUrl + "topic_addreply.aspx?topicid=" + topic);
+			string done = ForumServer.PostFile(replier, "attach_upload.aspx?boardid=2", ForumServer.Hidden(ForumServer.Get(replier, "attach_upload.aspx?boardid=2")), "upfile", "ap_reply.gif", Pixel, "image/gif");
+			var uploaded = Regex.Match(done, "\\[uploadimage\\](\\d+),([^\\[]+)\\[");
+			string file = "uploadfiles/" + uploaded.Groups[2].Value;
+			Assert.Equal(System.Net.HttpStatusCode.OK, replier.GetAsync(file).Result.StatusCode);
+			var reply = ForumServer.Hidden(ForumServer.Get(replier, "topic_addreply.aspx?topicid=" + topic));
+			reply["body"] = "带附件的回帖";
+			reply["attachids"] = uploaded.Groups[1].Value + ",";
+			Assert.Contains("您已成功发表了回帖", ForumServer.Post(replier, "topic_addreply.aspx?topicid=" + topic, reply));
+
+			using var admin = forum.NewConsoleAdmin();
+			Confirm(admin, Search(admin, "", "带附件的回帖"));
+			Assert.Contains("1篇回帖及1个相关个附件被彻底删除", ForumServer.PostBack(admin, "admin/admin_reply.aspx", "primarykey", Recycled(admin, "带附件的回帖"), "operate", "remove"));
+			Assert.Equal(System.Net.HttpStatusCode.NotFound, replier.GetAsync(file).Result.StatusCode);
+		}
+
+		[Fact]
 		public void AttachmentsAreFilteredAndDeletedWithTheirFiles()
 		{
 			using var member = forum.NewMember("ap_dan");

@@ -99,10 +99,10 @@ namespace Galraria.Tests
 			Assert.Contains("您要新建的标签已存在！", Label(admin, "new_label", "as_notice", "x"));
 			Assert.DoesNotContain("as_evil", ForumServer.Get(admin, "admin/admin_template_custom_label.aspx"));
 			string id = Regex.Match(ForumServer.Get(admin, "admin/admin_template_custom_label.aspx"), "label_id=(\\d+)\">\\{\\$as_notice\\}").Groups[1].Value;
-			Assert.Contains("编辑标签成功！", Label(admin, "edit_label", "as_notice", "<b>Welcome</b>", id));
+			Assert.Contains("编辑标签成功！", Label(admin, "edit_label", "as_notice", "<b>欢迎光临</b>", id));
 
 			// a template file that uses it; the label's page lists the file and keeps the label
-			var file = new Dictionary<string, string> { { "tpl_content", "<p>{$as_notice}</p>" } };
+			var file = new Dictionary<string, string> { { "tpl_content", "<%@ Page Language=\"C#\" %>\n<p>公告：{$as_notice}</p>" } };
 			Assert.Contains("模板文件修改失败。", ForumServer.Post(admin, "admin/admin_template.aspx?do_action=edit_tpl&tpl_name=default&tpl_file_name=../x.html", file));
 			Assert.Contains("模板文件修改成功。", ForumServer.Post(admin, "admin/admin_template.aspx?do_action=edit_tpl&tpl_name=default&tpl_file_name=as_notice.html", file));
 			Assert.Contains(">as_notice.html</a>", ForumServer.Get(admin, "admin/admin_template.aspx?do_action=list_tpl&tpl_name=default"));
@@ -111,7 +111,7 @@ namespace Galraria.Tests
 			Assert.Contains("已被模板文件引用", ForumServer.Post(admin, "admin/admin_template_custom_label.aspx?do_action=delete_selected_tpl", delete));
 
 			Assert.Contains("所有操作已成功完成！", ForumServer.Get(admin, "admin/admin_template.aspx?do_action=rebuild_all_tpl&tpl_name=default"));
-			Assert.Equal("<p><b>Welcome</b></p>", File.ReadAllText(Path.Combine(forum.WebRoot, "templates", "default", "aspx", "as_notice.aspx")));
+			Assert.Contains("<p>公告：<b>欢迎光临</b></p>", ForumServer.Get(admin, "templates/default/aspx/as_notice.aspx"));
 			Assert.Contains("无法删除所有的模板！", ForumServer.Post(admin, "admin/admin_template.aspx?do_action=delete_selected_tpl", new Dictionary<string, string> { { "tpl_list", "default" } }));
 
 			Assert.Contains("模板文件修改成功。", ForumServer.Post(admin, "admin/admin_template.aspx?do_action=edit_tpl&tpl_name=default&tpl_file_name=as_notice.html",

@@ -59,9 +59,11 @@ namespace Galraria.Tests
 			string all = ForumServer.Get(client, "leftbar.aspx");
 			Assert.Contains("id=\"board1\"", all);
 			Assert.Contains("id=\"board2\"", all);
-			string asked = ForumServer.Get(client, "leftbar.aspx?boards=2");
+			string asked = ForumServer.Get(client, "leftbar.aspx?boards=2,3");
 			Assert.Contains("id=\"board2\"", asked);
+			Assert.Contains("id=\"board3\"", asked);
 			Assert.DoesNotContain("id=\"board1\"", asked);
+			Assert.Contains("参数错误, 请返回。", ForumServer.Get(client, "leftbar.aspx?boards=x"));
 
 			Assert.Contains("{level:1, id:2, pid:1, name:'综合讨论区'", ForumServer.Get(client, "bbstree.aspx"));
 		}

@@ -152,6 +152,23 @@ namespace Galraria.Tests
 		}
 
 		[Fact]
+		public void SexChosenAtRegistrationShowsOnTheProfileTheFriendListAndTheConsole()
+		{
+			using var friend = forum.NewMember("sx_pal");
+			using var admin = forum.NewConsoleAdmin();
+			foreach (var (name, sex) in new[] { ("sx_man", "男"), ("sx_woman", "女") })
+			{
+				using var member = forum.NewClient();
+				string value = System.Text.RegularExpressions.Regex.Match(ForumServer.Get(member, "user_reg.aspx?apply=true"), "name=\"sex\" value=\"(\\d)\"[^>]*/>" + sex).Groups[1].Value;
+				ForumServer.Post(member, "user_reg.aspx", Form("IsAllow", "1", "name", name, "password", "secret12", "email", name + "@example.com", "sex", value));
+				Assert.Contains("性别</th><td>" + sex + "<", ForumServer.Get(member, "user_info.aspx?name=" + name));
+				ForumServer.Get(friend, "additem.aspx?item=friend&name=" + name);
+				Assert.Matches(">" + name + "</a>.*\\n\\s*<td>" + sex + "</td>", ForumServer.Get(friend, "user_friend.aspx"));
+				Assert.Contains(">" + name + "</a></td><td><span id=\"list_ctl01_sex_0\">" + sex + "<", ForumServer.Get(admin, "admin/admin_user_search.aspx?action=search&name=" + name));
+			}
+		}
+
+		[Fact]
 		public void AvatarIsChosenFromTheSetOrUploaded()
 		{
 			using var client = forum.NewClient();

@@ -34,7 +34,6 @@ namespace Galraria.Utils
 		/// <summary>必须是整数, 否则提示参数错误</summary>
 		Int = 1,
 		IsInt = Int,
-		UnInt = Int,
 		Number = Int,
 		Num = Int,
 		Numeric = Int,
@@ -47,7 +46,9 @@ namespace Galraria.Utils
 		RegExp = 4,
 		Regex = RegExp,
 		/// <summary>只含字母、数字、下划线与逗号 (操作名, 编号列表)</summary>
-		SuperNumberList = 5
+		SuperNumberList = 5,
+		/// <summary>以逗号分隔的整数列表, 否则提示参数错误</summary>
+		UnInt = 6
 	}
 
 	/// <summary>

@@ -64,6 +64,10 @@ namespace Galraria.Utils
 					return Text.HtmlEncode(value);
 				case CheckGetEnum.RegExp:
 					return Regex.Replace(value, @"[^\w ,]", string.Empty);
+				case CheckGetEnum.UnInt:
+					if (value.Length > 0 && !Text.IsNumberList(value))
+						Galraria.bbs.Handlers.UtilityHandler.Prompt("参数错误, 请返回。");
+					return value;
 				case CheckGetEnum.SuperNumberList:
 					if (!Regex.IsMatch(value, @"^[\w,]*$"))
 						Galraria.bbs.Handlers.UtilityHandler.Prompt("参数错误, 请返回。");

@@ -61,7 +61,7 @@ namespace Galraria.Utils
 
 		public static bool IsNumberList(string text)
 		{
-			return text != null && Regex.IsMatch(text, @"^\d+(\s*,\s*\d+)*$");
+			return text != null && Regex.IsMatch(text, @"^-?\d+(\s*,\s*-?\d+)*$");
 		}
 
 		public static int Len(string text)

@@ -157,7 +157,7 @@ namespace Galraria.bbs.UI.Admin
 					
 
 					//从默认档编译模板到缓存目录。
-					SimpleAspNetTemplateConvert.ToCSharp(htmlTplPath, aspxTplPath, System.Text.Encoding.GetEncoding("gb2312"));			
+					SimpleAspNetTemplateConvert.ToCSharp(htmlTplPath, aspxTplPath, Request.ContentEncoding);			
 				}
 			}
 
