@@ -6,10 +6,10 @@ using Mono.Data.Sqlite;
 
 namespace SqlServerStandIn
 {
-	/// <summary>Dates are kept as 'yyyy-MM-dd HH:mm:ss' text.</summary>
+	/// <summary>Dates are kept as 'yyyy-MM-dd HH:mm:ss.fff' text, with SQL Server's milliseconds.</summary>
 	internal static class Dates
 	{
-		public const string Format = "yyyy-MM-dd HH:mm:ss";
+		public const string Format = "yyyy-MM-dd HH:mm:ss.fff";
 		static readonly string[] Iso = { "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm:ss.FFFFFFF", "yyyy-MM-dd", "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ss.FFFFFFF", "yyyy-MM-dd HH:mm" };
 
 		public static DateTime? Parse(object value)
@@ -174,7 +174,7 @@ namespace SqlServerStandIn
 					{
 						case 10: s = d.Value.ToString("MM-dd-yy", CultureInfo.InvariantCulture); break;
 						case 23: s = d.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); break;
-						default: s = d.Value.ToString(Dates.Format, CultureInfo.InvariantCulture); break;
+						default: s = d.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); break;
 					}
 				}
 			}

@@ -74,7 +74,7 @@ namespace SqlServerStandIn
 				throw new InvalidOperationException("The connection is not open.");
 		}
 
-		// Values as the SQLite file keeps them: dates as 'yyyy-MM-dd HH:mm:ss', bit as 1/0.
+		// Values as the SQLite file keeps them: dates as 'yyyy-MM-dd HH:mm:ss.fff', bit as 1/0.
 		static object Value(SqlServerStandInParameter p)
 		{
 			object v = p.Value;

@@ -14,7 +14,7 @@ namespace SqlServerStandIn
 {
 	public sealed class SqlServerStandInDataReader : DbDataReader
 	{
-		static readonly Regex DateText = new Regex(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$");
+		static readonly Regex DateText = new Regex(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d(\.\d+)?$");
 
 		class Result
 		{

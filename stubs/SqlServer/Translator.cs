@@ -429,6 +429,7 @@ namespace SqlServerStandIn
 		static Part Level(List<Token> s, int start, int end)
 		{
 			List<Piece> pieces = new List<Piece>();
+			HashSet<int> named = new HashSet<int>();
 			string limit = null;
 			for (int i = start; i < end; i++)
 			{
@@ -461,6 +462,16 @@ namespace SqlServerStandIn
 							}
 						}
 						i = j - 1;
+						// SQLite names a plain column of the select list as its table declares it, SQL Server as the query writes it
+						int listEnd = j;
+						for (int depth = 0; listEnd < end && !(depth == 0 && (s[listEnd].Is("from") || s[listEnd].Is("into") || s[listEnd].Is("where") || s[listEnd].Is("union") || s[listEnd].Is("order") || s[listEnd].Is("group"))); listEnd++)
+							depth += s[listEnd].Is("(") ? 1 : s[listEnd].Is(")") ? -1 : 0;
+						foreach (int[] r in Args(s, j, listEnd))
+						{
+							int n = r[1] - r[0], last = r[1] - 1;
+							if ((n == 1 || (n == 3 && s[r[0] + 1].Is("."))) && (s[last].Kind == Kind.Quoted || (s[last].Kind == Kind.Word && !s[last].Text.StartsWith("@") && !s[last].Is("null"))))
+								named.Add(last);
+						}
 						continue;
 					}
 					if (w == "clustered" || w == "nonclustered")
@@ -526,6 +537,8 @@ namespace SqlServerStandIn
 				}
 				else if (t.Is("+"))
 					p.Plus = true;
+				if (named.Contains(i))
+					p.Text += " as \"" + t.Text.Replace("\"", "\"\"") + "\"";
 				pieces.Add(p);
 			}
 			Part part = new Part();
@@ -561,7 +574,7 @@ namespace SqlServerStandIn
 			switch (name)
 			{
 				case "getdate":
-					return new Part { Text = "datetime('now','localtime')" };
+					return new Part { Text = "strftime('%Y-%m-%d %H:%M:%f','now','localtime')" };
 				case "scope_identity":
 					return new Part { Text = "last_insert_rowid()" };
 				case "isnull":

@@ -34,6 +34,20 @@ namespace Galraria.Tests
 		}
 
 		[Fact]
+		public void TopicsPostedInTheSameSecondAreEachOnOneArchiverPage()
+		{
+			var members = Enumerable.Range(1, 30).Select(i => forum.NewMember("arc_fast" + i)).ToList();
+			var posted = members.Select(m => ForumServer.NewTopicId(ForumServer.PostTopic(m, "快速主题", "快速发表的内容"))).ToList();
+			members.ForEach(m => m.Dispose());
+			using var guest = forum.NewClient();
+			var listed = new[] { 1, 2 }.SelectMany(page => Xml(guest, "archiver/xml/board.aspx?boardid=2&page=" + page).Descendants("topic").Select(t => int.Parse(t.Element("id").Value))).ToList();
+			Assert.All(posted, id => Assert.Single(listed, l => l == id));
+			// the forum's pages show the times as before, to the minute
+			Assert.Matches("id=\"topic" + posted[29] + "\">(?:.|\\n)*?<td class=\"last\">\\d+/\\d+/\\d{4} \\d+:\\d\\d [^<]*</td>", ForumServer.Get(guest, "board.aspx?boardid=2"));
+			Assert.Matches("<span class=\"time\">\\d+/\\d+/\\d{4} \\d+:\\d\\d</span>", ForumServer.Get(guest, "topic.aspx?topicid=" + posted[29]));
+		}
+
+		[Fact]
 		public void BoardsTopicsRepliesAndFeedShowWhatMembersPosted()
 		{
 			using var amy = forum.NewMember("arc_amy");

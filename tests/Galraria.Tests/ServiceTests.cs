@@ -50,7 +50,9 @@ namespace Galraria.Tests
 			Assert.Contains("用户名“svc_sam”已被注册", Api(client, "checkname", "svc_sam"));
 			Assert.Contains("电子邮件“sam@example.com”已被使用", Api(client, "reguser", "svc_sid", "<password>secret12</password><email>sam@example.com</email><question>q</question><answer>a</answer>"));
 			Assert.Contains("密码应为6-20位", Api(client, "reguser", "svc_sid", "<password>123</password><question>q</question><answer>a</answer>"));
-			Assert.Contains("<email>sam@example.com</email>", Api(client, "getinfo", "svc_sam"));
+			string info = Api(client, "getinfo", "svc_sam");
+			Assert.Contains("<email>sam@example.com</email>", info);
+			Assert.Contains("<username>svc_sam</username>", info);
 			Assert.Contains("登录失败，密码不正确", Api(client, "login", "svc_sam", "<password>wrong</password>"));
 			Assert.Contains("登录成功", Api(client, "login", "svc_sam", "<password>secret12</password>"));
 			Assert.Contains("<b class=\"username\">svc_sam</b>", ForumServer.Get(client, "index.aspx"));
