@@ -23,28 +23,19 @@ namespace Galraria.Tests
 			return int.Parse(Regex.Match(html, "topicid=(\\d+)\">" + Regex.Escape(title) + "<").Groups[1].Value);
 		}
 
-		static int Count(string html, string board, string cell)
-		{
-			return int.Parse(Regex.Match(html, "id=\"board" + board + "\">(?:.|\\n)*?<td class=\"" + cell + "\">(\\d+)</td>").Groups[1].Value);
-		}
-
 		[Fact]
 		public void NewTopicShowsInTheBoardAndRaisesTheCounts()
 		{
 			using var client = forum.NewMember("post_ann");
-			string before = ForumServer.Get(client, "index.aspx");
 			Assert.Contains("您已成功发表新的主题", ForumServer.PostTopic(client, "安的主题", "主题的内容"));
-			string board = ForumServer.Get(client, "board.aspx?boardid=2");
-			Assert.Contains(">安的主题</a>", board);
-			// the home page caches its board list for up to about 40 seconds
-			string after = ForumServer.Get(client, "index.aspx");
-			for (int i = 0; i < 30 && Count(after, "2", "topicnum") == Count(before, "2", "topicnum"); i++)
-			{
-				System.Threading.Thread.Sleep(2000);
-				after = ForumServer.Get(client, "index.aspx");
-			}
-			Assert.True(Count(after, "2", "topicnum") > Count(before, "2", "topicnum"));
-			Assert.True(int.Parse(Regex.Match(after, "forum-topics\">(\\d+)<").Groups[1].Value) > int.Parse(Regex.Match(before, "forum-topics\">(\\d+)<").Groups[1].Value));
+			Assert.Contains(">安的主题</a>", ForumServer.Get(client, "board.aspx?boardid=2"));
+			// the home page caches its board list for a while: read it once it shows each new topic as the board's last post
+			string before = ModerationTests.IndexWhen(client, html => ModerationTests.BoardRow(html, 2).Contains(">安的主题</a>"));
+			using var other = forum.NewMember("post_ann2");
+			Assert.Contains("您已成功发表新的主题", ForumServer.PostTopic(other, "安之后的主题", "主题的内容"));
+			string after = ModerationTests.IndexWhen(client, html => ModerationTests.BoardRow(html, 2).Contains(">安之后的主题</a>"));
+			Assert.Equal(ModerationTests.Count(before, 2, "topicnum") + 1, ModerationTests.Count(after, 2, "topicnum"));
+			Assert.Equal(ModerationTests.Stat(before, "forum-topics") + 1, ModerationTests.Stat(after, "forum-topics"));
 		}
 
 		[Fact]

@@ -80,7 +80,7 @@ namespace Galraria.Tests
 		// the home page caches its board list for about 40 seconds: wait until it shows what is awaited.
 		// Members look: the page keeps the board list of whoever built it for 10 seconds, an administrator's
 		// would show the hidden board to guests.
-		static string IndexWhen(HttpClient client, Func<string, bool> shows)
+		internal static string IndexWhen(HttpClient client, Func<string, bool> shows)
 		{
 			string html = ForumServer.Get(client, "index.aspx");
 			for (int i = 0; i < 30 && !shows(html); i++)
@@ -92,17 +92,17 @@ namespace Galraria.Tests
 			return html;
 		}
 
-		static string BoardRow(string index, int board)
+		internal static string BoardRow(string index, int board)
 		{
 			return Regex.Match(index, "id=\"board" + board + "\">(?:.|\\n)*?</tr>").Value;
 		}
 
-		static int Count(string index, int board, string cell)
+		internal static int Count(string index, int board, string cell)
 		{
 			return int.Parse(Regex.Match(BoardRow(index, board), "<td class=\"" + cell + "\">(\\d+)</td>").Groups[1].Value);
 		}
 
-		static int Stat(string index, string name)
+		internal static int Stat(string index, string name)
 		{
 			return int.Parse(Regex.Match(index, name + "\">(\\d+)<").Groups[1].Value);
 		}
