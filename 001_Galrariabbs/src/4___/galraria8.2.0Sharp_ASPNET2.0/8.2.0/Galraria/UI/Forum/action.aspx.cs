@@ -306,6 +306,11 @@ namespace Galraria.bbs.UI.Forum
 				conn.Close();
                 UtilityHandler.Prompt("未指定操作，本页不能直接访问，请返回。");
 			}
+            else if (!user.TheUserIsBoardMaster(admins) && ("go_down" == action || "go_up" == action || "mask" == action || "dismask" == action || "lonemask" == action || "dislonemask" == action))
+            {
+                conn.Close();
+                UtilityHandler.Prompt("你没有权限进行该项操作。");
+            }
             else if ("go_down" == action )
             {
                 if (conn.Provider == DbProviderEnum.Access)
@@ -503,16 +508,17 @@ namespace Galraria.bbs.UI.Forum
 						UtilityHandler.Prompt("论坛没有开放回复投票帖子功能。");
 					
 					User Finduser2 = new User(name,conn);
-                    UserBaseStrategy.UserRole_exp_strategy = null;
-                    UserBaseStrategy.UserRole_exp_strategy = null;
-                    UserBaseStrategy.InitUserRole(conn, (uint)boardid, (uint)Finduser2.RoleId, (uint)Finduser2.UserID, Finduser2.Experience);
-					if(UserBaseStrategy.UserRole_exp_strategy == null ||UserBaseStrategy.UserRole_exp_strategy == null)
+                    groupstrategy AuthorStrategy = new groupstrategy();
+                    AuthorStrategy.UserRole_exp_strategy = null;
+                    AuthorStrategy.UserRole_exp_strategy = null;
+                    AuthorStrategy.InitUserRole(conn, (uint)boardid, (uint)Finduser2.RoleId, (uint)Finduser2.UserID, Finduser2.Experience);
+					if(AuthorStrategy.UserRole_exp_strategy == null ||AuthorStrategy.UserRole_exp_strategy == null)
 					{
 						UtilityHandler.Prompt("无法读取用户角色设置，请登录后台用户组管理设置。");
 					}
 					SaveVote(UserBaseStrategy, topicid);
 
-                    Galraria.bbs.Handlers.UserHandler.CalculateExtExperience(Galraria.bbs.Kernel.Action.Vote, Finduser2, conn, UserBaseStrategy);
+                    Galraria.bbs.Handlers.UserHandler.CalculateExtExperience(Galraria.bbs.Kernel.Action.Vote, Finduser2, conn, AuthorStrategy);
 					break;
 				default:
                     Galraria.bbs.Handlers.groupstrategy UserRoleStrategy = new groupstrategy();
