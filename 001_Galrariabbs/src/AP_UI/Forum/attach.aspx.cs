@@ -66,7 +66,7 @@ namespace Galraria.bbs.UI.Forum
             }
 
             string authorname = "", authorboard = "";
-            if (user.UserID != 0)
+            //所有用户（含游客）均需核查主题经验与版块查看权限
             {
                 //取得帖子发表的版块ID，以提取版块管理员权限
                 sql = "select " + Fetch.TablePrefix + "topic.boardid as bboardid," + Fetch.TablePrefix + "topic.PostUserName, " + Fetch.TablePrefix + "topic.limitexp, " + Fetch.TablePrefix + "board.browserequire from " + Fetch.TablePrefix + "topic, " + Fetch.TablePrefix + "board where " + Fetch.TablePrefix + "topic.topicid=" + tid + " and " + Fetch.TablePrefix + "topic.boardid=" + Fetch.TablePrefix + "board.boardid";
@@ -75,14 +75,14 @@ namespace Galraria.bbs.UI.Forum
                 if (dr.Read())
                 {
                     authorname = dr["PostUserName"].ToString();
-                    if (user.Name.ToLower() == authorname.ToLower())
+                    if (user.UserID != 0 && user.Name.ToLower() == authorname.ToLower())
                     {
                         isfelf = true;
                     }
                     authorboard = dr["bboardid"].ToString();
 
                     // 判断是否是有管理权限可以直接下载.
-                    isboardmast = user.TheUserIsBoardMaster(authorname);
+                    isboardmast = user.UserID != 0 && user.TheUserIsBoardMaster(authorname);
                     #region 
                     int l = Math.Max(0, user.Experience); //用户经验
 
