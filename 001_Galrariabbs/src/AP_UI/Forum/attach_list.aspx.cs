@@ -99,15 +99,15 @@ namespace Galraria.bbs.UI.Forum
             }
             if (this.Get("newstyle") != string.Empty)
             {
-                this._TplPager.Url = Text.JoinString(new string[] { "attach_list.aspx?page={p}&amp;uploader=", base.Server.UrlEncode(s), "&amp;BoardJumpList=", this.BoardJumpList, "&amp;filter=", this.filter, "&amp;column=", this.column, "&amp;sort=", this.sort });
+                this._TplPager.Url = Text.JoinString(new string[] { "attach_list.aspx?page={p}&amp;uploader=", base.Server.UrlEncode(s), "&amp;BoardJumpList=", base.Server.UrlEncode(this.BoardJumpList), "&amp;filter=", base.Server.UrlEncode(this.filter), "&amp;column=", base.Server.UrlEncode(this.column), "&amp;sort=", base.Server.UrlEncode(this.sort) });
             }
             if ((this.Get("style") != string.Empty) || (this.Post("style") != string.Empty))
             {
-                this._TplPager.Url = Text.JoinString(new string[] { "attach_list.aspx?page={p}&amp;uploader=", base.Server.UrlEncode(s), "&amp;style=new_style", "&amp;BoardJumpList=", this.BoardJumpList, "&amp;filter=", this.filter, "&amp;column=", this.column, "&amp;sort=", this.sort });
+                this._TplPager.Url = Text.JoinString(new string[] { "attach_list.aspx?page={p}&amp;uploader=", base.Server.UrlEncode(s), "&amp;style=new_style", "&amp;BoardJumpList=", base.Server.UrlEncode(this.BoardJumpList), "&amp;filter=", base.Server.UrlEncode(this.filter), "&amp;column=", base.Server.UrlEncode(this.column), "&amp;sort=", base.Server.UrlEncode(this.sort) });
             }
             if ((this.Get("style") == string.Empty) && (this.Get("newstyle") == string.Empty))
             {
-                this._TplPager.Url = Text.JoinString(new string[] { "attach_list.aspx?page={p}&amp;uploader=", base.Server.UrlEncode(s), "&amp;BoardJumpList=", this.BoardJumpList, "&amp;filter=", this.filter, "&amp;column=", this.column, "&amp;sort=", this.sort });
+                this._TplPager.Url = Text.JoinString(new string[] { "attach_list.aspx?page={p}&amp;uploader=", base.Server.UrlEncode(s), "&amp;BoardJumpList=", base.Server.UrlEncode(this.BoardJumpList), "&amp;filter=", base.Server.UrlEncode(this.filter), "&amp;column=", base.Server.UrlEncode(this.column), "&amp;sort=", base.Server.UrlEncode(this.sort) });
             }
             this.Finish();
         }
