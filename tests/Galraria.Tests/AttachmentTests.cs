@@ -48,6 +48,8 @@ namespace Galraria.Tests
 			Assert.Equal("attachment body", download.Content.ReadAsStringAsync().Result);
 			Assert.Contains("notes.txt", download.Content.Headers.ContentDisposition.ToString());
 			Assert.Contains("<td class=\"downs\">1</td>", ForumServer.Get(client, "attach_list.aspx?uploader=att_amy"));
+			// the editor's script gets the file's name as a string: a quote in it is escaped
+			Assert.Contains(",it\\'s.txt,", Upload(client, "it's.txt", Encoding.ASCII.GetBytes("quoted")));
 		}
 
 		[Fact]

@@ -182,9 +182,9 @@ namespace Galraria.bbs.UI.Forum
                 sb.Append(" if (f.hasimg) f.hasimg.checked = true;\r\n");
                 #region 
                 sb.Append(" if (parent.Galraria_Composition.document.selection)\r\n");
-                sb.AppendFormat("parent.Galraria_Composition.document.selection.createRange().pasteHTML('<br />[uploadimage]{0},{1}[/uploadimage]<br />');", attachment.AttachId, attachment.AttachPath);
+                sb.AppendFormat("parent.Galraria_Composition.document.selection.createRange().pasteHTML('<br />[uploadimage]{0},{1}[/uploadimage]<br />');", attachment.AttachId, JavaScriptEncode(attachment.AttachPath));
                 sb.Append(" else if(parent.Galraria_Composition.window.getSelection)\r\n");
-                sb.AppendFormat("parent.Galraria_Composition.window.getSelection().createRange().pasteHTML('<br />[uploadimage]{0},{1}[/uploadimage]<br />');", attachment.AttachId, attachment.AttachPath);
+                sb.AppendFormat("parent.Galraria_Composition.document.execCommand('insertHTML', false, '<br />[uploadimage]{0},{1}[/uploadimage]<br />');", attachment.AttachId, JavaScriptEncode(attachment.AttachPath));
                 #endregion
             }
             else
@@ -208,15 +208,15 @@ namespace Galraria.bbs.UI.Forum
                         sb.Append(" if (parent.Galraria_Composition.document.selection)\r\n");
                         sb.AppendFormat("parent.Galraria_Composition.document.selection.createRange().pasteHTML('<br />[flash=150,150]attach.aspx?attachid={0}[/flash]<br />');", attachment.AttachId, attachment.AttachPath);
                         sb.Append(" else if(parent.Galraria_Composition.window.getSelection)\r\n");
-                        sb.AppendFormat("parent.Galraria_Composition.window.getSelection().createRange().pasteHTML('<br />[flash]{0},{1}[/flash]<br />');", attachment.AttachId, attachment.AttachPath);
+                        sb.AppendFormat("parent.Galraria_Composition.document.execCommand('insertHTML', false, '<br />[flash]{0},{1}[/flash]<br />');", attachment.AttachId, JavaScriptEncode(attachment.AttachPath));
                         #endregion
                         break;
                 }
                 #region uploadfile  插入dvbbscode，无类型判断
                 sb.Append(" if (parent.Galraria_Composition.document.selection)\r\n");
-                sb.AppendFormat("parent.Galraria_Composition.document.selection.createRange().pasteHTML('<br />[uploadfile]{0},{1},{2}kb[/uploadfile]<br />');", attachment.AttachId, attachment.AttachName, (attachment.AttachSize / 1024d).ToString("f1"));
+                sb.AppendFormat("parent.Galraria_Composition.document.selection.createRange().pasteHTML('<br />[uploadfile]{0},{1},{2}kb[/uploadfile]<br />');", attachment.AttachId, JavaScriptEncode(attachment.AttachName), (attachment.AttachSize / 1024d).ToString("f1"));
                 sb.Append(" else if(parent.Galraria_Composition.window.getSelection)\r\n");
-                sb.AppendFormat("parent.Galraria_Composition.window.getSelection().createRange().pasteHTML('<br />[uploadfile]{0},{1},{2}kb[/uploadfile]<br />');", attachment.AttachId, attachment.AttachName, (attachment.AttachSize / 1024d).ToString("f1"));
+                sb.AppendFormat("parent.Galraria_Composition.document.execCommand('insertHTML', false, '<br />[uploadfile]{0},{1},{2}kb[/uploadfile]<br />');", attachment.AttachId, JavaScriptEncode(attachment.AttachName), (attachment.AttachSize / 1024d).ToString("f1"));
                 #endregion
             }
             sb.Append("\r\n//-->\r\n");
