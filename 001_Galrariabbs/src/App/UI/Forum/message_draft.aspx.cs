@@ -61,11 +61,11 @@ namespace Galraria.bbs.UI.Forum
 			}
 			if (Post("submit") != string.Empty && Post("submit") == "丢　弃")
 			{
-				conn.Execute("update " + Fetch.TablePrefix + "message set delS=1 where id in ("+ str+")");
+				conn.Execute("update " + Fetch.TablePrefix + "message set delS=1 where id in ("+ str+") and sender='" + SqlEncode(user.Name) + "'");
 			}
 			if (Post("submit") == "发　送"&&string.Empty!=Post("submit"))
 			{
-				conn.Execute("update " + Fetch.TablePrefix + "message set issend=1 where id in ("+ str+")");
+				conn.Execute("update " + Fetch.TablePrefix + "message set issend=1 where id in ("+ str+") and sender='" + SqlEncode(user.Name) + "'");
 			}
 		}
 		private void Page_Load(object sender, System.EventArgs e)
