@@ -102,8 +102,8 @@ namespace Galraria.bbs.UI.Forum
             }
             finally{
 
-                userinfo["userwidth"] = userinfo["userwidth"] == null || int.Parse(userinfo["userwidth"].ToString())==0 ? "32" : userinfo["userwidth"].ToString();
-                userinfo["userheight"] = userinfo["userheight"] == null || int.Parse(userinfo["userheight"].ToString())==0 ? "32" : userinfo["userheight"].ToString();
+                userinfo["userwidth"] = userinfo["userwidth"] == null || userinfo["userwidth"] is DBNull || int.Parse(userinfo["userwidth"].ToString())==0 ? "32" : userinfo["userwidth"].ToString();
+                userinfo["userheight"] = userinfo["userheight"] == null || userinfo["userheight"] is DBNull || int.Parse(userinfo["userheight"].ToString())==0 ? "32" : userinfo["userheight"].ToString();
             }
             FormStr[3]="<img src=\""+TextEncode(face)+"\" width=\""+userinfo["userwidth"] +"\" height=\""+userinfo["userheight"] +"\" onerror=\"this.src='templates/"+CurrentTemplateName+"/skins/"+CurrentSkinName+"/userface/noface.gif';\">";
             Role role=Handlers.UserHandler.GetRole((int)userinfo["roleid"],(int)userinfo["experience"],conn);
