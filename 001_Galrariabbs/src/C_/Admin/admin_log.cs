@@ -69,7 +69,7 @@ namespace Galraria.bbs.UI.Admin
 				}
 				pager.SetItem("keyword", keyValue);
 				keyword.Value = keyValue;
-				pager.Url = Text.JoinString("admin_log.aspx?page={p}&amp;BoardID=",BoardID,"&amp;LogType=",LogType,"&amp;KeyType=",KeyType);
+				pager.Url = Text.JoinString("admin_log.aspx?page={p}&amp;BoardID=",BoardID,"&amp;LogType=",LogType,"&amp;KeyType=",KeyType,"&amp;keyword=",Server.UrlEncode(keyValue));
 			}
 			if(_sqlFilter != string.Empty)
 				_sqlFilter = " where " + _sqlFilter;
@@ -84,7 +84,7 @@ namespace Galraria.bbs.UI.Admin
 			string sql = "select top " + pager.Per + " l_id, l_username, [l_content], l_addtime, l_ip,l_page, l_url from " + Fetch.TablePrefix + "log " + _sqlFilter;
 			if(pager.CurrentPage>1)
 			{
-				sql += (_sqlFilter == null?" where "  : " and ") +  " l_id < (select min(l_id) from (select top " + pager.PreviousRecords + " l_id from " + Fetch.TablePrefix + "log order by l_id desc) as Previous) ";
+				sql += (_sqlFilter == null?" where "  : " and ") +  " l_id < (select min(l_id) from (select top " + pager.PreviousRecords + " l_id from " + Fetch.TablePrefix + "log " + _sqlFilter + " order by l_id desc) as Previous) ";
 			}
 			
 			sql += " order by l_id desc";
