@@ -24,7 +24,7 @@ namespace Galraria.bbs.UI.Admin
 				XmlDocument doc=new XmlDocument();
 				doc.Load(_filePath);
 				XmlNode node;
-				node=doc.GetElementsByTagName("item").Item(int.Parse(Get("item")));
+				node=doc.GetElementsByTagName("Item").Item(int.Parse(Get("item")));
 				doc.DocumentElement.RemoveChild(node);
 				doc.Save(_filePath);
 			}
