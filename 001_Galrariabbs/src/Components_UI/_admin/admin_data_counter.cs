@@ -77,10 +77,10 @@ namespace Galraria.bbs.UI.Admin
                     break;
                 case 2:
                     int n = (int)d.DayOfWeek;
-                    _sql[0] = string.Format(sql, "d", conn.DbDateVar(d.AddDays(-3 * 7).ToString())) + "between 0 and 7";
-                    _sql[1] = string.Format(sql, "d", conn.DbDateVar(d.AddDays(-2 * 7).ToString())) + "between 0 and 7";
-                    _sql[2] = string.Format(sql, "d", conn.DbDateVar(d.AddDays(-1 * 7).ToString())) + "between 0 and 7";
-                    _sql[3] = string.Format(sql, "d", conn.DbDateFunc) + "between 0 and " + (n + 1);
+                    _sql[0] = string.Format(sql, "d", conn.DbDateFunc) + "between " + (n + 15) + " and " + (n + 21);
+                    _sql[1] = string.Format(sql, "d", conn.DbDateFunc) + "between " + (n + 8) + " and " + (n + 14);
+                    _sql[2] = string.Format(sql, "d", conn.DbDateFunc) + "between " + (n + 1) + " and " + (n + 7);
+                    _sql[3] = string.Format(sql, "d", conn.DbDateFunc) + "between 0 and " + n;
                     break;
                 case 3:
                     _sql[0] = string.Format(sql, "m", conn.DbDateFunc) + "=3";
