@@ -55,7 +55,7 @@ namespace Galraria.bbs.UI.Admin
                 }
                 else if (conn.Provider == DbProviderEnum.OleDb)
                 {
-                    conn.Execute("UPDATE " + Fetch.TablePrefix + "board SET TodayNum =(SELECT COUNT(*) FROM " + Property.CurrentPostTable + " WHERE (Format('yyyy-mm-dd', DateAndTime) = Format('yyyy-mm-dd', Now())) AND (LockTopic = 0) AND (Boardid = " + dt.Rows[i]["boardid"] + ")) WHERE (boardid = " + dt.Rows[i]["boardid"] + ")");
+                    conn.Execute("UPDATE " + Fetch.TablePrefix + "board SET TodayNum =(SELECT COUNT(*) FROM " + Property.CurrentPostTable + " WHERE (Format(DateAndTime, 'yyyy-mm-dd') = Format(Now(), 'yyyy-mm-dd')) AND (LockTopic = 0) AND (Boardid = " + dt.Rows[i]["boardid"] + ")) WHERE (boardid = " + dt.Rows[i]["boardid"] + ")");
                 }
             }
             int todaytopics = (int)conn.GetScalar("SELECT count(*) FROM " + Property.CurrentPostTable + " WHERE (" + conn.DbDateDiff("d", conn.DbDateFunc, "DateAndTime") + " = 0) and locktopic=0");
