@@ -560,7 +560,8 @@ namespace Galraria.bbs.Entity
 				AnnouncementInfo temp = new AnnouncementInfo();
 				while (reader.Read())
 				{
-					if (1 == reader.Depth && reader.IsStartElement())
+					if (2 == reader.Depth && reader.IsStartElement())
+					{
 						if ("Id" == reader.Name)
 							temp.SetAnnouncementId(uint.Parse(reader.ReadString()));
 						else if ("Title" == reader.Name)
@@ -569,6 +570,9 @@ namespace Galraria.bbs.Entity
 							temp.AddTime = DateTime.Parse(reader.ReadString());
 						else if ("BackgroundMusic" == reader.Name)
 							temp.BackgroundMusic = reader.ReadString();
+					}
+					else if (1 == reader.Depth && XmlNodeType.EndElement == reader.NodeType)
+						break;
 				}
 				if (temp != null)
 					ForumCaching.Insert(cachekey, temp, new CacheDependency(AnnouncementInfoFileMapPath), DateTime.Now.AddSeconds(10.1));
@@ -758,7 +762,7 @@ namespace Galraria.bbs.Entity
 		{
 			if (adsid == 0)
 				return null;
-			string cachekey = "AdsSetting::Instance::SettingId-" + adsid.ToString();
+			string cachekey = "AdsSetting::Instance::File-" + cachefilepath + "::SettingId-" + adsid.ToString();
 			object o = ForumCaching.Get(cachekey);
 			if (o != null && o is AdsSetting)
 			{
@@ -1308,7 +1312,7 @@ namespace Galraria.bbs.Entity
 		{
 			//生成一项板块的缓存文件，格式新建。
 			string cachefilepath="files/localfiles/forum_ads_"+boardid+".xml";
-			return CommonRebuildCacheFile(conn, Fetch.MapPath(cachefilepath), Fetch.TablePrefix + "board_ads", " and boardid="+boardid);
+			return CommonRebuildCacheFile(conn, cachefilepath, Fetch.TablePrefix + "board_ads", " and boardid="+boardid);
 		}
 		public static bool RebuildAdsSettingCacheFile(Connection conn)
 		{
