@@ -230,7 +230,7 @@ namespace Galraria.bbs.Entity
 			string postTable = table.ToString();
 			string author = AllowHiddenNamePost == 0 ? _author : "匿名";
 			conn.Execute("insert into " + postTable + " (isanonymous, boardid, RootID, ParentID, Body, UserName, PostUserID, ip, usingtag, isformat) values (" + AllowHiddenNamePost + ", " + _boardid + ", " + _topicid + ", " + _topicid + ", '" + Text.SqlEncode(_content) + "', '" + Text.SqlEncode(_author) + "', " + _authorid + ", '" + Text.SqlEncode(Fetch.UserIp) + "', " + UsingTag + ", " + (_formatContent ? "1" : "0") + ")");
-			_replyid = (int)conn.GetScalar("select max(AnnounceID) from " + postTable);
+			_replyid = (int)conn.GetScalar("select max(AnnounceID) from " + postTable + " where RootID=" + _topicid + " and PostUserID=" + _authorid);
 			conn.Execute("update " + Fetch.TablePrefix + "topic set child=child+1, lastposttime=" + conn.DbDateFunc + ", lastreplyuser='" + Text.SqlEncode(author) + "' where topicid=" + _topicid);
 			string title = Text.Left(Convert.ToString(conn.GetScalar("select title from " + Fetch.TablePrefix + "topic where topicid=" + _topicid)), 26, false);
 			conn.Execute("update " + Fetch.TablePrefix + "board set todaynum=(CASE WHEN " + conn.DbDateDiff("d", "lasttopictime", conn.DbDateFunc) + "<>0 THEN 1 ELSE todaynum+1 END), postnum=postnum+1, lasttopicid=" + _topicid + ", lasttopictitle='" + Text.SqlEncode(title) + "', lasttopicuser='" + Text.SqlEncode(author) + "', lasttopictime=" + conn.DbDateFunc + " where boardid=" + _boardid);
