@@ -77,7 +77,7 @@ namespace Galraria.bbs.Entity
             string text = String.Empty;
             for (int i = 0; i < _settings.Length; i++)
             {
-                if (text == String.Empty)
+                if (i == 0)
                 {
                     text = _settings[i];
                 }
