@@ -116,11 +116,17 @@ namespace Galraria.bbs.Entity
 				mName = name;
 				mJoinTime = joinTime;
 				mPassword = cookie.Values["token2"];
-				mUserID = CookieInt("userid");
-				mRoleId = CookieInt("roleid");
 				mPower = CookieInt("power");
-				mExperience = CookieInt("experience");
-				mMoney = CookieInt("money");
+				using (IDataReader reader = Connection.Current.GetReader("select UserID, UserGroupID, UserEP, UserMoney from " + Fetch.TablePrefix + "user where UserName='" + Text.SqlEncode(name) + "' and isdelete=0"))
+				{
+					if (reader.Read())
+					{
+						mUserID = (int)reader["UserID"];
+						mRoleId = (int)reader["UserGroupID"];
+						mExperience = (int)reader["UserEP"];
+						mMoney = (int)reader["UserMoney"];
+					}
+				}
 				mFace = cookie.Values["face"];
 				mAlbumTotal = CookieInt("albumtotal");
 				mFavAlbumTotal = CookieInt("favalbumtotal");
