@@ -42,7 +42,7 @@ namespace Galraria.bbs.UI.Admin
 
 		private void SavePost()
 		{
-			string boardmaster=(string)conn.GetScalar("select BoardMaster from "+TablePrefix+"board where boardid = "+_boardid);
+			string boardmaster=Convert.ToString(conn.GetScalar("select BoardMaster from "+TablePrefix+"board where boardid = "+_boardid));
 			conn.Execute("update "+TablePrefix+"board set child=child-1 where boardid=(select parentid from "+TablePrefix+"board where boardid="+_boardid+")");
 			conn.Execute("delete from "+TablePrefix+"board where boardid="+_boardid+"");
 			conn.Execute("update "+TablePrefix+"board set parentid=0, parentsortid=0 where parentid="+_boardid+"");
