@@ -60,13 +60,13 @@ namespace Galraria.bbs.UI.Forum
             " b.isgoodpost, b.Title,b.topicid, a.id,a.GroupName,a.AppUserName,AppDate,stats,TopicNum,PostUserName from " + Fetch.TablePrefix + "group_Name  as a," + Fetch.TablePrefix + "group_topic as b  where a.id=b.GroupID " + sqlstr;
             if (this._TplPager.CurrentPage > 1)
             {
-                sql = sql + " and id not in (" +
+                sql = sql + " and b.topicid not in (" +
                     "select top " + this._TplPager.Per * (this._TplPager.CurrentPage - 1) + 
-                    " id from " + Fetch.TablePrefix + "group_Name as a," 
+                    " b.topicid from " + Fetch.TablePrefix + "group_Name as a," 
                     + Fetch.TablePrefix + "group_topic as b  where a.id=b.GroupID " 
-                    + sqlstr +" order by a.id asc) ";
+                    + sqlstr +" order by a.id asc, b.topicid asc) ";
             }
-            sql = sql +" order by a.id";
+            sql = sql +" order by a.id, b.topicid";
             activedata = Connection.Current.GetDataTable(sql);
            
         }
