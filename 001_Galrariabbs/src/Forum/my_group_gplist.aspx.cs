@@ -74,10 +74,10 @@ namespace Galraria.bbs.UI.Forum
             {
 
 
-                CmdText += " and id not in (select top " + _TplPager.Per * (_TplPager.CurrentPage - 1) + " id from " + Fetch.TablePrefix + "group_Name as a," + Fetch.TablePrefix + "group_topic as b  where a.id=b.GroupID " + groupsqlfilter + " order by a.id asc) ";
+                CmdText += " and b.topicid not in (select top " + _TplPager.Per * (_TplPager.CurrentPage - 1) + " b.topicid from " + Fetch.TablePrefix + "group_Name as a," + Fetch.TablePrefix + "group_topic as b  where a.id=b.GroupID " + groupsqlfilter + " order by a.id asc, b.topicid asc) ";
             }
 
-            CmdText += " order by a.id";
+            CmdText += " order by a.id, b.topicid";
 
 
             list = Galraria.Data.Connection.Current.GetDataTable(CmdText);
