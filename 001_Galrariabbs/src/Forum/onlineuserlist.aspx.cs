@@ -65,7 +65,7 @@ namespace Galraria.bbs.UI.Forum
 				_sql = "select distinct top  "+_TplPager.Per+" id, userpic, '' as [identity],'' as stay ,username, power, startime, isfade, boardid, stats, browser, ip from "+Fetch.TablePrefix+"online where power>0";
 				if (_TplPager.CurrentPage > 1)
 				{
-					_sql = _sql + " and id not in (select top "+_TplPager.PreviousRecords+" id from "+Fetch.TablePrefix+"online) ";
+					_sql = _sql + " and id not in (select top "+_TplPager.PreviousRecords+" id from "+Fetch.TablePrefix+"online where power>0) ";
 				}
 			}
 			list.Tables.Add(conn.GetDataTable(_sql));
