@@ -4,7 +4,7 @@
 <html>
 <head>
 	<meta charset="utf-8" />
-	<title><%= Server.HtmlEncode(mGroupTypeName.ToString()) %> - <%= _TplHeader_.BbsName %></title>
+	<title><%= Server.HtmlEncode(Convert.ToString(mGroupTypeName)) %> - <%= _TplHeader_.BbsName %></title>
 	<link rel="stylesheet" href="<%= CurrentSkinPath %>style.css" />
 </head>
 <body>

@@ -236,6 +236,7 @@ namespace Galraria.Tests
 			Assert.Contains(">跑步圈</a>", list);
 			Assert.Contains(">跑步圈</a>", Get(member, "quan_1.aspx?typeid=" + type + "&keyword=跑步"));
 			Assert.DoesNotContain(">跑步圈</a>", Get(member, "quan_1.aspx?typeid=" + type + "&keyword=游泳"));
+			Assert.Contains(">跑步圈</a>", Get(member, "quan_1.aspx")); // no type: every circle
 			Assert.Contains("目前已有圈子使用此分类，无法删除。", Get(member, "quan_admin_type.aspx?delete_id=" + type));
 			Assert.Contains("href=\"ad2group.aspx\">申请圈子</a>", Get(member, "hd_quan_2.aspx"));
 		}

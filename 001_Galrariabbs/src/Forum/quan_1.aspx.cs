@@ -97,7 +97,8 @@ namespace Galraria.bbs.UI.Forum
             }
 
 
-            _TplNav_.Add(mGroupTypeName.ToString(), "");
+            if (mGroupTypeName != null)
+                _TplNav_.Add(mGroupTypeName.ToString(), "");
 
         }
 
