@@ -309,7 +309,7 @@ namespace Galraria.bbs.Handlers
                     Cookie.Remove("user");
                     UtilityHandler.Prompt("该帐号已经被锁定，暂时不能使用，解除期限为: " + unlocktime);
                 }
-                else
+                else if (reader["unlocktime"] is DBNull)
                 {
                     UtilityHandler.Prompt("该帐号已经被锁定，暂时不能使用，请与管理员联系!");
                 }

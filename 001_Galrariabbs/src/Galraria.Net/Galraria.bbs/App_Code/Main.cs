@@ -86,7 +86,7 @@ namespace Galraria.bbs.Kernel
 								Cookie.Remove( "user" );
 								UtilityHandler.Prompt( "该帐号已经被锁定，暂时不能使用，解除期限为: " + temp );
 							}
-							else
+							else if( dr[ "unlocktime" ] is DBNull )
 							{
 								UtilityHandler.Prompt( "该帐号已经被锁定，暂时不能使用，请与管理员联系!" );
 							}

@@ -294,7 +294,7 @@ namespace Galraria.bbs.UI.Forum.API
                         status = 1;
                         UtilityHandler.Prompt("该帐号已经被锁定，暂时不能使用，解除期限为: " + unlockTime);
 					}
-					else UtilityHandler.Prompt("该帐号已经被锁定，暂时不能使用，请与管理员联系!");
+					else if(rd["unlocktime"] is DBNull) UtilityHandler.Prompt("该帐号已经被锁定，暂时不能使用，请与管理员联系!");
 				}
 				if(!Text.ComparePassword((string)(rd["password"]), password))
 				{

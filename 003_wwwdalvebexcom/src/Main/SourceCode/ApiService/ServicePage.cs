@@ -597,7 +597,7 @@ namespace Galraria.Api.Web
                     __Throw("该帐号已经被锁定，暂时不能使用，解除期限为: " + message);
                     return;
                 }
-                else
+                else if (userRow["unlocktime"] is System.DBNull)
                 {
                     __Throw("该帐号已经被锁定，暂时不能使用!");
                     return;
