@@ -366,7 +366,7 @@ namespace Galraria.bbs.UI.Forum
                 p27.Value = code;
 
                 if (calculate)
-                    p25.Value = isActivated.ToString();
+                    p25.Value = referrer;
                 else
                     p25.Value = "";
 
@@ -382,12 +382,13 @@ namespace Galraria.bbs.UI.Forum
             }
             catch (System.Exception ex)
             {
-                Response.Write(ex.Message);
+                Throw(ex.Message);
+                return;
             }
             int newUserId = 0;
             if (newUserId == 0)
             {
-                newUserId = (int)conn.GetScalar("SELECT MAX(userid) FROM " + Galraria.Utils.Fetch.TablePrefix + "user");
+                newUserId = (int)conn.GetScalar("select userid from " + Galraria.Utils.Fetch.TablePrefix + "user where username=@name", new IDbDataParameter[] { CreateNameParameter(name) });
             }
             if (newUserId <= 0)
             {
@@ -420,7 +421,7 @@ namespace Galraria.bbs.UI.Forum
                 SetCodeData(code);
                 UserHandler.UpdateMoneyAndEP(conn, userid, intmoney, intUserEP);
                 int invitedId = (int)conn.GetScalar("select userid from " + Galraria.Utils.Fetch.TablePrefix + "user where username=@name", new IDbDataParameter[] { CreateNameParameter(name) });
-                UserHandler.UpdateMoneyAndEP(conn, name, intmoney, intUserEP);
+                UserHandler.UpdateMoneyAndEP(conn, name, intmoney1, intUserEP1);
                 Galraria.bbs.Entity.InviteCode.updateState(conn, invitedId, name, code);
             }
 
