@@ -131,6 +131,9 @@ namespace Galraria.bbs.UI.Forum
 			//操作主题，置顶，加精...
 			if((Request.Form["OPA"] != null) && (Request.Form["_TopicID_"] != null) && (Request.Form["Submit"] != null))
 			{
+				group.GroupInfos opInfos = new group.GroupInfos();
+				opInfos.InitGroupIdGBouardIdFromBoardId(conn, GBoardId);
+				bool isGroupManager = (user.IsMaster)||(user.IsBoardMaster)||(user.IsSuperMaster)||(-1 != System.Array.IndexOf(mGroup.GetGroupManagers(conn, opInfos.GroupId), user.Name));
 				if("dele" == Request.Form["OPA"].ToString())
 				{
 					if((user.IsMaster)||(user.IsBoardMaster)||(user.IsSuperMaster))
@@ -140,11 +143,17 @@ namespace Galraria.bbs.UI.Forum
 				}
 				else if("isbest" == Request.Form["OPA"].ToString())
 				{	
-					new group.GroupTopic().SetBest(conn, GBoardId, Request.Form["_TopicID_"]);
+					if(isGroupManager)
+					{
+						new group.GroupTopic().SetBest(conn, GBoardId, Request.Form["_TopicID_"]);
+					}
 				}
 				else if("lock" == Request.Form["OPA"].ToString())
 				{
-					new group.GroupTopic().SetAnnouceLocked(conn, GBoardId, Request.Form["_TopicID_"]);
+					if(isGroupManager)
+					{
+						new group.GroupTopic().SetAnnouceLocked(conn, GBoardId, Request.Form["_TopicID_"]);
+					}
 				}
 			}
 			
@@ -190,6 +199,10 @@ namespace Galraria.bbs.UI.Forum
 				}
 
 				__mGroupInfos__ = mGroupInfos.GetGroupIndexChildInfoFromBoardId(conn, GBoardId);
+				if (GroupId == null)
+				{
+					GroupId = mGroupInfos.GroupId.ToString();
+				}
 
 				_TplNav_.Add(__mGroupInfos__[0],"my_group_index.aspx?GroupId="+mGroupInfos.GroupId);
 				_TplNav_.Add(__mGroupInfos__[1],"");	//GroupBoard
