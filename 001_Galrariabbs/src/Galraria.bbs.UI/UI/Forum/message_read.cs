@@ -58,6 +58,7 @@ namespace Galraria.bbs.UI.Forum
             }
 
             this.reply = "[回复这条短消息]";
+            bool isSender = false;
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 if (dt.Rows[i]["sender"].ToString().Trim().ToLower() == user.Name.ToLower())
@@ -68,8 +69,9 @@ namespace Galraria.bbs.UI.Forum
                     this.direction = "<span class='t1'>发送至</span>";
                     this.name = dt.Rows[i]["incept"].ToString();
                     this.name_nohref = this.name;
-                    this.name = "<a href=\"user_info.aspx?name=" + Server.UrlEncode(this.name) + "\">" + this.name + "</a>";
+                    this.name = "<a href=\"user_info.aspx?name=" + Server.UrlEncode(this.name) + "\">" + HtmlEncode(this.name) + "</a>";
                     this.reply = "";
+                    isSender = true;
                     if (dt.Rows[i]["incept"].ToString().ToLower() == user.Name.ToLower())
                     {
                         conn.Execute("update " + Fetch.TablePrefix + "message set flag=1 where id=" + messageid.ToString());
@@ -110,7 +112,7 @@ namespace Galraria.bbs.UI.Forum
             }
             string send = Get("send") == String.Empty ? Post("send") : Get("send");
             string draft2 = Get("draft2") == String.Empty ? Post("draft2") : Get("draft2");
-            if (send == "发 送" && draft2 != "存为草稿")
+            if (isSender && send == "发 送" && draft2 != "存为草稿")
             {
                 if (this.isCheckVerifyCode)
                 {
@@ -119,7 +121,7 @@ namespace Galraria.bbs.UI.Forum
 
                 SendDraftMessage(messageid);
             }
-            if (draft2 == "存为草稿" && send == "发 送")
+            if (isSender && draft2 == "存为草稿" && send == "发 送")
             {
                 if (this.isCheckVerifyCode)
                 {
