@@ -93,10 +93,8 @@ namespace Galraria.bbs.UI.Forum
             if (this.isCheckVerifyCode)
             {
                 string verification = Post("verification") == String.Empty ? Get("verification") : Post("verification");
-                if (SessionState.Get("verification") == null)
-                    return;
-
-                if (SessionState.Get("verification").ToString().ToLower() == verification.ToLower())
+                if (SessionState.Get("verification") != null
+                    && SessionState.Get("verification").ToString().ToLower() == verification.ToLower())
                 {
                     SessionState.Remove("verification");
                     return;
@@ -139,11 +137,11 @@ namespace Galraria.bbs.UI.Forum
 
             if (Post("draft") != String.Empty && Post("draft") == "draft")
             {
-                statement = "insert into " + Fetch.TablePrefix + "message (title, content, sender, incept,issend) values ('" + ubbc.FilterXSS(SqlEncode(ShitEncode(Request["title"].ToString()))) + "', '" + ubbc.FilterXSS(SqlEncode(ShitEncode(Request["content"].ToString()))) + "', '" + ubbc.FilterXSS(SqlEncode(Request["self"].ToString())) + "', '" + ubbc.FilterXSS(SqlEncode(Request["recipient"].ToString())) + "',0)";
+                statement = "insert into " + Fetch.TablePrefix + "message (title, content, sender, incept,issend) values ('" + ubbc.FilterXSS(SqlEncode(ShitEncode(Request["title"].ToString()))) + "', '" + ubbc.FilterXSS(SqlEncode(ShitEncode(Request["content"].ToString()))) + "', '" + ubbc.FilterXSS(SqlEncode(user.Name)) + "', '" + ubbc.FilterXSS(SqlEncode(Request["recipient"].ToString())) + "',0)";
             }
             if (Post("draft") == String.Empty)
             {
-                statement = "insert into " + Fetch.TablePrefix + "message (title, content, sender, incept,issend) values ('" + ubbc.FilterXSS(SqlEncode(ShitEncode(Request["title"].ToString()))) + "', '" + ubbc.FilterXSS(SqlEncode(ShitEncode(Request["content"].ToString()))) + "', '" + ubbc.FilterXSS(SqlEncode(Request["self"].ToString())) + "', '" + ubbc.FilterXSS(SqlEncode(Request["recipient"].ToString())) + "',1)";
+                statement = "insert into " + Fetch.TablePrefix + "message (title, content, sender, incept,issend) values ('" + ubbc.FilterXSS(SqlEncode(ShitEncode(Request["title"].ToString()))) + "', '" + ubbc.FilterXSS(SqlEncode(ShitEncode(Request["content"].ToString()))) + "', '" + ubbc.FilterXSS(SqlEncode(user.Name)) + "', '" + ubbc.FilterXSS(SqlEncode(Request["recipient"].ToString())) + "',1)";
             }
 
             conn.Execute(statement);
@@ -198,17 +196,17 @@ namespace Galraria.bbs.UI.Forum
                     Prompt("短消息内容长度限制" + user.UserBaseStrategy.UserRole_pop_strategy[14] + "个字节以内，请去掉一部分再试");
                 }
             }
-            string statement = "select count(*) from " + Fetch.TablePrefix + "user where UserName='" + SqlEncode(fromuser) + "' and isdelete=0 and LockUser=0";
+            string statement = "select count(*) from " + Fetch.TablePrefix + "user where UserName='" + SqlEncode(touser) + "' and isdelete=0 and LockUser=0";
             int i = (int)conn.GetScalar(statement);
             if (i == 0)
             {
                 if (newstyle == false)
                 {
-                    Prompt("不存在“" + HtmlEncode(Request["recipient"].ToString()) + "”这个会员，或者这个会员已被锁定或删除。");
+                    Prompt("不存在“" + HtmlEncode(touser) + "”这个会员，或者这个会员已被锁定或删除。");
                 }
                 else
                 {
-                    Response.Write("不存在“" + HtmlEncode(Request["recipient"].ToString()) + "”这个会员，或者这个会员已被锁定或删除。");
+                    Response.Write("不存在“" + HtmlEncode(touser) + "”这个会员，或者这个会员已被锁定或删除。");
                     Response.End();
                 }
             }
@@ -241,7 +239,7 @@ namespace Galraria.bbs.UI.Forum
                 if (IsNumeric(Get("reid")))
                 {
 
-                    IDataReader dr = conn.GetReader("select sender, title, content from " + Fetch.TablePrefix + "message where id=" + SqlEncode(Get("reid")));
+                    IDataReader dr = conn.GetReader("select sender, title, content from " + Fetch.TablePrefix + "message where id=" + SqlEncode(Get("reid")) + " and incept='" + SqlEncode(user.Name) + "'");
                     if (dr.Read())
                     {
                         this.recipient = dr.GetString(0);
