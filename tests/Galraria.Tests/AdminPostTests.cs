@@ -32,10 +32,10 @@ namespace Galraria.Tests
 			return Regex.Match(done, "attachids.value \\+= '(\\d+),'").Groups[1].Value;
 		}
 
-		static string Search(HttpClient admin, string users, string keywords, string from = null)
+		static string Search(HttpClient admin, string users, string keywords, string from = null, string to = null)
 		{
 			return ForumServer.PostBack(admin, "admin/admin_batch_delete.aspx", "users", users, "keywords", keywords,
-				"time1", from ?? Today, "time2", Today, "search", "查找");
+				"time1", from ?? Today, "time2", to ?? Today, "search", "查找");
 		}
 
 		static string Confirm(HttpClient admin, string found)
@@ -66,6 +66,8 @@ namespace Galraria.Tests
 
 			Assert.Contains("没有找到任何符合条件的主题和回帖！", Search(admin, "ap_nobody", ""));
 			Assert.Contains("请正确填写时间格式！", Search(admin, "ap_ann", "", "someday"));
+			string tomorrow = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd");
+			Assert.Contains("没有找到任何符合条件的主题和回帖！", Search(admin, "ap_ann", "", tomorrow, tomorrow));
 			string found = Search(admin, "ap_ann", "");
 			Assert.Contains("找到符合条件的 1 个主题和 1 个回帖.", found);
 			Assert.Contains("已经删除1个主题,1个回帖", Confirm(admin, found));

@@ -152,7 +152,7 @@ namespace Galraria.bbs.UI.Admin
 			DateTime time1=DateTime.Now,time2=DateTime.Now;
 			try
 			{
-				time1 =DateTime.Parse(this.time1.Value).AddDays(-1);
+				time1 =DateTime.Parse(this.time1.Value);
 				time2 =DateTime.Parse(this.time2.Value).AddDays(1);
 			}
 			catch
