@@ -23,7 +23,7 @@ namespace Galraria.bbs.UI.Forum
 
 		protected bool ChkLoginIP(string AcceptIP, string ChkIP)
 		{
-			if (AcceptIP.IndexOf(ChkIP) >= 0)
+			if (ContainsIPEntry(AcceptIP, ChkIP))
 			{
 				return true;
 			}
@@ -31,15 +31,27 @@ namespace Galraria.bbs.UI.Forum
 			{
 				'.'
 			});
-			if (AcceptIP.IndexOf(Text.JoinString(array[0],".",array[1],".",array[2],".*").Trim()) >= 0)
+			if (ContainsIPEntry(AcceptIP, Text.JoinString(array[0],".",array[1],".",array[2],".*").Trim()))
 			{
 				return true;
 			}
-			if (AcceptIP.IndexOf(Text.JoinString(array[0], ".", array[1],".*.*").Trim()) >= 0)
+			if (ContainsIPEntry(AcceptIP, Text.JoinString(array[0], ".", array[1],".*.*").Trim()))
 			{
 				return true;
 			}
-			return AcceptIP.IndexOf(Text.JoinString(array[0],".*.*.*").Trim()) >= 0;
+			return ContainsIPEntry(AcceptIP, Text.JoinString(array[0],".*.*.*").Trim());
+		}
+
+		private static bool ContainsIPEntry(string AcceptIP, string entry)
+		{
+			foreach (string item in System.Text.RegularExpressions.Regex.Split(AcceptIP, @"[^0-9A-Fa-f:\.\*]+"))
+			{
+				if (item == entry)
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		private void CheckAdminLogin()
