@@ -139,7 +139,7 @@ namespace Galraria.bbs.Entity
 				new SqlParameter("@title", Text.SqlEncode(Title)), new SqlParameter("@content", Text.SqlEncode(_content)), new SqlParameter("@author", Text.SqlEncode(_author)), 
 				new SqlParameter("@authorid", _authorid), new SqlParameter("@userip", Fetch.UserIp), new SqlParameter("@usingtag", UsingTag), 
 				new SqlParameter("@isformat", _formatContent), new SqlParameter("@iconid", _iconid), new SqlParameter("@readrequireexp", _browseRequire), 
-				new SqlParameter("@money", _browseMoney), new SqlParameter("@attachidlist", _attachids + "+1"), 
+				new SqlParameter("@money", _browseMoney), new SqlParameter("@attachidlist", _attachids + "-1"), 
 				new SqlParameter("@classid", _classid), new SqlParameter("@posttable", _currentposttable), new SqlParameter("@attachtype", _attachtype), 
 				new SqlParameter("@TitleKey", Text.SqlEncode(randkey)), new SqlParameter("@LasttopicTitle", Text.SqlEncode(ltTitle)), new SqlParameter("@isanonymous", AllowHiddenNamePost)
 			};
