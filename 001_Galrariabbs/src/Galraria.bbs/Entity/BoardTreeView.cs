@@ -36,13 +36,21 @@ namespace Galraria.bbs.Entity
         {
             int num = -1;
 			BoardTreeNode node = root;
-			while(node.Nodes.Count > 0)
-			{
-				num++;
-				node = node.Nodes[0];
-			}
+			num = GetDeepest(node, -1);
 			return ( - 1 == num ? 0 : num );
 		}
+
+        private static int GetDeepest(BoardTreeNode node, int depth)
+        {
+            int max = depth;
+            for (int i = 0; i < node.Nodes.Count; i++)
+            {
+                int d = GetDeepest(node.Nodes[i], depth + 1);
+                if (d > max)
+                    max = d;
+            }
+            return max;
+        }
         #endregion // METHODS        
 
         #region PROPERTYS
