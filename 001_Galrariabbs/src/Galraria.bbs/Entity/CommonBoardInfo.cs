@@ -78,13 +78,13 @@ namespace Galraria.bbs.Entity
 							mSettingId = string.Empty == value ? (ushort)0 : ushort.Parse(value);
 							break;
 				case 7 :
-							mBrowseRequire = 0;
+							mBrowseRequire = string.Empty == value ? 0 : int.Parse(value);
 							break;
 				case 8 :
-							mTopicRequire = 0;
+							mTopicRequire = string.Empty == value ? 0 : int.Parse(value);
 							break;
 				case 9 :
-							mReplyRequire = 0;
+							mReplyRequire = string.Empty == value ? 0 : int.Parse(value);
 							break;
 				case 10 :
 							mParentId = uint.Parse(value);
