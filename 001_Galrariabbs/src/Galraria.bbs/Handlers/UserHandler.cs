@@ -766,12 +766,12 @@ namespace Galraria.bbs.Handlers
                 conn.Close();
                 if (style == "new_style")
                 {
-                    HttpContext.Current.Response.Write("[" + friend + "] 用户不存在或者被删除，请返回!");
+                    HttpContext.Current.Response.Write("[" + HttpUtility.HtmlEncode(friend) + "] 用户不存在或者被删除，请返回!");
                     HttpContext.Current.Response.End();
                 }
                 else
                 {
-                    UtilityHandler.Prompt("[" + friend + "] 用户不存在或者被删除，请返回!");
+                    UtilityHandler.Prompt("[" + HttpUtility.HtmlEncode(friend) + "] 用户不存在或者被删除，请返回!");
                 }
 
             }
@@ -782,13 +782,13 @@ namespace Galraria.bbs.Handlers
                 conn.Close();
                 if (style == "new_style")
                 {
-                    HttpContext.Current.Response.Write("[" + friend + "] 已经是您的好友，不能重复添加!");
+                    HttpContext.Current.Response.Write("[" + HttpUtility.HtmlEncode(friend) + "] 已经是您的好友，不能重复添加!");
                     HttpContext.Current.Response.End();
                     return;
                 }
                 else
                 {
-                    UtilityHandler.Prompt("[" + friend + "] 已经是您的好友，不能重复添加!");
+                    UtilityHandler.Prompt("[" + HttpUtility.HtmlEncode(friend) + "] 已经是您的好友，不能重复添加!");
                     return;
                 }
 
