@@ -64,6 +64,17 @@ namespace Galraria.Tests
 			Assert.DoesNotContain("messageid=", ForumServer.Get(b, "message_inbox.aspx?type=recyclebin"));
 			// the sender still has them in its outbox
 			Assert.Contains(">第二条<", ForumServer.Get(a, "message_outbox.aspx"));
+
+			// eleven messages, all read but the first: the unread one leads page 1, page 2 holds the oldest read one
+			for (int i = 1; i <= 11; i++)
+			{
+				Send(a, "msg_ann", "msg_ben", "分页" + i, "分页的内容");
+				if (i > 1)
+					ForumServer.Get(b, "message_read.aspx?messageid=" + Id(ForumServer.Get(b, "message_inbox.aspx"), "分页" + i));
+			}
+			string page2 = ForumServer.Get(b, "message_inbox.aspx?page=2");
+			Assert.Contains(">分页2<", page2);
+			Assert.DoesNotContain(">分页1<", page2);
 		}
 
 		[Fact]

@@ -61,7 +61,7 @@ namespace Galraria.bbs.Kernel
 			if(absolutePage>1)
 			{
 				int offset = (absolutePage - 1) * perPage;
-				sbSql.Append(Text.JoinString(" and id<(select min(id) from (select top ",offset.ToString()," id from ",Fetch.TablePrefix,"message where 1=1 ",searchString.ToString()," order by id desc) as t)"));
+				sbSql.Append(Text.JoinString(" and id not in (select top ",offset.ToString()," id from ",Fetch.TablePrefix,"message where 1=1 ",searchString.ToString()," order by abs(flag) asc, id desc)"));
 			}
 			sbSql.Append(" order by abs(flag) asc, id desc");
 			using(IDataReader reader=conn.GetReader(sbSql.ToString()))
