@@ -61,7 +61,7 @@ namespace Galraria.bbs.UI.Admin
 
 			primarykey.Text = "<input type='checkbox' name='primarykey' class='smallbox' value='" + row[ "AnnounceID" ] + "' />";
 			
-			content.Text = Left( row[ "Body" ].ToString().Replace( "\r", "" ).Replace( "\n", " " ), 56 );
+			content.Text = Server.HtmlEncode( Left( row[ "Body" ].ToString().Replace( "\r", "" ).Replace( "\n", " " ), 56 ) );
 			content.Href = "admin_review_reply.aspx?replyid=" + row[ "AnnounceID" ];
 			
 			topic.Href = "admin_review_topic.aspx?topicid=" + row[ "RootID" ];
