@@ -182,7 +182,7 @@ namespace Galraria.bbs.UI.Forum
 
                 ALBUM.GetAlbum(conn,ref this._CommendAlbumArr,"favcount","AND "+ALBUM.TableName+".userid="+_userid,"1",10);
                 ALBUM.QueryAlbumListByUserId(conn,ref _AlbumArr,_userid,_pagenum,album_list.PerOfPage,"0,1,2");
-                _TplPager.Total = ALBUM.AlbumTotalByUserId(conn,_userid,"1,2");
+                _TplPager.Total = ALBUM.AlbumTotalByUserId(conn,_userid,"0,1,2");
             }
             else if(_albumtag.Length>0)
             {
@@ -192,7 +192,7 @@ namespace Galraria.bbs.UI.Forum
                 ALBUM.GetAlbum(conn,ref this._CommendAlbumArr,"favcount","AND "+ALBUM.TableName+".albumsubtype='"+Galraria.Utils.Text.SqlEncode(_albumtag)+"'","1",10);
 
                 ALBUM.QueryAlbumListByTags(conn,ref _AlbumArr,_albumtag,_pagenum,album_list.PerOfPage,"0,1,2");
-                _TplPager.Total = ALBUM.AlbumTotalByAlbumTags(conn,_albumtag,"1,2");
+                _TplPager.Total = ALBUM.AlbumTotalByAlbumTags(conn,_albumtag,"0,1,2");
             }
             else
             {
@@ -200,7 +200,7 @@ namespace Galraria.bbs.UI.Forum
                 _TplPager.Url = "album_list.aspx?page={p}";
                 ALBUM.GetAlbum(conn,ref this._CommendAlbumArr,"favcount","","1",10);
                 ALBUM.QueryAlbumList(conn,ref _AlbumArr,_pagenum,album_list.PerOfPage,"0,1,2");
-                _TplPager.Total = ALBUM.AlbumTotal(conn,"1,2");
+                _TplPager.Total = ALBUM.AlbumTotal(conn,"0,1,2");
             }
 
             if(this.PageTitle!=null && this.PageTitle.Length>0)
