@@ -54,6 +54,7 @@ namespace Galraria.bbs.UI.Forum
         private int _pagenum =1;
         private int _albumid = 0;
         private int _demo = 0;
+        private int _perOfPage = PerOfPage;
         private ALBUM_PHOTO[] _HotPhotoArr = null;
         private ALBUM _Album = null;
         private ALBUM _otherAlbum = null;
@@ -77,8 +78,8 @@ namespace Galraria.bbs.UI.Forum
             }
 
             _demo = (string.Empty == Get("demo")) ? 0 : int.Parse(Get("demo"));
-            if (1 == _demo) { PerOfPage = 12; }
-            else if (2 == _demo) { PerOfPage = 16; }
+            if (1 == _demo) { _perOfPage = 12; }
+            else if (2 == _demo) { _perOfPage = 16; }
 
             if (Request.Params["fav"] != null)
             {
@@ -133,7 +134,7 @@ namespace Galraria.bbs.UI.Forum
                 _pagenum = int.Parse(Request.Params["page"]);
             }
             ALBUM_PHOTO.GetPhoto(conn, ref _HotPhotoArr, "clickcount", " WHERE albumid=" + _albumid.ToString(), 4);
-            _Album.QueryPhotos(conn, _pagenum, PerOfPage);
+            _Album.QueryPhotos(conn, _pagenum, _perOfPage);
             _Album.QueryFav(conn);
             _albumOwner = new User2(conn, _Album.userid);
             _otherAlbum = _Album.QueryOtherAlbum(conn);
@@ -148,7 +149,7 @@ namespace Galraria.bbs.UI.Forum
 
             //分页区
             _TplPager._module = 0;
-            _TplPager.Per = PerOfPage;
+            _TplPager.Per = _perOfPage;
             _TplPager.Total = _Album.photonum;
             _TplPager.Url = "album_show.aspx?albumid=" + _albumid.ToString() + "&page={p}";
             _TplPager.Calculate();
