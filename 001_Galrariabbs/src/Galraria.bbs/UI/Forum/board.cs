@@ -744,7 +744,7 @@ namespace Galraria.bbs.UI.Forum
 						{
 							if (arrEvent[i].StartsWith("no")) {
 								count += this.conn.Execute(("update "+Galraria.Utils.Fetch.TablePrefix+"topic set is" + arrEvent[i-4] + "=0 where topicid=" + dtTopic.Rows[n]["topicid"]).Replace("islock","LockTopic"));
-								if (3 == i) {
+								if (7 == i) {
 									if(conn.Provider == Galraria.Utils.DbProviderEnum.MSAccess) {
 										this.conn.Execute("update "+Galraria.Utils.Fetch.TablePrefix+"user set useris" + arrEvent[i-4] + "=IIF(useris"+arrEvent[i-4]+">0, useris"+arrEvent[i-4]+"-1, 0) where username='" + Galraria.Utils.Text.SqlEncode(dtTopic.Rows[n]["postusername"].ToString()) + "'");
 									} else {
