@@ -88,6 +88,7 @@ namespace Galraria.bbs.UI.Forum
 					return;
 				}
 
+				this._quoted = true;
 				Data.Connection conn = this.conn;
 				string sql = "SELECT posttable FROM " + Galraria.Utils.Fetch.TablePrefix + "topic WHERE topicid=@TopicId";
 				string posttable = (string) conn.GetScalar( sql, conn.CreateParameter( "@TopicId", DbType.Int32, this._topicid ) );
