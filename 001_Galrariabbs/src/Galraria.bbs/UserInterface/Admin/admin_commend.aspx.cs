@@ -112,6 +112,8 @@ namespace Galraria.bbs.UI.Admin
             Span AuditStatu = e.Item.FindControl("AuditStatu") as Span;
 
             DataRowView drv = GetDataRowViewFromRepeaterItemEventArgs(e);
+            if (drv == null)
+                return;
             
             //绑定项
             CommendID.Text = "<input type=\"checkbox\" name=\"CommendID\" value=\"" + drv["CommendID"].ToString() + "\" class=\"smallbox\"/>";
