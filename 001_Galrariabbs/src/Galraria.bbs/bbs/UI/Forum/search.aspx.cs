@@ -95,7 +95,7 @@ namespace Galraria.bbs.UI.Forum
 			{
 				string _pre_url = _TplPager.QueryString;
 				_pre_url = _pre_url.Replace("tablename=","");
-				string str = "&nbsp;&nbsp;在其它帖子表中搜索 <font color=\"red\"><b>"+_keyword+"</b></font> 关键字:";
+				string str = "&nbsp;&nbsp;在其它帖子表中搜索 <font color=\"red\"><b>"+System.Web.HttpUtility.HtmlEncode(_keyword)+"</b></font> 关键字:";
 				DataTable table = conn.GetDataTable("select tablename from "+Fetch.TablePrefix+"tablelist");
 				str += ""; 
 				for(int i=0;i<table.Rows.Count;i++)
@@ -204,7 +204,9 @@ namespace Galraria.bbs.UI.Forum
 					obj = conn.GetScalar("select count(*) from " + Fetch.TablePrefix + "topic " + sqlFilter);
 				rscount = obj!=null?(int)obj:1;
 				SetPageIndex(rscount);
-				if(_TplPager.CurrentPage > 1)//大于当前页
+				if(_TplPager.CurrentPage > 1 && "1"==_posttype)//大于当前页
+					sqlFilter += " and " + Fetch.TablePrefix + "topic.topicid < ( select min(topicid) from (select distinct top " + _TplPager.PreviousRecords + " " + Fetch.TablePrefix + "topic.topicid from " + Fetch.TablePrefix + "topic " + sqlFilter + " order by " + Fetch.TablePrefix + "topic.topicid desc) as Previous ) ";
+				else if(_TplPager.CurrentPage > 1)//大于当前页
 					sqlFilter += " and announceid<(select min(announceid) from (select distinct top " + _TplPager.PreviousRecords + " announceid from " + _tablename + sqlFilter + " order by announceid desc) as Previous)";
 				if("0"==_posttype || ""==_posttype)
 					sql += sqlFilter + " order by announceid desc";
@@ -296,7 +298,7 @@ namespace Galraria.bbs.UI.Forum
 				_TplPager.SetItem("frmTime",_frmTime);
 				_TplPager.SetItem("toTime",_toTime);
 				_TplPager.SetItem("tablename",_tablename);
-				_TplPager.Url = "search.aspx?toTime=" + _toTime + "&tablename=" + _tablename + "&intime=" + _inTime + "&frmTime=" + _frmTime + "&isPostBack=" + isPostBack + "&keyword=" + _keyword + "&keywordin=" + _keywordin + "&boardid=" + _boardid + "&page={p}";
+				_TplPager.Url = "search.aspx?toTime=" + _toTime + "&tablename=" + _tablename + "&intime=" + _inTime + "&frmTime=" + _frmTime + "&isPostBack=" + isPostBack + "&keyword=" + Server.UrlEncode(_keyword) + "&keywordin=" + _keywordin + "&posttype=" + _posttype + "&boardid=" + _boardid + "&page={p}";
 				SearchData();
 
                 if (_boardid != string.Empty)
@@ -340,7 +342,7 @@ namespace Galraria.bbs.UI.Forum
 				_TplPager.SetItem("keywordin",_keywordin);
 				_TplPager.SetItem("boardid",_boardid);
 				_TplPager.SetItem("tablename",_tablename);
-				_TplPager.Url = "search.aspx?tablename=" + _tablename + "&isPostBack=" + isPostBack + "&keyword=" + _keyword + "&filter=" + _keywordin + "&GroupId=" + _boardid + "&page={p}&GroupTopicList=GroupTopicList";
+				_TplPager.Url = "search.aspx?tablename=" + _tablename + "&isPostBack=" + isPostBack + "&keyword=" + Server.UrlEncode(_keyword) + "&filter=" + _keywordin + "&GroupId=" + _boardid + "&page={p}&GroupTopicList=GroupTopicList";
 				Finish();
 			}
 		}
