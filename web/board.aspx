@@ -46,6 +46,8 @@
 		<input type="hidden" name="DvHtmlEditorSubmit" value="1" />
 		<input type="hidden" name="boardid" value="<%= BoardStatus.BoardId %>" />
 		<input type="hidden" name="UsingTag" value="1" />
+		<input type="hidden" name="username" value="<%= Server.HtmlEncode(_TplEditor_.UserName) %>" />
+		<input type="hidden" name="token" value="<%= _TplEditor_.Token %>" />
 		<p>标题：<input type="text" name="title" size="60" /></p>
 		<p><textarea name="body" rows="6" cols="70"></textarea></p>
 		<p><select id="operate" runat="server"><option value="">管理操作</option></select> <input type="submit" value="发表" /></p>

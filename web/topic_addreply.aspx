@@ -13,6 +13,7 @@
 		<input type="hidden" name="DvHtmlEditorSubmit" value="1" />
 		<input type="hidden" name="boardid" value="<%= _TplEditor_.BoardId %>" />
 		<input type="hidden" name="topicid" value="<%= Request.QueryString["topicid"] %>" />
+		<input type="hidden" name="username" value="<%= Server.HtmlEncode(_TplEditor_.UserName) %>" />
 		<input type="hidden" name="hiddentitle" value="<%= Server.HtmlEncode(_TplEditor_.HiddenTitle) %>" />
 		<input type="hidden" name="token" value="<%= _TplEditor_.Token %>" />
 		<input type="hidden" name="audit_settings_id" value="<%= _TplEditor_.audit_settings_id %>" />

@@ -122,7 +122,7 @@ namespace Galraria.bbs.Kernel
 		{
 			get
 			{
-				if(_LockTopic == 0 && operate_topset.CompareTo("LockTopic") == 0)
+				if(_LockTopic == 0 && operate_topset.CompareTo("lock") == 0)
 					_LockTopic = 1;
 				return _LockTopic;
             }
@@ -342,7 +342,9 @@ namespace Galraria.bbs.Kernel
 		{ 
 			get
 			{
-                return int.Parse(Fetch.Post("votetype"));
+                if (mVoteType == 0 && IsNumeric(Fetch.Post("votetype")))
+                    mVoteType = Convert.ToInt32(Fetch.Post("votetype"));
+                return mVoteType;
             }
             set
             {
@@ -430,7 +432,9 @@ namespace Galraria.bbs.Kernel
 		{
 			get
 			{
-				return int.Parse(Fetch.Post("lockvote"));
+				if (mLockVote == 0 && IsNumeric(Fetch.Post("lockvote")))
+					mLockVote = Convert.ToInt32(Fetch.Post("lockvote"));
+				return mLockVote;
             }
             set
             {
@@ -769,6 +773,8 @@ namespace Galraria.bbs.Kernel
                 {
                     if ("" != Galraria.Utils.Fetch.Post("token"))
                         mToken = Galraria.Utils.Fetch.Post("token");
+                    else
+                        return GenerateHiddenInputToken();
                 }
                 return mToken;
             }
@@ -817,7 +823,7 @@ namespace Galraria.bbs.Kernel
 		public void CheckHiddenInputToken()
 		{
             string HiddenInputToken = GenerateHiddenInputToken();
-            if (HiddenInputToken != Token)
+            if (HiddenInputToken != Galraria.Utils.Fetch.Post("token"))
                 UtilityHandler.UserAlert("请勿非法篡改HTML隐藏表单控件 !");
 		}
 
@@ -829,7 +835,6 @@ namespace Galraria.bbs.Kernel
 			InitializeRowVisibles();
 			
 			SetGlobalScript();
-			mToken = GenerateHiddenInputToken();
 		}
 	}
 
