@@ -82,7 +82,7 @@ namespace Galraria.bbs.UI.Forum
 
 			string sql = "";
 			string sqlcount = "";
-			DataTable dt = null;
+			DataTable dt = new DataTable();
 
 
 			if ("author" == _keywordin)
@@ -119,7 +119,7 @@ namespace Galraria.bbs.UI.Forum
 
 				if (_TplPager.CurrentPage > 1)
 				{
-					if (_posttype == "0") sqlcount = sqlcount + " and announceid<(select min(announceid) from (select distinct top " + _TplPager.PreviousRecords + " announceid from " + _tablename + sqlcount + " order by announceid desc) as Previous)";
+					if (_posttype == "0" || _posttype == "") sqlcount = sqlcount + " and announceid<(select min(announceid) from (select distinct top " + _TplPager.PreviousRecords + " announceid from " + _tablename + sqlcount + " order by announceid desc) as Previous)";
 					if (_posttype == "1") sqlcount = sqlcount + " and topicid<(select min(topicid) from (select distinct top " + _TplPager.PreviousRecords + " topicid from " + TablePrefix + "topic" + sqlcount + " order by topicid desc) as Previous)";
 				}
 				if ("0" == _posttype || "" == _posttype)
@@ -189,7 +189,7 @@ namespace Galraria.bbs.UI.Forum
 				_TplPager.SetItem("keywordin", _keywordin);
 				_TplPager.SetItem("boardid", _boardid);
 				_TplPager.SetItem("tablename", _tablename);
-				_TplPager.Url = "topic_mine.aspx?isPostBack=" + isPostBack + "&posttype=" + _posttype + "&keyword=" + _keyword + "&keywordin=" + _keywordin + "&boardid=" + _boardid + "&page={p}";
+				_TplPager.Url = "topic_mine.aspx?isPostBack=" + isPostBack + "&posttype=" + _posttype + "&keyword=" + Server.UrlEncode(_keyword) + "&keywordin=" + _keywordin + "&boardid=" + _boardid + "&page={p}";
 				SearchData();
 			}
 			Finish();
