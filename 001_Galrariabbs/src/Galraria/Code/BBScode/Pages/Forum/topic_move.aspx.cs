@@ -286,6 +286,7 @@ namespace Galraria.bbs.UI.Forum
                 mToken = Post("token");
 
                 CheckHiddenInputToken();            // 判断特征字符串
+                GetData();                          // 从数据库重新获取版面、回复数并检查转移权限
 
                 GetBoardSettings(uint.Parse(mOldBoardId), "isRead");
 
