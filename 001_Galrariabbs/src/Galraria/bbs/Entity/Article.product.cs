@@ -107,7 +107,7 @@ namespace Galraria.bbs.Entity
 				//生成定单Sql语句
 				string TradeSql="insert into "+Galraria.Utils.Fetch.TablePrefix+"protrade(tratzip, proname, productid, trastat, tracount, tramoney, tratuser, trataddress, trattel, tratmobi, trafmsg, trauseport, tragivemoney, "+
 														"trafusername, trafuserid, tratusername, tratuserid) values ('"+Galraria.Utils.Text.SqlEncode( uCode.FilterXSS(oTraTZip.ToString()))+"','"+
-				Galraria.Utils.Text.SqlEncode( uCode.FilterXSS(dData.Rows[0]["proname"].ToString()))+"',"+Int32.Parse(oProductId.ToString())+", 0, "+Int32.Parse(oTraCount.ToString())+", "+Int32.Parse(oMoney.ToString())+", '"+
+				Galraria.Utils.Text.SqlEncode( uCode.FilterXSS(dData.Rows[0]["proname"].ToString()))+"',"+Int32.Parse(oProductId.ToString())+", 0, "+Int32.Parse(oTraCount.ToString())+", "+(Int32.Parse(oTraCount.ToString()) * Int32.Parse(dData.Rows[0]["pronowprice"].ToString()))+", '"+
 															Galraria.Utils.Text.SqlEncode(uCode.FilterXSS( oTraTUser.ToString()))+"', '"+Galraria.Utils.Text.SqlEncode(uCode.FilterXSS(oTraTAddress.ToString()))+"', '"+
 															Galraria.Utils.Text.SqlEncode(uCode.FilterXSS(oTraTTel.ToString()))+"', '"+Galraria.Utils.Text.SqlEncode(uCode.FilterXSS(oTraTMobi.ToString()))+"', '"+
 															Galraria.Utils.Text.SqlEncode(uCode.FilterXSS(oTraTFMsg.ToString()))+"',"+Int32.Parse(oTraPort.ToString())+", "+Int32.Parse(PostAge.ToString())+", '"+Galraria.Utils.Text.SqlEncode(uCode.FilterXSS(USERNAME.ToString()))+"', "+Int32.Parse(USERID.ToString())+
@@ -116,10 +116,8 @@ namespace Galraria.bbs.Entity
 
 
 				//插入数据库   
-				conn.Execute(TradeSql);
-
 				//获取交易单号
-				string GetTrasNum = (conn.GetScalar("SELECT max(id) from "+Galraria.Utils.Fetch.TablePrefix+"protrade")).ToString();
+				string GetTrasNum = (conn.GetScalar(TradeSql + ";SELECT CAST(SCOPE_IDENTITY() AS int)")).ToString();
 								
 				//交易订单
 				string ProtradeId="NB-"+Tradestr+"-"+GetTrasNum+"";
