@@ -201,7 +201,7 @@ namespace Galraria.bbs.UI.Forum
             {
                 case DbProviderEnum.Access:
                 case DbProviderEnum.SQLServer:
-                	strSql = "SELECT " + ALBUM_FAV.TableName + ".userid," + ALBUM_FAV.TableName + ".username FROM " + ALBUM_FAV.TableName + " WHERE " + ALBUM_FAV.TableName + ".favid IN(SELECT " + ALBUM_PHOTO.TableName + ".id FROM " + ALBUM_PHOTO.TableName + " WHERE " + ALBUM_PHOTO.TableName + ".userid=" + _userid_.ToString() + ")" + " UNION SELECT " + ALBUM_FAV.TableName + ".userid," + ALBUM_FAV.TableName + ".username FROM " + ALBUM_FAV.TableName + " WHERE " + ALBUM_FAV.TableName + ".favid IN(SELECT " + ALBUM.TableName + ".id FROM " + ALBUM.TableName + " WHERE " + ALBUM.TableName + ".userid=" + _userid_.ToString() + ")";
+                	strSql = "SELECT " + ALBUM_FAV.TableName + ".userid," + ALBUM_FAV.TableName + ".username FROM " + ALBUM_FAV.TableName + " WHERE " + ALBUM_FAV.TableName + ".favtype=2 AND " + ALBUM_FAV.TableName + ".favid IN(SELECT " + ALBUM_PHOTO.TableName + ".id FROM " + ALBUM_PHOTO.TableName + " WHERE " + ALBUM_PHOTO.TableName + ".userid=" + _userid_.ToString() + ")" + " UNION SELECT " + ALBUM_FAV.TableName + ".userid," + ALBUM_FAV.TableName + ".username FROM " + ALBUM_FAV.TableName + " WHERE " + ALBUM_FAV.TableName + ".favtype<>2 AND " + ALBUM_FAV.TableName + ".favid IN(SELECT " + ALBUM.TableName + ".id FROM " + ALBUM.TableName + " WHERE " + ALBUM.TableName + ".userid=" + _userid_.ToString() + ")";
                 	break;
             }
             try
