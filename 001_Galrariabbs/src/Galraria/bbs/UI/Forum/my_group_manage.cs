@@ -189,9 +189,9 @@ namespace Galraria.bbs.UI.Forum
                 string sql = "select top " + _TplPager.Per + " b.isgoodpost, b.Title,b.topicid, a.id,a.GroupName,a.AppUserName,AppDate,stats,TopicNum from " + Fetch.TablePrefix + "group_Name  as a," + Fetch.TablePrefix + "group_topic as b  where a.id=b.GroupID " + where + "";
                 if (_TplPager.CurrentPage > 1)
                 {
-                    sql += " and id not in (select top " + _TplPager.Per * (_TplPager.CurrentPage - 1) + " id from " + Fetch.TablePrefix + "group_Name as a," + Fetch.TablePrefix + "group_topic as b  where a.id=b.GroupID " + where + " order by a.id asc) ";
+                    sql += " and b.topicid not in (select top " + _TplPager.Per * (_TplPager.CurrentPage - 1) + " b.topicid from " + Fetch.TablePrefix + "group_Name as a," + Fetch.TablePrefix + "group_topic as b  where a.id=b.GroupID " + where + " order by b.topicid asc) ";
                 }
-                sql += " order by a.id";
+                sql += " order by b.topicid";
                 _goodaticle = conn.GetDataTable(sql);
 
             }
