@@ -481,6 +481,7 @@ namespace Galraria.bbs.Entity
 
 			public void ModefyTopic(Connection conn, string title, string body, string groupId, string gboardId, string topicId, string announceId)
 			{
+				CheckOwner(conn, groupId, announceId);
 				if (title.Length == 0)
 					UtilityHandler.Prompt("标题不能为空。");
 				conn.Execute("update " + Fetch.TablePrefix + "group_topic set Title='" + title + "' where topicid=" + Id(topicId));

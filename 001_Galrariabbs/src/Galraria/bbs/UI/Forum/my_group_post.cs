@@ -181,6 +181,10 @@ namespace Galraria.bbs.UI.Forum
                 }
                 else if ("del" == __HTMLAction__)
                 {
+                    if (!IsUseManagerBar)
+                    {
+                        mGroupInfos.ShowIsLockStat(conn, uint.Parse(mGroupInfos.TopicID));
+                    }
                     GT.DeleteAnnounce(conn, mGroupInfos.GroupId, mGroupInfos.GBoardId, mGroupInfos.TopicID, AnnounceID);
                 }
             }
