@@ -243,7 +243,7 @@ namespace Galraria.bbs.Kernel
                 );
             }
             //升序还是降序
-            if (_sort.ToString() == "asc")
+            if (_sort == SortType.ASC)
             {
                 sbTail.Replace("$sort", "asc");
             }
