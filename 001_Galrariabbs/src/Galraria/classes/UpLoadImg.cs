@@ -66,14 +66,9 @@ namespace Galraria.bbs.Entity
                     }
                     else
                     {
-                        if (originalImage.Width < towidth)
-                            towidth = originalImage.Width;
-                        else
-                            towidth = width;
-                        if (originalImage.Height < toheight)
-                            toheight = originalImage.Height;
-                        else
-                            toheight = height;
+                        double scale = Math.Min(1.0, Math.Min(width / (double)ow, height / (double)oh));
+                        towidth = Math.Max(1, (int)(ow * scale));
+                        toheight = Math.Max(1, (int)(oh * scale));
                     }
                     x = 0;
                     y = 0;

@@ -77,22 +77,9 @@ namespace Galraria.bbs.UI.Forum
 					}
 					else
 					{
-						if(sourceImage.Width<tmpWidth)
-						{
-							tmpWidth= sourceImage.Width;
-						}
-						else
-						{
-							tmpWidth=width;
-						}
-						if(sourceImage.Height<tmpHeight)
-						{
-							tmpHeight=sourceImage.Height;
-						}
-						else
-						{
-							tmpHeight=height;
-						}
+						double scale=Math.Min(1.0,Math.Min(width/(double)sourceWidth,height/(double)sourceHeight));
+						tmpWidth=Math.Max(1,(int)(sourceWidth*scale));
+						tmpHeight=Math.Max(1,(int)(sourceHeight*scale));
 					}
 		   
 					ax = 0;
