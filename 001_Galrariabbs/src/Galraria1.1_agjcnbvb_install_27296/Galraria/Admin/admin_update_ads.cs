@@ -553,22 +553,22 @@ namespace Galraria.bbs.UI.Admin
             DataTable rs = conn.GetDataTable("select boardid,adsid from " + Fetch.TablePrefix + "board_ads where boardid=" + int.Parse(boardid));
             if (rs.Rows.Count < 1)
             {
-                conn.Execute("insert into " + Galraria.Utils.Fetch.TablePrefix + "board_ads(boardid,adsid,type,description,setting) values(" + int.Parse(boardid) + "," + int.Parse(ads_id) + ",'" + Text.SqlEncode(ads_type) + "','" + Text.SqlEncode(description) + "','" + Text.SqlEncode(ads_con) + "')");
-                conn.Execute("update " + Galraria.Utils.Fetch.TablePrefix + "board set ads_id=" + int.Parse(ads_id));
+                conn.Execute("insert into " + Galraria.Utils.Fetch.TablePrefix + "board_ads(boardid,adsid,type,description,setting) values(" + int.Parse(boardid) + "," + int.Parse(ads_id) + ",'" + ads_type + "','" + description + "','" + ads_con + "')");
+                conn.Execute("update " + Galraria.Utils.Fetch.TablePrefix + "board set ads_id=" + int.Parse(ads_id) + " where boardid=" + int.Parse(boardid));
             }
             if (rs.Rows.Count >= 1)
             {
                 if (rs.Rows[0]["adsid"].ToString() != ads_id)
                 {
-                    sql = "update " + Galraria.Utils.Fetch.TablePrefix + "board_ads set type='" + Text.SqlEncode(ads_type) + "',description='" + Text.SqlEncode(description) + "',setting='" + Text.SqlEncode(ads_con) + "',adsid=" + int.Parse(ads_id) + " where boardid=" + int.Parse(boardid);
+                    sql = "update " + Galraria.Utils.Fetch.TablePrefix + "board_ads set type='" + ads_type + "',description='" + description + "',setting='" + ads_con + "',adsid=" + int.Parse(ads_id) + " where boardid=" + int.Parse(boardid);
                     conn.Execute(sql);
-                    conn.Execute("update " + Galraria.Utils.Fetch.TablePrefix + "board set ads_id=" + int.Parse(ads_id));
+                    conn.Execute("update " + Galraria.Utils.Fetch.TablePrefix + "board set ads_id=" + int.Parse(ads_id) + " where boardid=" + int.Parse(boardid));
                 }
                 if (rs.Rows[0]["adsid"].ToString() == ads_id)
                 {
-                    sql = "update " + Galraria.Utils.Fetch.TablePrefix + "board_ads set type='" + Text.SqlEncode(ads_type) + "',description='" + Text.SqlEncode(description) + "',setting='" + Text.SqlEncode(ads_con) + "' where boardid=" + int.Parse(boardid);
+                    sql = "update " + Galraria.Utils.Fetch.TablePrefix + "board_ads set type='" + ads_type + "',description='" + description + "',setting='" + ads_con + "' where boardid=" + int.Parse(boardid);
                     conn.Execute(sql);
-                    conn.Execute("update " + Galraria.Utils.Fetch.TablePrefix + "board set ads_id=" + int.Parse(ads_id));
+                    conn.Execute("update " + Galraria.Utils.Fetch.TablePrefix + "board set ads_id=" + int.Parse(ads_id) + " where boardid=" + int.Parse(boardid));
                 }
             }
             ForumCaching.ReBulidAdsSettingCacheFileByBoardId(conn, uint.Parse(boardid));
