@@ -36,7 +36,12 @@ namespace Galraria.bbs.UI.Admin
             {
                 savepath = Server.MapPath("../files/uploadfiles/");
             }
-            savepath = savepath + name;
+            savepath = System.IO.Path.GetFullPath(savepath + name);
+            if (!savepath.StartsWith(Server.MapPath("~/"), StringComparison.OrdinalIgnoreCase))
+            {
+                Throw("保存路径无效");
+                return;
+            }
             if (System.IO.File.Exists(savepath))
             {
                 System.IO.File.Delete(savepath);
