@@ -85,7 +85,7 @@ namespace Galraria.bbs.Entity
         public static void PostCheckTime(Connection conn, User user, int showmodule, int mPostInterval)
         {
             DataTable dtTime = conn.GetDataTable("select top 1 " + conn.DbDateFunc + " as curtime , lastposttime from " + Fetch.TablePrefix + "user where userid=" + user.UserID);
-            if (dtTime.Rows[0]["lastposttime"] == null)
+            if (dtTime.Rows[0]["lastposttime"] == null || Convert.IsDBNull(dtTime.Rows[0]["lastposttime"]))
             {
                 if (1 == showmodule)
                 {
@@ -469,20 +469,20 @@ namespace Galraria.bbs.Entity
                 }
                 if ("0" == action.ToString())
                 {
-                    conn.Execute("delete from " + Fetch.TablePrefix + "activity_signup where id in(" + actionids.ToString() + ")");
+                    conn.Execute("delete from " + Fetch.TablePrefix + "activity_signup where topicid=" + Int32.Parse(topicid.ToString()) + " and id in(" + actionids.ToString() + ")");
                 }
                 else
                 {
                     ///审核通过
                     message_send ms = new message_send();
-                    DataTable dt = conn.GetDataTable("select username from " + Fetch.TablePrefix + "activity_signup where isverify=0 and id in(" + actionids.ToString() + ")");
+                    DataTable dt = conn.GetDataTable("select username from " + Fetch.TablePrefix + "activity_signup where isverify=0 and topicid=" + Int32.Parse(topicid.ToString()) + " and id in(" + actionids.ToString() + ")");
                     string topicurl = "http://" + Fetch.ServerDomain + Fetch.webCurrentUrl.ToString();
                     topicurl = topicurl.Substring(0, topicurl.LastIndexOf("/") + 1);
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
                         ms.SendMsg(conn, user, dt.Rows[i]["username"].ToString(), Text.SqlEncode(user.Name), "您申请参与的活动已通过审核", "恭喜，您申请参与的活动已通过审核。访问地址：" + topicurl + "topic.aspx?topicid=" + topicid.ToString() + "");
                     }
-                    conn.Execute("update " + Fetch.TablePrefix + "activity_signup set isverify = 1 where isverify = 0 and id in(" + actionids.ToString() + ")");
+                    conn.Execute("update " + Fetch.TablePrefix + "activity_signup set isverify = 1 where isverify = 0 and topicid=" + Int32.Parse(topicid.ToString()) + " and id in(" + actionids.ToString() + ")");
                 }
             }
         }
