@@ -132,10 +132,15 @@ namespace Galraria.bbs.UI.Forum
 						reader.MoveToContent();
 						while (reader.Read())
 						{
-							if ((reader.Depth == 1 && reader.IsStartElement() && "SystemLabelList" == reader.Name) || "CommonLabelList" == reader.Name)
+							if (reader.Depth == 1 && reader.IsStartElement() && ("SystemLabelList" == reader.Name || "CommonLabelList" == reader.Name))
 							{
 								int len = int.Parse(reader.GetAttribute("Count"));
-								if (len > 0) { moduleList = new string[len]; }
+								if (len > 0)
+								{
+									string[] mL = new string[i + len];
+									if (moduleList != null) { Array.Copy(moduleList, 0, mL, 0, i); }
+									moduleList = mL;
+								}
 							}
 							else if (moduleList != null && reader.Depth == 2 && reader.IsStartElement())
 							{
@@ -1290,6 +1295,10 @@ namespace Galraria.bbs.UI.Forum
 			if (obj != null && obj is FriendLinkInfo[])
 			{
 				_FriendLinks = obj as FriendLinkInfo[];
+				foreach (FriendLinkInfo f in _FriendLinks)
+				{
+					if (f != null && f._Logo != null && f._Logo.Length > 0) { this._FriendLink_Logo_Count++; }
+				}
 				return;
 			}
 
