@@ -122,7 +122,7 @@ namespace Galraria.bbs.UI.Admin
 			}
 			else
 			{
-				box.Text = "<input type='checkbox' name='primarykey' class='smallbox' value='" + objLi["UserName"] + "' />";
+				box.Text = "<input type='checkbox' name='primarykey' class='smallbox' value=\"" + Server.HtmlEncode(objLi["UserName"].ToString()) + "\" />";
 			}
 
 			name.Text = TextEncode(objLi["UserName"]);
