@@ -11,6 +11,7 @@
 	<h3>修改个人资料：<%= name %></h3>
 	<form method="post" action="user_alter.aspx" class="alterform">
 		<input type="hidden" name="postform" value="1" />
+		<p>原密码：<input type="password" name="oldpass" /> (修改密码时填写)</p>
 		<p>新密码：<input type="password" name="password" /> (不修改请留空, 6-12 位)</p>
 		<p>电子邮件：<input type="text" name="email" value="<%= Server.HtmlEncode(email) %>" /></p>
 		<p>性别：<%= sex %></p>

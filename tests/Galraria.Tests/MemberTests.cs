@@ -148,6 +148,7 @@ namespace Galraria.Tests
 			Assert.Contains("<td class=\"truename\">哈尔</td>", info);
 			Assert.Contains("hi <b>there</b>", info);
 			Assert.Contains("请正确输入电子信箱", ForumServer.Post(client, "user_alter.aspx", Form("postform", "1", "email", "broken")));
+			Assert.Contains("原密码不正确", ForumServer.Post(client, "user_alter.aspx", Form("postform", "1", "email", "hal2@example.com", "oldpass", "wrong12", "password", "newpass1")));
 			Assert.Contains("还没有人注册", ForumServer.Get(client, "user_info.aspx?name=nobody_here"));
 		}
 

@@ -259,6 +259,21 @@ namespace Galraria.bbs.UI.Forum
 			string Add = string.Empty;
 			if (password.Length > 0)
 			{
+				IDataReader prs = conn.GetReader("select UserPassword from " + Galraria.Utils.Fetch.TablePrefix + "user where UserName ='" + Galraria.Utils.Text.SqlEncode(user.Name) + "' and isdelete = 0");
+				string storedpass = prs.Read() ? prs["UserPassword"].ToString() : "";
+				prs.Close();
+				if (!Galraria.Utils.Text.ComparePassword(storedpass, oldpass))
+				{
+					if (newstyle)
+					{
+						Response.Write("原密码不正确，请重新输入");
+						Response.End();
+					}
+					else
+					{
+						Prompt("原密码不正确，请重新输入");
+					}
+				}
 				Add = ", [UserPassword]='" + Galraria.Utils.Text.MD5(password) + "' ";
 				Cookie.Remove("user");
 			}
@@ -340,7 +355,7 @@ namespace Galraria.bbs.UI.Forum
 			IDbDataParameter SexParam=conn.CreateParameter();
 			SexParam.ParameterName="@Sex";
 			SexParam.DbType=DbType.Boolean;
-			SexParam.Value=sex;
+			SexParam.Value=(sex=="1");
 
 			IDbDataParameter UserNameParam=conn.CreateParameter();
 			UserNameParam.ParameterName="@UserName";
