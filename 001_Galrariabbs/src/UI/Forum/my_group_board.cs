@@ -128,7 +128,6 @@ namespace Galraria.bbs.UI.Forum
                 mGroupInfos.ShowGroupStatMsg(mGroupInfos.GroupNameStat, 0x0, null, null, null);
             }
             IsUseManagerBar = (-1 != System.Array.IndexOf(mGroupManagers, base.user.Name)) || base.user.IsMaster;
-            mGroupInfos = new Galraria.bbs.Entity.group.GroupInfos();
             if (!IsUseManagerBar)
             {
                 mGroupInfos.ShowGroupStatMsg(mGroupInfos.GroupNameStat, 0x1, null, null, null);
