@@ -181,10 +181,10 @@ namespace Galraria.bbs.UI.Forum
 						mCookie.Values["trafutong"] = trafutong.ToString();
 						Utils.Cookie.Save(mCookie);
 
-						if ( Request.QueryString["reurl"] != null )
+						string reurl = Request.QueryString["reurl"] == null ? null : GetLocalUrl(Server.UrlDecode(Request.QueryString["reurl"].ToString()));
+						if ( reurl != null )
 						{
-							string reurl = Server.UrlDecode(Request.QueryString["reurl"].ToString());
-							Response.Write("<script>parent.window.location.href='"+reurl+"';</script>");						
+							Response.Write("<script>parent.window.location.href='"+JavaScriptEncode(reurl)+"';</script>");						
 						}
 						else
 						{
@@ -213,8 +213,8 @@ namespace Galraria.bbs.UI.Forum
 				notifyURL = notifyURL.Substring(0,notifyURL.LastIndexOf("/")+1);
 			
 				string Parameter0 = "cmdno=12"; // 接口编号
-				string Parameter1 = "&seller=" + seller ;// 卖家财付通帐号	
-				string Parameter2 = "&mch_name=" + dt.Rows[0]["protradeid"].ToString() +"_"+ dt.Rows[0]["proname"].ToString().Replace("<>","").Replace("'","").Replace("\"","").Replace("%",""); // 商品名称	
+				string Parameter1 = "&seller=" + seller.Replace("&","").Replace("=","").Replace("#","") ;// 卖家财付通帐号	
+				string Parameter2 = "&mch_name=" + dt.Rows[0]["protradeid"].ToString() +"_"+ dt.Rows[0]["proname"].ToString().Replace("<","").Replace(">","").Replace("'","").Replace("\"","").Replace("%","").Replace("&","").Replace("=","").Replace("#","").Replace("+",""); // 商品名称	
 				string Parameter3 = "&mch_price=" + dt.Rows[0]["tramoney"].ToString();   // 商品价格
 				// 运费承担方式
 				string Parameter4 =  "0"== dt.Rows[0]["protrasport"].ToString() ? "&fee_payer=0": ("1"== dt.Rows[0]["protrasport"].ToString() ? "&fee_payer=1" : "&fee_payer=2");
@@ -222,7 +222,7 @@ namespace Galraria.bbs.UI.Forum
 				string Parameter5 =  "1"== dt.Rows[0]["trauseport"].ToString() ? "&fee1=" + dt.Rows[0]["tragivemoney"].ToString() : "&fee1=0";
 				string Parameter6 =  "2"== dt.Rows[0]["trauseport"].ToString() ? "&fee2=" + dt.Rows[0]["tragivemoney"].ToString() : "&fee2=0";
 				// 交易备注
-				string Parameter7 = ""==dt.Rows[0]["trafmsg"].ToString() ? "" : "&mch_desc=" + dt.Rows[0]["trafmsg"].ToString().Replace("<>","").Replace("'","").Replace("\"","").Replace("%","");
+				string Parameter7 = ""==dt.Rows[0]["trafmsg"].ToString() ? "" : "&mch_desc=" + dt.Rows[0]["trafmsg"].ToString().Replace("<","").Replace(">","").Replace("'","").Replace("\"","").Replace("%","").Replace("&","").Replace("=","").Replace("#","").Replace("+","");
 				// 支付后返回URL 即 买、家取回数据库URL（重要参数）
 				string Parameter8 =  "&mch_url="+notifyURL+"viewproitem.aspx?protradeid="+dt.Rows[0]["protradeid"].ToString()+"";
 				string Parameter9 = "0"==dt.Rows[0]["protrasport"].ToString() ? "" : "&mch_type=1";
@@ -243,6 +243,16 @@ namespace Galraria.bbs.UI.Forum
 				string SendPay = CurrentForumSystemConfigInfo.TenPay_PayGateUrl+Parameter;
 				Response.Redirect(SendPay);
 			}
+		}
+
+		private string GetLocalUrl(string url)
+		{
+			Uri target;
+			if ( url == null || !Uri.TryCreate(Request.Url, url, out target) )
+				return null;
+			if ( ( target.Scheme != Uri.UriSchemeHttp && target.Scheme != Uri.UriSchemeHttps ) || String.Compare(target.Host, Request.Url.Host, true) != 0 )
+				return null;
+			return target.AbsoluteUri;
 		}
 
 		protected override void OnInit(EventArgs e)
