@@ -110,7 +110,7 @@ namespace Galraria.bbs.UI.Forum
 			//显示问题帖子内容
 			if(Get("Act")=="list" && Get("mboardid")!="")
 			{
-				lists = Regex.Split(GetSensitiveChars(Get("mboardid")),"\r\n");
+				lists = GetSensitiveChars(Get("mboardid")).Split('|', ',', '\r', '\n');
 				DataTable dts = null;
 				try
 				{
@@ -118,21 +118,23 @@ namespace Galraria.bbs.UI.Forum
 					dts = GetDataByTopicID(Get("PostBBS"), Get("DealID"), Get("topicid"));
 					if(dts.Rows.Count>0)
 					{	
+						Title = dts.Rows[0]["title"].ToString();
+						Content = uc.FilterXSS(dts.Rows[0]["body"].ToString());
+						if(IsRobots)
+						{
+							Content=uc.GetServerSideSimpleUbbContent(Content);
+						}
+						else
+						{
+							Content=uc.GetClientSideContent(Content,(int)dts.Rows[0]["usingtag"],(bool)dts.Rows[0]["isformat"]);
+						}
+						Content=FilterWarnWords(_warnwords,Content,"**");
+						DataAndTime = dts.Rows[0]["dateandtime"].ToString();
 						for(int i = 0;i < lists.Length;i++)
 						{
-							Title = dts.Rows[0]["title"].ToString().Replace(lists[i],"<font color=\"red\">"+lists[i]+"</font>");
-							Content = uc.FilterXSS(dts.Rows[0]["body"].ToString());
-							if(IsRobots)
-							{
-								Content=uc.GetServerSideSimpleUbbContent(Content);
-							}
-							else
-							{
-								Content=uc.GetClientSideContent(Content,(int)dts.Rows[0]["usingtag"],(bool)dts.Rows[0]["isformat"]);
-							}
-							Content=FilterWarnWords(_warnwords,Content,"**");
+							if(String.Empty == lists[i]) continue;
+							Title = Title.Replace(lists[i],"<font color=\"red\">"+lists[i]+"</font>");
 							Content = Content.ToString().Replace(lists[i],"<font color=\"red\">"+lists[i]+"</font>");
-							DataAndTime = dts.Rows[0]["dateandtime"].ToString();
 						}
 					}
 				}
@@ -202,7 +204,6 @@ namespace Galraria.bbs.UI.Forum
 							string posttable = dt.Rows[i]["PostTable"].ToString();
 							DeleteTopic(dt.Rows[i]["child"].ToString(),rootid,dt.Rows[i]["boardid"].ToString() );
 						}
-						Prompt("操作完毕。", "操作完毕", "返回管理列表,accesstopic.aspx", "", false);
 					}
 					else
 					{
@@ -216,6 +217,7 @@ namespace Galraria.bbs.UI.Forum
 						}
 					}
 					UtilityHandler.InsertLog("审核删除<"+OptionID+">等主题",user.Name,1,conn,"password",user.UserID,(int)_boardid);
+					Prompt("操作完毕。", "操作完毕", "返回管理列表,accesstopic.aspx", "", false);
 				}
 				else if("CheckAll" == Post("DealType"))
 				{
@@ -735,7 +737,7 @@ namespace Galraria.bbs.UI.Forum
 		private void DeleteReply(string Tid,string _replyid,string mBid)
 		{			
 
-			DataTable dt = conn.GetDataTable("select UserName as name,Body as content, boardid from " + Property.CurrentPostTable + " where AnnounceID=" + int.Parse(_replyid) );
+			DataTable dt = conn.GetDataTable("select UserName as name,Body as content, boardid from " + PostTable + " where AnnounceID=" + int.Parse(_replyid) );
 			string mname="";
 			if(dt.Rows.Count>0)
 			{
@@ -743,7 +745,7 @@ namespace Galraria.bbs.UI.Forum
 				string mcontent =dt.Rows[0]["content"].ToString();
 				mname=(string)dt.Rows[0]["name"];
 			}
-			conn.Execute("update "+Property.CurrentPostTable+" set LockTopic=1 where AnnounceID="+ int.Parse(_replyid));
+			conn.Execute("update "+PostTable+" set LockTopic=1 where AnnounceID="+ int.Parse(_replyid));
 			new pkpost().DeletePostDeal(conn,user,int.Parse(Tid),int.Parse(_replyid));
 
 			if(conn.Provider==DbProviderEnum.Access) 
@@ -756,11 +758,11 @@ namespace Galraria.bbs.UI.Forum
 			}
 			if(conn.Provider==DbProviderEnum.Mssql) 
 			{
-				conn.Execute("update "+Fetch.TablePrefix+"topic set child=(CASE WHEN child>0 THEN child-1 ELSE 0 END), lastreplyuser=(select top 1 username from "+Property.CurrentPostTable+" where rootid="+int.Parse(Tid)+" and locktopic=0 and boardid>0 order by announceid desc) where topicid="+int.Parse(Tid));
+				conn.Execute("update "+Fetch.TablePrefix+"topic set child=(CASE WHEN child>0 THEN child-1 ELSE 0 END), lastreplyuser=(select top 1 username from "+PostTable+" where rootid="+int.Parse(Tid)+" and locktopic=0 and boardid>0 order by announceid desc) where topicid="+int.Parse(Tid));
 			}
 			else
 			{
-				string replyuser = conn.GetScalar("select top 1 UserName from "+Property.CurrentPostTable+" where RootID="+int.Parse(Tid)+" and LockTopic=0 order by AnnounceID desc").ToString();
+				string replyuser = conn.GetScalar("select top 1 UserName from "+PostTable+" where RootID="+int.Parse(Tid)+" and LockTopic=0 order by AnnounceID desc").ToString();
 				conn.Execute("update "+Fetch.TablePrefix+"topic set child=IIF(child<=0, 0, child-1), lastreplyuser='"+Text.SqlEncode(replyuser)+"' where topicid="+int.Parse(Tid));
 			}
 			conn.Execute("update "+Fetch.TablePrefix+"user  set UserDel=UserDel+1 where UserName='"+Text.SqlEncode(mname)+"'");
@@ -779,7 +781,6 @@ namespace Galraria.bbs.UI.Forum
 				}
 			}
 			
-			Prompt("操作完毕。", "操作完毕", "返回管理列表,accesstopic.aspx", "", false);
 		}
 
 
