@@ -63,7 +63,7 @@ namespace Galraria.bbs.UI.Admin
 			TemplateInfo tplInfo = TemplateInfo.CreateInstance(Fetch.Get("tpl_name"));
 			if(null != tplInfo && tplInfo.SaveTemplateFile(conn, Fetch.Get("tpl_file_name"), Fetch.Post("tpl_content"), Request.ContentEncoding))
 			{
-				string strCsFileName = Server.MapPath(".." + TemplateInfo.TemplateSourceDirectory + tplInfo.Name + "/aspx/" + tplInfo.Name + ".aspx");
+				string strCsFileName = Server.MapPath(".." + TemplateInfo.TemplateSourceDirectory + tplInfo.Name + "/aspx/" + Path.GetFileNameWithoutExtension(Fetch.Get("tpl_file_name")) + ".aspx");
 				if(File.Exists(strCsFileName))
 				{
 					File.Delete(strCsFileName);
