@@ -114,7 +114,7 @@ namespace Galraria.Utils
 			get
 			{
 				string ip = Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
-				if (ip == null || ip.Length == 0 || !RegExp.IsIp(ip))
+				if (ip == null || ip.Length == 0 || !RegExp.IsIp(ip) || (Request.UserHostAddress != "127.0.0.1" && Request.UserHostAddress != "::1"))
 					ip = Request.UserHostAddress;
 				return ip;
 			}
