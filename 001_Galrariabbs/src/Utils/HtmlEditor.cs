@@ -379,6 +379,10 @@ namespace Galraria.Utils
 					{
 						mToken = Fetch.Post("token");
 					}
+					else
+					{
+						return GenerateHiddenInputToken();
+					}
 				}
 				return mToken;
 			}
@@ -428,7 +432,7 @@ namespace Galraria.Utils
 		public void CheckHiddenInputToken()
 		{
 			string thisToken = GenerateHiddenInputToken();
-			if (thisToken != Token)
+			if (thisToken != Fetch.Post("token"))
 			{
 				UtilityHandler.Prompt("请勿非法篡改HTML隐藏表单控件 !");
 			}
@@ -440,7 +444,6 @@ namespace Galraria.Utils
 
 			InitializeRowVisibles();
 			SetGlobalScript();
-			mToken = GenerateHiddenInputToken();
 		}
 
 		#region private fields...
