@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Galraria.Utils
@@ -93,8 +94,29 @@ namespace Galraria.Utils
 				return string.Empty;
 			content = Regex.Replace(content, @"<\s*(script|iframe|object|embed|style)[^>]*>.*?<\s*/\s*\1\s*>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 			content = Regex.Replace(content, @"<\s*/?\s*(script|iframe|object|embed|style|meta|link)[^>]*>", string.Empty, RegexOptions.IgnoreCase);
-			content = Regex.Replace(content, @"\son\w+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", string.Empty, RegexOptions.IgnoreCase);
+			content = Regex.Replace(content, @"(?<=[\s/""'])on\w+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", string.Empty, RegexOptions.IgnoreCase);
+			content = Regex.Replace(content, @"<[^>]*>", delegate(Match m)
+			{
+				string plain = Regex.Replace(DecodeEntities(m.Value), @"[\s\x00-\x1f]+", string.Empty);
+				return Regex.IsMatch(plain, @"(java|vb)script:", RegexOptions.IgnoreCase) ? string.Empty : m.Value;
+			});
 			return Regex.Replace(content, @"(java|vb)script\s*:", string.Empty, RegexOptions.IgnoreCase);
+		}
+
+		private static string DecodeEntities(string s)
+		{
+			s = Regex.Replace(s, @"&#(x0*([0-9a-f]+)|0*(\d+));?", delegate(Match m)
+			{
+				int code;
+				bool ok = m.Groups[2].Success
+					? int.TryParse(m.Groups[2].Value, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out code)
+					: int.TryParse(m.Groups[3].Value, NumberStyles.None, CultureInfo.InvariantCulture, out code);
+				return ok && code < 128 ? ((char)code).ToString() : m.Value;
+			}, RegexOptions.IgnoreCase);
+			return Regex.Replace(s, @"&(colon|tab|newline);", delegate(Match m)
+			{
+				return m.Groups[1].Value.ToLowerInvariant() == "colon" ? ":" : " ";
+			}, RegexOptions.IgnoreCase);
 		}
 	}
 }
