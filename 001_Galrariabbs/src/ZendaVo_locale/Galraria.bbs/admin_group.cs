@@ -105,9 +105,9 @@ namespace Galraria.bbs.UI.Admin
                 sqlstring="select top "+pager.Per+" b.id,b.UserName,b.Intro,a.GroupName,b.IsLock from "+Fetch.TablePrefix+"group_user as b, "+ Fetch.TablePrefix+"group_Name as a"+stype;
                 if (pager.CurrentPage> 1) 
                 {
-                    sqlstring += " and a.id not in (select top " + pager.Per*(pager.CurrentPage-1)  + " id from "+Fetch.TablePrefix+ "group_user as b, "+Fetch.TablePrefix+"group_Name as a " + stype + " order by id asc) ";
+                    sqlstring += " and b.id not in (select top " + pager.Per*(pager.CurrentPage-1)  + " b.id from "+Fetch.TablePrefix+ "group_user as b, "+Fetch.TablePrefix+"group_Name as a " + stype + " order by b.id asc) ";
                 }
-                sqlstring +=" order by a.id asc";
+                sqlstring +=" order by b.id asc";
                 list2.DataSource = conn.GetDataTable(sqlstring);
                 list2.DataBind();
                 return;
@@ -246,11 +246,11 @@ namespace Galraria.bbs.UI.Admin
 				Span IsLock = e.Item.FindControl("IsLock") as Span;
 				
 				lid.Text="<input type=\"checkbox\" class=\"checkbox\" name=\"lid\" value=\""+drv["id"].ToString()+"\">";
-				UserName.Text=drv["UserName"].ToString();
+				UserName.Text=Server.HtmlEncode(drv["UserName"].ToString());
                 UserName.Href= "../user_info.aspx?name="+Server.UrlEncode(drv["UserName"].ToString());
                 UserName.Attributes.Add("target","_blank");
-				Intro.Text=drv["Intro"].ToString();
-				GroupName.Text=drv["GroupName"].ToString();
+				Intro.Text=Server.HtmlEncode(drv["Intro"].ToString());
+				GroupName.Text=Server.HtmlEncode(drv["GroupName"].ToString());
 				IsLock.Text="<select name=\"userstats_"+drv["id"].ToString()+"\"><option value=\"0\">审核</option><option value=\"1\">正常</option><option value=\"2\">管理员</option></select><SCRIPT LANGUAGE=\"JavaScript\">ChkSelected(document.theform.userstats_"+drv["id"].ToString()+",'"+drv["IsLock"].ToString()+"');</SCRIPT>";
 				return;
 			}
@@ -271,7 +271,7 @@ namespace Galraria.bbs.UI.Admin
             AppUserName.Href= "../user_info.aspx?name="+Server.UrlEncode(drv["AppUserName"].ToString());
             AppUserName.Attributes.Add("target","_blank");
             PostNum.Text=drv["PostNum"].ToString();
-            GroupName1.Text=drv["GroupName"].ToString();
+            GroupName1.Text=Server.HtmlEncode(drv["GroupName"].ToString());
 			UserNum.Text=drv["UserNum"].ToString();
 			PostNum.Text=drv["PostNum"].ToString();
 			TopicNum.Text=drv["TopicNum"].ToString();
