@@ -236,6 +236,7 @@ namespace Galraria.bbs.UI.Admin
 			}
 			else 
 			{
+				this.CheckFirstAdmin();
 				this.SavePost();
 			}
 			this.Finish();
