@@ -243,7 +243,9 @@ namespace Galraria.Tests
 
 			string list = ForumServer.Get(author, Rewards(topic, first));
 			Assert.Contains("悬赏 <b class=\"total\">6</b> 金钱，还剩 <b class=\"left\">6</b> 金钱", list);
-			Assert.Contains("悬赏完成", Submit(author, ForumServer.Get(author, Link(list, "悬赏")), "SendMoney", "4"));
+			// two awards to the same reply add up
+			Assert.Contains("悬赏完成", Submit(author, ForumServer.Get(author, Link(list, "悬赏")), "SendMoney", "2"));
+			Assert.Contains("悬赏完成", Submit(author, ForumServer.Get(author, Link(ForumServer.Get(author, Rewards(topic, first)), "悬赏")), "SendMoney", "2"));
 			list = ForumServer.Get(helper, Rewards(topic, first));
 			Assert.Contains("还剩 <b class=\"left\">2</b> 金钱", list);
 

@@ -84,7 +84,7 @@ namespace Galraria.bbs.UI.Forum
 			{
 				conn.Execute("update "+Fetch.TablePrefix+"user set UserMoney=UserMoney+"+int.Parse(fs.Rows[0]["repostmoney"].ToString())+" where username='"+Text.SqlEncode(fs.Rows[0]["username"].ToString())+"'");
 			}
-			conn.Execute("update "+Text.SqlEncode(pstr)+" set repostmoney=-1 where announceid="+int.Parse(repid)+" and username='"+Text.SqlEncode(user.Name)+"' ");
+			conn.Execute("update "+Text.SqlEncode(pstr)+" set repostmoney=-1 where announceid="+int.Parse(topreid)+" and username='"+Text.SqlEncode(user.Name)+"' ");
 			conn.Execute("update "+Fetch.TablePrefix+"topic set ext_info='-1' where topicid="+int.Parse(topicid.ToString()));
 			Response.Write("success");
 			Response.End();
@@ -107,8 +107,12 @@ namespace Galraria.bbs.UI.Forum
 			{
 				Prompt("当前只剩下 "+FormData.Rows[0]["arepostmoney"].ToString()+" 金钱，请不要进行超值的悬赏。");
 			}
+			if ("0"==conn.GetScalar("select count(*) from "+Text.SqlEncode(pstr)+" as a, "+Text.SqlEncode(pstr)+" as b where a.announceid="+int.Parse(topreid)+" and a.username='"+Text.SqlEncode(user.Name)+"' and b.announceid="+int.Parse(repid)+" and b.rootid=a.rootid").ToString())
+			{
+				Prompt("错误的参数。");
+			}
 			string query;
-			query =  "update "+Text.SqlEncode(pstr)+" set repostmoney="+Text.SqlEncode(SendMoney)+" where announceid="+int.Parse(repid)+"";
+			query =  "update "+Text.SqlEncode(pstr)+" set repostmoney = repostmoney + "+Text.SqlEncode(SendMoney)+" where announceid="+int.Parse(repid)+"";
 			conn.Execute(query);
 			query =  "update "+Text.SqlEncode(pstr)+" set repostmoney = repostmoney - "+Text.SqlEncode(SendMoney)+" where announceid="+int.Parse(topreid)+"";
 			conn.Execute(query);
