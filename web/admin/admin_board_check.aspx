@@ -29,7 +29,8 @@
 		<p>审核范围：<label><input type="checkbox" name="newtopic" value="1"<%= cheBoar.Setting("scope/newtopic") == "1" ? " checked=\"checked\"" : "" %> /> 新主题</label>
 			<label><input type="checkbox" name="newreply" value="1"<%= cheBoar.Setting("scope/newreply") == "1" ? " checked=\"checked\"" : "" %> /> 回复</label>
 			<label><input type="checkbox" name="reedit" value="1"<%= cheBoar.Setting("scope/reedit") == "1" ? " checked=\"checked\"" : "" %> /> 编辑</label></p>
-		<p>含有以下内容时审核：<label><input type="checkbox" name="link_audit" value="1"<%= cheBoar.Setting("check_content_misc/link_audit") == "1" ? " checked=\"checked\"" : "" %> /> 链接</label>
+		<p>含有以下内容时审核：<label><input type="checkbox" name="view" value="1"<%= cheBoar.Setting("check_content_misc/pic_audit") == "1" ? " checked=\"checked\"" : "" %> /> 图片</label>
+			<label><input type="checkbox" name="link_audit" value="1"<%= cheBoar.Setting("check_content_misc/link_audit") == "1" ? " checked=\"checked\"" : "" %> /> 链接</label>
 			<label><input type="checkbox" name="flash_audit" value="1"<%= cheBoar.Setting("check_content_misc/flash_audit") == "1" ? " checked=\"checked\"" : "" %> /> Flash</label>
 			<label><input type="checkbox" name="media_audit" value="1"<%= cheBoar.Setting("check_content_misc/media_audit") == "1" ? " checked=\"checked\"" : "" %> /> 多媒体</label>
 			<label><input type="checkbox" name="realplayer_audit" value="1"<%= cheBoar.Setting("check_content_misc/realplayer_audit") == "1" ? " checked=\"checked\"" : "" %> /> RealPlayer</label></p>

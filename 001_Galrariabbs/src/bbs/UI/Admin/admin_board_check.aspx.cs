@@ -61,7 +61,7 @@ namespace Galraria.bbs.UI.Admin {
                 string newtopic = Request.Form["newtopic"] == null ? "0" : Request.Form["newtopic"];
                 string newreply = Request.Form["newreply"] == null ? "0" : Request.Form["newreply"];
                 string reedit = Request.Form["reedit"] == null ? "0" : Request.Form["reedit"];
-                string view = Request.Form["reedit"] == null ? "0" : Request.Form["reedit"];
+                string view = Request.Form["view"] == null ? "0" : Request.Form["view"];
 
                 string link_audit = Request.Form["link_audit"] == null ? "0" : Request.Form["link_audit"];
                 string flash_audit = Request.Form["flash_audit"] == null ? "0" : Request.Form["flash_audit"];
