@@ -40,8 +40,15 @@ namespace Galraria.bbs.UI.Admin
 			text.Text=nText.Item(_id).InnerText;
 			url.Text=nUrl.Item(_id).InnerText;
 			logo.Text=nLogo.Item(_id).InnerText;
-			mwidth.Text=(nWidth.Item(_id)==null)?"":nWidth.Item(_id).InnerText;
-			mheight.Text=(nHeight[_id]==null)?"":nHeight[_id].InnerText;
+			mwidth.Text=(nSortID[_id].ParentNode["width"]==null)?"":nSortID[_id].ParentNode["width"].InnerText;
+			mheight.Text=(nSortID[_id].ParentNode["height"]==null)?"":nSortID[_id].ParentNode["height"].InnerText;
+		}
+		private static XmlElement GetChild(XmlNode item,string name)
+		{
+			XmlElement child=item[name];
+			if(child==null)
+				child=(XmlElement)item.AppendChild(item.OwnerDocument.CreateElement(name));
+			return child;
 		}
 		private void SavePost()
 		{
@@ -66,8 +73,8 @@ namespace Galraria.bbs.UI.Admin
 			nText.Item(_id).InnerText=text.Text;
 			nUrl.Item(_id).InnerText=url.Text;
 			nLogo.Item(_id).InnerText=logo.Text;
-			nWidth.Item(_id).InnerText=mwidth.Text;
-			nHeight.Item(_id).InnerText=mheight.Text;
+			GetChild(nSortID.Item(_id).ParentNode,"width").InnerText=mwidth.Text;
+			GetChild(nSortID.Item(_id).ParentNode,"height").InnerText=mheight.Text;
 			myXmlDoc.Save(_filePath);
 			Response.Redirect("admin_friendlink.aspx");
 		}
