@@ -262,6 +262,7 @@ namespace Galraria.Tests
 			Assert.Contains("删除主题同时会删除所有跟帖，确定要删除这 1 个主题吗?", ForumServer.Get(admin, page));
 			Assert.Contains("操作完毕，1个主题及相关1个回帖被删除。", Submit(admin, page));
 			Assert.Equal("", Row(author, topic));
+			Assert.Contains("被删 1)", ForumServer.Get(author, "user_info.aspx?name=mod_delt_a"));
 
 			string after = IndexWhen(author, html => !BoardRow(html, 2).Contains("topicid=" + topic + "\""));
 			Assert.Equal(Count(before, 2, "topicnum") - 1, Count(after, 2, "topicnum"));

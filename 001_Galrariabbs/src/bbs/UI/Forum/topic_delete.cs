@@ -37,6 +37,7 @@ namespace Galraria.bbs.UI.Forum
 			if ("1" == Fetch.Get("dept"))
 			{
 				_action = "deletetopic";
+				deduct = Post("deduct") == "1";//判断删除时是否也扣相应积分和奖励
 				return;
 			}
 			else if ("0" == Fetch.Get("dept"))
@@ -205,10 +206,11 @@ namespace Galraria.bbs.UI.Forum
 				today_num = conn.GetScalar("SELECT count(1) from " + Fetch.TablePrefix + "topic where DateValue(dateandtime) = DateValue(now()) and  topicid in (" + mTid + ")").ToString();
 			}
 
-			DataTable dttopic = conn.GetDataTable("select PostTable, topicid, PostUserName, PostUserName as name, title, class_label, boardid from " + Fetch.TablePrefix + "topic where topicid in (" + SqlEncode(mTid) + ") order by PostUserName asc");//从已删除的主题里去UserName
+			DataTable dttopic = conn.GetDataTable("select PostTable, topicid, PostUserName, PostUserName as name, title, class_label, boardid, Child as replies from " + Fetch.TablePrefix + "topic where topicid in (" + SqlEncode(mTid) + ") order by PostUserName asc");//从已删除的主题里去UserName
 			string username = string.Empty;
 			string deltopic = string.Empty;
 			int Post_Num = 0;
+			int Reply_Num = 0;
 			int reply_today = 0;
 			foreach (DataRow dr in dttopic.Rows)
 			{
@@ -279,15 +281,18 @@ namespace Galraria.bbs.UI.Forum
 				if (username == (string)dr["name"])
 				{
 					Post_Num = Post_Num + 1;
+					Reply_Num = Reply_Num + (int)dr["replies"];
 				}
 				else
 				{
 					if (username != "")
 					{
 						conn.Execute("update " + Fetch.TablePrefix + "user set UserDel=UserDel+" + Post_Num.ToString() + " where UserName = '" + SqlEncode(username) + "'");
+						if (Fetch.Post("deduct") == "1") DeductTopicUser(username, Reply_Num);
 					}
 					username = (string)dr["name"];
 					Post_Num = 1;
+					Reply_Num = (int)dr["replies"];
 				}
 				SendMessage(username, user.Name, "删除主题“" + Left(deltopic.Replace("\r", "").Replace("\n", " "), 30, false) + "”的理由", Left(mReason, 1000, false));
 			}
@@ -298,12 +303,16 @@ namespace Galraria.bbs.UI.Forum
 				string[] Strategy = dtguser.Rows[0]["exp_strategy"].ToString().Split(';');
 				int chaExperience = int.Parse(Strategy[25]);
 				int chaDel = int.Parse(Strategy[37]);
-				chaDel = chaDel * int.Parse(mEffectReplies);
+				chaDel = chaDel * Reply_Num;
 				chaExperience = chaExperience + chaDel;
-				int chaMoney = int.Parse(Strategy[26]) * int.Parse(mEffectReplies);
+				int chaMoney = int.Parse(Strategy[26]) * Reply_Num;
 				conn.Execute("update " + Fetch.TablePrefix + "user set  UserDel=UserDel+" + Post_Num.ToString() + ", UserEP=UserEP+" + chaExperience + ", UserMoney=UserMoney+" + chaMoney + " where UserName = '" + SqlEncode(username) + "'");
 				//记录扣分日志
 				UtilityHandler.InsertLog("删除《" + Left(deltopic, 30, false) + "》等" + rows + "个主题，同时扣除金钱、积分及相关扩展积分", user.Name, (int)WriteLogType.拒绝, conn, "password", user.UserID, int.Parse(mBid));
+			}
+			else if (username != "")
+			{
+				conn.Execute("update " + Fetch.TablePrefix + "user set UserDel=UserDel+" + Post_Num.ToString() + " where UserName = '" + SqlEncode(username) + "'");
 			}
 
 			string[] topic = new string[4] { "0", "", "", DateTime.Now.ToString() };
@@ -353,6 +362,15 @@ namespace Galraria.bbs.UI.Forum
 
 		}
 
+		private void DeductTopicUser(string name, int replyNum)
+		{
+			DataTable dtguser = conn.GetDataTable("select g.exp_strategy from " + Fetch.TablePrefix + "user as u Inner Join " + Fetch.TablePrefix + "usergroups as g on u.usergroupid=g.id where u.UserName='" + SqlEncode(name) + "'");
+			string[] Strategy = dtguser.Rows[0]["exp_strategy"].ToString().Split(';');
+			int chaExperience = int.Parse(Strategy[25]) + int.Parse(Strategy[37]) * replyNum;
+			int chaMoney = int.Parse(Strategy[26]) * replyNum;
+			conn.Execute("update " + Fetch.TablePrefix + "user set UserEP=UserEP+" + chaExperience + ", UserMoney=UserMoney+" + chaMoney + " where UserName = '" + SqlEncode(name) + "'");
+		}
+
 		private void DeleteReply()
 		{
 			string PostTable = null;
@@ -365,7 +383,8 @@ namespace Galraria.bbs.UI.Forum
 			if (PostTable == null || PostTable.Length == 0) PostTable = Property.CurrentPostTable;
 			DateTime DateTime = DateTime.Now;
 			DateTime = DateTime.AddDays(-365);
-			DataTable dt = conn.GetDataTable("select UserName as name,Body as content, boardid, DateAndTime from " + PostTable + " where AnnounceID=" + int.Parse(_replyid));
+			DataTable dt = conn.GetDataTable("select UserName as name,Body as content, boardid, DateAndTime from " + PostTable + " where AnnounceID=" + int.Parse(_replyid) + " and RootID=" + int.Parse(mTid));
+			if (dt.Rows.Count == 0) Prompt("数据不存在。");
 			string content = "";
 			string userName = "";
 			if (dt.Rows.Count > 0)
