@@ -93,13 +93,13 @@ namespace Galraria.bbs.UI.Forum
             string answerFromDb = Convert.ToString(dr["answer"]);
             string emailFromDb = Convert.ToString(dr["email"]);			
             dr.Close();
-            if (answerFromDb != Text.MD5(answer,System.Text.Encoding.UTF8) && answerFromDb != Text.MD5(answer))
-            {
-                Alert("提示问题的答案不正确，请重试");
-            }
             if(isCheckVerifyCode)
             {
                 CheckVerifyCode();
+            }
+            if (answerFromDb != Text.MD5(answer,System.Text.Encoding.UTF8) && answerFromDb != Text.MD5(answer))
+            {
+                Alert("提示问题的答案不正确，请重试");
             }
             if(config["PasswordGetBackMode"] !="ModifyPwdDirectly")
             {
@@ -113,16 +113,23 @@ namespace Galraria.bbs.UI.Forum
                 }
                 Prompt("已将密码发往您的信箱 " + emailFromDb + "，请注意查收。", null, "返回论坛首页," + Rewrite("index.aspx", "index" + Extension),Rewrite("index.aspx", "index" + Extension),false);
             }
+            Session["getback_identity"] = identitymark;
         }
 
         private void ExecuteStep3()
         {
+            string verifiedIdentity = Convert.ToString(Session["getback_identity"]);
+            if (verifiedIdentity == "" || verifiedIdentity != identitymark)
+            {
+                Alert("请先正确回答提示问题");
+            }
             if (newpwd.Length < 6 || newpwd.Length > 12)
             {
                 Alert("请填写新密码，并且长度在6-12个字符长度范围内");
             }
             string sql = "update " + Fetch.TablePrefix + "user set [UserPassword]='" + Text.SqlEncode(Text.MD5(newpwd)) + "' where UserName = '" + Text.SqlEncode(identitymark) + "'";
             conn.Execute(sql);
+            Session.Remove("getback_identity");
 
             Prompt("密码修改成功，您可以登录论坛了。", null, "转到论坛登录页," + Rewrite("user_login.aspx", "login" + Extension), Rewrite("user_login.aspx", "login" + Extension),false);
         }
