@@ -189,13 +189,15 @@ namespace Galraria.bbs.UI.Forum
                 }
                 face = dr["face"].ToString();
                 if (face.ToString().IndexOf("http://") == -1) face = Galraria.Utils.Config.uploadfaces + face;
-                if (dr["userwidth"] == null || Int32.Parse(dr["userwidth"].ToString()) == 0) { dr["userwidth"] = "32"; }
-                if (dr["userheight"] == null || Int32.Parse(dr["userheight"].ToString()) == 0) { dr["userheight"] = "32"; }
+                if (dr["userwidth"] == null || dr["userwidth"] == DBNull.Value || dr["userwidth"].ToString().Trim() == "" || Int32.Parse(dr["userwidth"].ToString()) == 0) { dr["userwidth"] = "32"; }
+                if (dr["userheight"] == null || dr["userheight"] == DBNull.Value || dr["userheight"].ToString().Trim() == "" || Int32.Parse(dr["userheight"].ToString()) == 0) { dr["userheight"] = "32"; }
                 this.face = TextEncode(face) + "\" width=\"" + dr["userwidth"] + "\" height=\"" + dr["userheight"];
                 string[] strInfo = TextEncode(dr["info"]).ToString().Split(new char[] { '\t' });
                 if (strInfo != null && strInfo.Length >= 6)
                 {
-                    this.homepage = this.homepage = "<a href=\"" + HtmlEncode(strInfo[0]) + "\" target=\"_blank\">" + HtmlEncode(strInfo[0]) + "</a>";
+                    string homepageUrl = strInfo[0].Trim();
+                    if (homepageUrl != "" && !homepageUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !homepageUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase)) { homepageUrl = "http://" + homepageUrl; }
+                    this.homepage = this.homepage = "<a href=\"" + HtmlEncode(homepageUrl) + "\" target=\"_blank\">" + HtmlEncode(strInfo[0]) + "</a>";
                     qq = strInfo[1];
                     this.msn = EmailEncode(strInfo[2]);
                     telephone = strInfo[3];
