@@ -97,6 +97,11 @@ namespace Galraria.Tests
 				"place", "香山", "address", "北京", "dimensions", "20", "payment", "0" };
 			Assert.Contains("活动的规模", ForumServer.PostTopic(organizer, "周末爬山", "一起去", "2", activity.Select(v => v == "20" ? "很多" : v).ToArray()));
 			Assert.Contains("您已成功发表新的主题", ForumServer.PostTopic(organizer, "周末爬山", "一起去", "2", activity));
+			// an activity over days: its end must come after its start
+			var (ranger, _) = Member("tdranger");
+			string[] days = activity.Concat(new[] { "activitytime", "1", "start_time_to", "2030-05-01", "start_time_from_1", "2030-05-03" }).ToArray();
+			Assert.Contains("活动结整时间经晚于活动开始时间", ForumServer.PostTopic(ranger, "长假露营", "三天", "2", days.Append("start_time_to").Append("2030-05-04").ToArray()));
+			Assert.Contains("您已成功发表新的主题", ForumServer.PostTopic(ranger, "长假露营", "三天", "2", days));
 
 			string board = ForumServer.Get(seller, "board.aspx?boardid=2");
 			Assert.Contains(">出售旧台灯</a>", board);

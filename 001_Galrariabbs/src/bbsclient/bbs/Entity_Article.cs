@@ -48,7 +48,7 @@ namespace Galraria.bbs.Entity
                     }
 
                     start_time_from = start_time_from_1;
-                    if ((! Det(DateTime.Parse(start_time_to.ToString()), start_time_from.ToString())))
+                    if ((Det(DateTime.Parse(start_time_to.ToString()), start_time_from.ToString())))
                     {
                         Galraria.bbs.Handlers.UtilityHandler.UserAlert("活动结整时间经晚于活动开始时间。");
                     }
@@ -124,6 +124,7 @@ namespace Galraria.bbs.Entity
                 query2 = conn.GetScalar("select top 1 posttable from  " + Utils.Fetch.TablePrefix + "topic" + "  where topicid = " + int.Parse(topicid.ToString()) + "").ToString();
                 conn.Execute("update " + query2 + "" + "  set Body = '" + Utils.Text.SqlEncode(this.ubb.FilterXSS(this.article.Content)) + "',isanonymous = " + this.article.AllowHiddenNamePost + "  where announceid = " + int.Parse(replyid.ToString()) + "");
                 query3 = "update " + Utils.Fetch.TablePrefix + "activity_convene" + " set class = '" + Utils.Text.SqlEncode(this.ubb.FilterXSS(className.ToString().ToString())) + "',start_time_from = '" + Utils.Text.SqlEncode(this.ubb.FilterXSS(start_time_from.ToString())) + "',start_time_to = '" + ((start_time_to == null) ? "" : Utils.Text.SqlEncode(this.ubb.FilterXSS(start_time_to.ToString()))) + "',expiration= '" + ((expiration == null) ? "" : Utils.Text.SqlEncode(this.ubb.FilterXSS(expiration.ToString()))) + "', sex = " + Utils.Text.SqlEncode(this.ubb.FilterXSS(sex.ToString())) + ",place = '" + Utils.Text.SqlEncode(this.ubb.FilterXSS(place.ToString())) + "', address = '" + Utils.Text.SqlEncode(this.ubb.FilterXSS(address.ToString())) + "', dimensions = " + Utils.Text.SqlEncode(this.ubb.FilterXSS(dimensions.ToString())) + ", payment = " + Utils.Text.SqlEncode(this.ubb.FilterXSS(payment.ToString())) + " ";
+                query3 = query3 + "where topicid=" + int.Parse(topicid.ToString()) + "";
                 conn.Execute(query3);
             }
 
@@ -142,7 +143,7 @@ namespace Galraria.bbs.Entity
                 }
                 catch
                 {
-                    System.Web.HttpContext.Current.Response.Write(("错误的时间格式，无法正常转换：-" + (mFromDate + "-")));
+                    System.Web.HttpContext.Current.Response.Write(("错误的时间格式，无法正常转换：-" + (HttpUtility.HtmlEncode(mFromDate) + "-")));
                     System.Web.HttpContext.Current.Response.End();
                     return false;
                 }

@@ -181,7 +181,7 @@ namespace Galraria.bbs.Entity
                         UtilityHandler.UserAlert("错误的参数：活动结束时间。");
                     }
                     start_time_from = start_time_from_1;
-                    if (!Det(DateTime.Parse(start_time_to.ToString()), start_time_from.ToString()))
+                    if (Det(DateTime.Parse(start_time_to.ToString()), start_time_from.ToString()))
                     {
                         UtilityHandler.UserAlert("活动结整时间经晚于活动开始时间。");
                     }
