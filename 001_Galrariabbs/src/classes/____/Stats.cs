@@ -126,7 +126,7 @@ namespace Galraria.bbs.Entity
                 SavePostRecordToDB(conn, CfgInfo.TablePrefix);
 
                 time++;
-                if (time == 2)
+                if (time >= 2)
                 {
                     dstData = new DataSet("stats");
                     SaveDataSetToXml(CfgInfo.TablePrefix);
