@@ -462,7 +462,6 @@ namespace Galraria.bbs.UI.Admin
             if (aliasname.Text.Length > 0)
             {
                 string newBoardtype = aliasname.Text;
-                newBoardtype = Server.HtmlEncode(newBoardtype);
                 newBoardtype = newBoardtype.Replace(".", "");
                 newBoardtype = newBoardtype.Replace("\\", "");
                 newBoardtype = newBoardtype.Replace("-", "");
@@ -484,6 +483,7 @@ namespace Galraria.bbs.UI.Admin
                 newBoardtype = newBoardtype.Replace("'", "");
                 newBoardtype = newBoardtype.Replace(";", "");
                 newBoardtype = newBoardtype.Replace(":", "");
+                newBoardtype = Server.HtmlEncode(newBoardtype);
 
 
                 string oldRule = "<Rule><LookFor>(.*)\\/" + newBoardtype + "\\/t([0-9]+)</LookFor><SendTo>topic.aspx?topicid=$2</SendTo><BoardID>" +

@@ -432,7 +432,6 @@ private int _NewOrders = 1;
 			if (aliasname.Text.Length>0)
 			{
 				string AliasStr = aliasname.Text;
-				AliasStr = Server.HtmlEncode(AliasStr);
 				AliasStr = AliasStr.Replace(".", "");
 				AliasStr = AliasStr.Replace("\\", "");
 				AliasStr = AliasStr.Replace("-", "");
@@ -454,15 +453,16 @@ private int _NewOrders = 1;
 				AliasStr = AliasStr.Replace("'", "");
 				AliasStr = AliasStr.Replace(";", "");
 				AliasStr = AliasStr.Replace(":", "");
+				AliasStr = Server.HtmlEncode(AliasStr);
 				string RewriteStr = "<Rule><LookFor>(.*)\\/" + AliasStr + "\\/t([0-9]+)</LookFor><SendTo>topic.aspx?topicid=$2</SendTo><BoardID>" +
-					parentid.ToString() + "</BoardID><Name>" + AliasStr + "</Name></Rule>";
+					newboardid.ToString() + "</BoardID><Name>" + AliasStr + "</Name></Rule>";
 				string RewriteFile = "files/localfiles/RewriteRegular.config";
 				string rfile = Fetch.MapPath(RewriteFile);
 				System.IO.StreamReader rsr = System.IO.File.OpenText(rfile);
 				string temprs = rsr.ReadToEnd();
 				rsr.Close();
-				temprs = temprs.Replace("</Rules>", RewriteStr + "\r\n<Rule><LookFor>(.*)\\/" + AliasStr + "/?</LookFor><SendTo>board.aspx?boardid=" + parentid.ToString()
-					+ "</SendTo><BoardID>" + parentid.ToString() + "</BoardID><Name>" + AliasStr + "</Name></Rule>\t\r</Rules>");
+				temprs = temprs.Replace("</Rules>", RewriteStr + "\r\n<Rule><LookFor>(.*)\\/" + AliasStr + "/?</LookFor><SendTo>board.aspx?boardid=" + newboardid.ToString()
+					+ "</SendTo><BoardID>" + newboardid.ToString() + "</BoardID><Name>" + AliasStr + "</Name></Rule>\t\r</Rules>");
 				System.IO.StreamWriter wrs = new System.IO.StreamWriter(rfile, false);
 				wrs.Write(temprs);
 				wrs.Close();
