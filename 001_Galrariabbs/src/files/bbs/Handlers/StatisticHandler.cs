@@ -62,6 +62,7 @@ namespace Galraria.bbs.Handlers
             statistic.GetElementsByTagName(elementName).Item(0).InnerText = value;
             statistic.Save(path);
         }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static void SetValues(string[] elementNames, string[] values)
         {
             int i = elementNames.Length;
@@ -74,6 +75,7 @@ namespace Galraria.bbs.Handlers
             }
             statistic.Save(path);
         }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static void Calculate(string elementName, int augend)
         {
             XmlDocument statistic = new XmlDocument();
