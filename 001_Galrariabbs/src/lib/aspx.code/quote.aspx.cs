@@ -229,7 +229,7 @@ namespace Galraria.bbs.UI.Forum
 						DataRow d = this.mPictureList[j];
 						d["TopicHref"] = this.JavaScriptEncode(this.Rewrite(path + "topic.aspx?topicid=" + d["topicid"], path + "topic-" + d["topicid"].ToString() + this.Extension));
 						d["TopicShortTitle"] = this.Left(d["title"], this.textlength);
-						d["PictureSrc"] = path + Galraria.Utils.Config.uploadfiles + d["F_Filename"].ToString();
+						d["PictureSrc"] = this.JavaScriptEncode(path + Galraria.Utils.Config.uploadfiles + d["F_Filename"].ToString());
 						d["UserHref"] = base.JavaScriptEncode(this.Rewrite(path + "user_info.aspx?name=" + Utils.Fetch.UrlEncode(d["F_Username"].ToString()), path + "info-" + Utils.Fetch.UrlEncode(d["F_Username"].ToString()) + this.Extension));
 						d["UploadTimeStrFormat"] = ((DateTime)d["F_Addtime"]).ToString(format);
 					}
