@@ -566,6 +566,7 @@ namespace Galraria.bbs.UI.Forum.API
 			else
 			{
                 xmlDoc = new XmlDocument();
+                xmlDoc.XmlResolver = null;
 				try{
 					xmlDoc.Load(Request.InputStream);
 				}catch{

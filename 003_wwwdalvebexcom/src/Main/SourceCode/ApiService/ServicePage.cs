@@ -80,6 +80,7 @@ namespace Galraria.Api.Web
             try
             {
                 reader = new XmlTextReader(Request.InputStream);
+                reader.XmlResolver = null;
                 reader.WhitespaceHandling = System.Xml.WhitespaceHandling.None;
                 reader.MoveToContent();
                 string nodeInnerText = string.Empty;
@@ -711,7 +712,7 @@ namespace Galraria.Api.Web
             SessionState.Set("mng_strategy" + Fetch.UrlEncode(userName), null);
 
             string updateLastLogin = "UPDATE " + Fetch.TablePrefix + "user SET LockUser=0, isonline=1, randpass=@RandPass, LastLogin=" + conn.DbDateFunc + ", UserLogins=UserLogins+1, UserLastIP=@UserLastIp, truepassword=@TruePassword WHERE username=@UserName";
-            conn.ExecuteNonQuery(updateLastLogin, conn.CreateParameter("@RandPass", System.Data.DbType.String, randPassword), conn.CreateParameter("@UserLastIp", System.Data.DbType.String, Fetch.UserIp), conn.CreateParameter("@UserName", System.Data.DbType.String, userName), conn.CreateParameter("@TruePassword", System.Data.DbType.String, randPassword));
+            conn.ExecuteNonQuery(updateLastLogin, conn.CreateParameter("@RandPass", System.Data.DbType.String, randPassword), conn.CreateParameter("@UserLastIp", System.Data.DbType.String, Fetch.UserIp), conn.CreateParameter("@TruePassword", System.Data.DbType.String, randPassword), conn.CreateParameter("@UserName", System.Data.DbType.String, userName));
             Caching.Remove("OnlineList");
             __SetSuccessMessage("登录成功！");
         }
