@@ -68,7 +68,7 @@ namespace Galraria.DotNet.wap
 			TextContent.Text="";
 			while (dr.Read())
 			{
-				this.TextContent.Text += dr.GetString(0);
+				this.TextContent.Text += Server.HtmlEncode(dr.GetString(0));
 				this.TextContent.Text += "<br/>";
 				this.TextContent.Text += "<br/>";
 			}
