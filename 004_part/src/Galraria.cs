@@ -87,7 +87,7 @@ namespace Galraria.Data
             {
                 LightWeightDataRowCollection lightWeightDataRowCollection = new LightWeightDataRowCollection();
                 lightWeightDataRowCollection.mDepository = new object[maxRowsCount, fieldCount];
-                lightWeightDataRowCollection.mCount = maxRowsCount;
+                lightWeightDataRowCollection.mCount = 0;
                 lightWeightDataRowCollection.mFieldCount = fieldCount;
                 lightWeightDataRowCollection.mArrayList = new ArrayList(fieldCount);
                 using (dr)
@@ -106,6 +106,7 @@ namespace Galraria.Data
                             lightWeightDataRowCollection.mArrayList.Add(dr.GetName(j));
                             num = j;
                         }
+                        lightWeightDataRowCollection.mCount = i + 1;
                         num = i;
                     }
                 }
