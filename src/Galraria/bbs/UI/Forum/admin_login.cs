@@ -15,7 +15,7 @@ namespace Galraria.bbs.UI.Forum
 
 		protected void VerifyAdminStatus()
 		{
-			if (!(base.user.Power == 1))
+			if (!base.user.IsMaster)
 			{
 				base.Throw("这里是论坛后台管理入口，请先使用具有管理员身份的注册账号登录论坛。", null, "转到论坛登录页,user_login.aspx|返回论坛首页,index.aspx", null, true);
 			}
@@ -27,19 +27,16 @@ namespace Galraria.bbs.UI.Forum
 			{
 				return true;
 			}
-			string[] array = ChkIP.Split(new char[]
-			{
-				'.'
-			});
-			if (ContainsIPEntry(AcceptIP, Text.JoinString(array[0],".",array[1],".",array[2],".*").Trim()))
+			string[] parts = ChkIP.Split('.');
+			if (ContainsIPEntry(AcceptIP, Text.JoinString(parts[0],".",parts[1],".",parts[2],".*").Trim()))
 			{
 				return true;
 			}
-			if (ContainsIPEntry(AcceptIP, Text.JoinString(array[0], ".", array[1],".*.*").Trim()))
+			if (ContainsIPEntry(AcceptIP, Text.JoinString(parts[0], ".", parts[1],".*.*").Trim()))
 			{
 				return true;
 			}
-			return ContainsIPEntry(AcceptIP, Text.JoinString(array[0],".*.*.*").Trim());
+			return ContainsIPEntry(AcceptIP, Text.JoinString(parts[0],".*.*.*").Trim());
 		}
 
 		private static bool ContainsIPEntry(string AcceptIP, string entry)
@@ -57,64 +54,57 @@ namespace Galraria.bbs.UI.Forum
 		private void CheckAdminLogin()
 		{
             string scriptName = base.Request.FilePath.Remove(0, base.Request.FilePath.LastIndexOf("/") + 1);
-			string text = base.Request.Form["password"];
-			bool flag = text == null;
-			if (flag)
+			string password = base.Request.Form["password"];
+			if (password == null)
 			{
-				text = string.Empty;
+				password = string.Empty;
 			}
-			bool flag2 = text.Trim() == string.Empty;
-			if (flag2)
+			if (password.Trim() == string.Empty)
 			{
 				base.Throw("请输入密码");
 			}
-			bool isCheckVerifyCode = base.isCheckVerifyCode;
-			if (isCheckVerifyCode)
+			if (base.isCheckVerifyCode)
 			{
 				base.CheckVerifyCode();
 			}
-			string a = this.Post("admin");
-            string sql = "select username, [password], acceptip from " + Galraria.Utils.Fetch.TablePrefix + "admin where adduser = '" + this.SqlEncode(a.ToLower()) + "'";
+			string adminName = this.Post("admin");
+            string sql = "select username, [password], acceptip from " + Galraria.Utils.Fetch.TablePrefix + "admin where adduser = '" + this.SqlEncode(adminName.ToLower()) + "'";
 			using (IDataReader dataReader = this.conn.GetReader(sql))
 			{
-				bool flag3 = !dataReader.Read();
-				if (flag3)
+				if (!dataReader.Read())
 				{
 					dataReader.Close();
 					UtilityHandler.InsertLog(this.SqlEncode("尝试进入后台管理，但管理登录名不正确，登录失败。"), this.SqlEncode(base.user.Name), 5, this.conn, this.SqlEncode("password"), 0, 0);
 					base.Throw("登录失败，您的操作将被记录在案，请勿试图非法闯入。");
 				}
-				bool flag4 = dataReader.GetString(2).Trim() != "" && !this.ChkLoginIP(dataReader.GetString(2).Trim(), Fetch.UserIp.Trim());
-				if (flag4)
+				if (dataReader.GetString(2).Trim() != "" && !this.ChkLoginIP(dataReader.GetString(2).Trim(), Fetch.UserIp.Trim()))
 				{
 					dataReader.Close();
                     UtilityHandler.InsertLog(this.SqlEncode("尝试进入后台管理，但登录IP" + Fetch.UserIp + "受限，登录失败。"), this.SqlEncode(base.user.Name), 5, this.conn, this.SqlEncode("password"), 0, 0);
 					base.Throw("登录失败，您的操作将被记录在案，请勿试图非法闯入。");
 				}
-				bool flag5 = dataReader.GetString(0).Trim().ToLower() != base.user.Name.Trim().ToLower();
-				if (flag5)
+				if (dataReader.GetString(0).Trim().ToLower() != base.user.Name.Trim().ToLower())
 				{
 					dataReader.Close();
-					UtilityHandler.InsertLog(this.SqlEncode("尝试用管理名“" + this.SqlEncode(a) + "”进入后台管理，登录失败。"), this.SqlEncode(base.user.Name), 5, this.conn, this.SqlEncode("password"), 0, 0);
+					UtilityHandler.InsertLog(this.SqlEncode("尝试用管理名“" + this.SqlEncode(adminName) + "”进入后台管理，登录失败。"), this.SqlEncode(base.user.Name), 5, this.conn, this.SqlEncode("password"), 0, 0);
 					base.Throw("登录失败，您的操作将被记录在案，请勿试图非法闯入。");
 				}
-				bool flag6 = !Text.ComparePassword(dataReader.GetString(1), Text.MD5(text));
-				if (flag6)
+				if (!Text.ComparePassword(dataReader.GetString(1), Text.MD5(password)))
 				{
 					dataReader.Close();
 					UtilityHandler.InsertLog(this.SqlEncode("尝试进入后台管理，但密码不正确，登录失败。"), this.SqlEncode(base.user.Name), 5, this.conn, this.SqlEncode("password"), 0, 0);
 					base.Throw("登录失败，您的操作将被记录在案，请勿试图非法闯入。");
 				}
 			}
-			DateTime value = DateTime.Now;
+			DateTime loginTime = DateTime.Now;
 			UtilityHandler.InsertLog("成功进入后台管理系统", this.SqlEncode(base.user.Name), 5, this.conn, "password", 0, 0);
-            this.Session["sdt"] = value;
-			this.conn.Execute("update " + Galraria.Utils.Fetch.TablePrefix + "admin set logins=logins+1, lastlogin=" + this.conn.DbDateFunc + ", lastloginip='" + this.SqlEncode(Fetch.UserIp) + "' where adduser='" + this.SqlEncode(a) + "'");
-			HttpCookie httpCookie2 = Cookie.Set("admin");
-			httpCookie2.Values["adminname"] = base.Server.UrlEncode(a.Trim());
-            httpCookie2.Values["token"] = Text.GenerateToken(base.Server.UrlEncode(base.CurrentForumSystemConfigInfo.DbLink + a.Trim()));
-			httpCookie2.Expires = DateTime.MinValue;
-			Cookie.Save(httpCookie2);
+            this.Session["sdt"] = loginTime;
+			this.conn.Execute("update " + Galraria.Utils.Fetch.TablePrefix + "admin set logins=logins+1, lastlogin=" + this.conn.DbDateFunc + ", lastloginip='" + this.SqlEncode(Fetch.UserIp) + "' where adduser='" + this.SqlEncode(adminName) + "'");
+			HttpCookie cookie = Cookie.Set("admin");
+			cookie.Values["adminname"] = base.Server.UrlEncode(adminName.Trim());
+            cookie.Values["token"] = Text.GenerateToken(base.Server.UrlEncode(base.CurrentForumSystemConfigInfo.DbLink + adminName.Trim()));
+			cookie.Expires = DateTime.MinValue;
+			Cookie.Save(cookie);
 			this.conn.Close();            
             base.Response.Redirect(Galraria.Utils.Fetch.PathUpSeek + "/admin/index.aspx");
 		}
