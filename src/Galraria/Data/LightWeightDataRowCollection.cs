@@ -61,56 +61,48 @@ namespace Galraria.Data
 
         public static LightWeightDataRowCollection CreateInstance(IDataReader dr, int maxRowsCount)
         {
-            bool flag = dr == null;
-            if (flag)
+            if (dr == null)
             {
                 throw new ArgumentNullException();
             }
-            bool flag2 = maxRowsCount <= 0;
-            if (flag2)
+            if (maxRowsCount <= 0)
             {
                 throw new ArgumentOutOfRangeException();
             }
-            bool isClosed = dr.IsClosed;
-            if (isClosed)
+            if (dr.IsClosed)
             {
                 throw new InvalidOperationException();
             }
             int fieldCount = dr.FieldCount;
-            bool flag3 = fieldCount <= 0;
             LightWeightDataRowCollection result;
-            if (flag3)
+            if (fieldCount <= 0)
             {
                 result = null;
             }
             else
             {
-                LightWeightDataRowCollection lightWeightDataRowCollection = new LightWeightDataRowCollection();
-                lightWeightDataRowCollection.mDepository = new object[maxRowsCount, fieldCount];
-                lightWeightDataRowCollection.mCount = 0;
-                lightWeightDataRowCollection.mFieldCount = fieldCount;
-                lightWeightDataRowCollection.mArrayList = new ArrayList(fieldCount);
+                LightWeightDataRowCollection collection = new LightWeightDataRowCollection();
+                collection.mDepository = new object[maxRowsCount, fieldCount];
+                collection.mCount = 0;
+                collection.mFieldCount = fieldCount;
+                collection.mArrayList = new ArrayList(fieldCount);
                 using (dr)
                 {
-                    int num;
-                    for (int i = 0; i < maxRowsCount; i = num + 1)
+                    for (int i = 0; i < maxRowsCount; i++)
                     {
-                        bool flag4 = !dr.Read();
-                        if (flag4)
+                        if (!dr.Read())
                         {
                             break;
                         }
-                        for (int j = 0; j < fieldCount; j = num + 1)
+                        for (int j = 0; j < fieldCount; j++)
                         {
-                            lightWeightDataRowCollection.mDepository[i, j] = dr[j];
-                            lightWeightDataRowCollection.mArrayList.Add(dr.GetName(j));
-                            num = j;
+                            collection.mDepository[i, j] = dr[j];
+                            collection.mArrayList.Add(dr.GetName(j));
                         }
-                        lightWeightDataRowCollection.mCount = i + 1;
-                        num = i;
+                        collection.mCount = i + 1;
                     }
                 }
-                result = lightWeightDataRowCollection;
+                result = collection;
             }
             return result;
         }
@@ -132,13 +124,12 @@ namespace Galraria.Data
 
         public int GetOrdinal(string name)
         {
-            int num = this.mArrayList.IndexOf(name);
-            bool flag = -1 == num;
-            if (flag)
+            int ordinal = this.mArrayList.IndexOf(name);
+            if (-1 == ordinal)
             {
                 throw new IndexOutOfRangeException();
             }
-            return num;
+            return ordinal;
         }
 
         private object[,] mDepository;
