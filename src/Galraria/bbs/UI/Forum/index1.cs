@@ -66,12 +66,12 @@ namespace Galraria.bbs.UI.Forum
             this.mUserExperience = base.user.Experience.ToString();
             this.mUserMoney = base.user.Money.ToString();
             this.mMaxPost = row["MaxPost"].ToString();
-            int num = base.IsNumeric(row["Topics"]) ? Convert.ToInt32(row["Topics"]) : 0;
-            int num2 = base.IsNumeric(row["Replies"]) ? (Convert.ToInt32(row["Replies"]) + num) : 0;
-            this.mTopicNumber = num.ToString();
-            this.mPostNumber = num2.ToString();
-            int num3 = base.IsNumeric(row["TodayTopics"]) ? Convert.ToInt32(row["TodayTopics"]) : 0;
-            int num4 = base.IsNumeric(row["YestodayTopics"]) ? Convert.ToInt32(row["YestodayTopics"]) : 0;
+            int topics = base.IsNumeric(row["Topics"]) ? Convert.ToInt32(row["Topics"]) : 0;
+            int posts = base.IsNumeric(row["Replies"]) ? (Convert.ToInt32(row["Replies"]) + topics) : 0;
+            this.mTopicNumber = topics.ToString();
+            this.mPostNumber = posts.ToString();
+            int todayTopics = base.IsNumeric(row["TodayTopics"]) ? Convert.ToInt32(row["TodayTopics"]) : 0;
+            int yesterdayTopics = base.IsNumeric(row["YestodayTopics"]) ? Convert.ToInt32(row["YestodayTopics"]) : 0;
             if (DateTime.Parse(row["Today"].ToString()).ToString("yyyy-MM-dd") != DateTime.Now.ToString("yyyy-MM-dd"))
             {
                 if (this.conn.Provider == DbProviderEnum.Access)
@@ -83,12 +83,12 @@ namespace Galraria.bbs.UI.Forum
                     this.conn.Execute("update " + Fetch.TablePrefix + "board set todaynum = (CASE WHEN CONVERT(char(10), lasttopictime, 10) <> CONVERT(char(10),  GETDATE(), 10) THEN 0 ELSE todaynum END)");
                 }
                 StatisticHandler.AddToday("TodayTopics", 0);
-                num4 = num3;
-                num3 = 0;
+                yesterdayTopics = todayTopics;
+                todayTopics = 0;
                 new group().UpdateGroupData(this.conn);
             }
-            this.mTodayNumber = num3.ToString();
-            this.mYestodayNumber = num4.ToString();
+            this.mTodayNumber = todayTopics.ToString();
+            this.mYestodayNumber = yesterdayTopics.ToString();
             if (!base.user.IsGuest)
             {
                 this.mUserGrade = UserHandler.GroupName(base.user.Power, this.conn);
@@ -508,10 +508,10 @@ namespace Galraria.bbs.UI.Forum
 
         private void RepeatFriendLinks()
         {
-            object obj2 = Caching.Get("friendlink");
-            if ((obj2 != null) && (obj2 is ArrayList))
+            object cachedLinks = Caching.Get("friendlink");
+            if ((cachedLinks != null) && (cachedLinks is ArrayList))
             {
-                this.mLinkList = obj2 as ArrayList;
+                this.mLinkList = cachedLinks as ArrayList;
             }
             else
             {
@@ -551,7 +551,7 @@ namespace Galraria.bbs.UI.Forum
                 }
                 finally
                 {
-                    obj2 = null;
+                    cachedLinks = null;
                     list = null;
                     if (reader != null)
                     {
