@@ -17,12 +17,12 @@ namespace Galraria.bbs.UI.Forum
 
         private void Collect(string type)
 		{
-			int num = UserHandler.GetPopStrategyInt(base.user, PopStrategyEnum.FavouriteCount, this.conn);
-			if (num != -10000)
+			int maxFavourites = UserHandler.GetPopStrategyInt(base.user, PopStrategyEnum.FavouriteCount, this.conn);
+			if (maxFavourites != -10000)
 			{
-                if((int)this.conn.GetScalar("select count(id) from " + Galraria.Utils.Fetch.TablePrefix + "BookMark where username='" + Text.SqlEncode(base.user.Name) + "'") >= num)
+                if((int)this.conn.GetScalar("select count(id) from " + Galraria.Utils.Fetch.TablePrefix + "BookMark where username='" + Text.SqlEncode(base.user.Name) + "'") >= maxFavourites)
 				{
-					base.Prompt("Success1|系统只允许你有 " + num + " 个收藏项目，您的收藏项目数量已经达到限制数量!", null, "转到我的收藏夹清理,user_favourite.aspx|返回上一页,"+Galraria.Utils.Fetch.Referrer, null, false);
+					base.Prompt("Success1|系统只允许你有 " + maxFavourites + " 个收藏项目，您的收藏项目数量已经达到限制数量!", null, "转到我的收藏夹清理,user_favourite.aspx|返回上一页,"+Galraria.Utils.Fetch.Referrer, null, false);
 				}
 			}
 			this._itemid = this.SqlEncode(this.Get("itemid", Galraria.Utils.CheckGetEnum.Number));
@@ -55,13 +55,13 @@ namespace Galraria.bbs.UI.Forum
                     }
 				}
 			}
-			string text = this.Get("name");
-			int num = 0;
+			string friendName = this.Get("name");
+			int friendId = 0;
 			if (this.Get("uid") != null && this.Get("uid") != "")
 			{
-				num = int.Parse(this.Get("uid", Galraria.Utils.CheckGetEnum.Number));
+				friendId = int.Parse(this.Get("uid", Galraria.Utils.CheckGetEnum.Number));
 			}
-			if (!RegExp.IsSafety(text))
+			if (!RegExp.IsSafety(friendName))
 			{
 				this.conn.Close();
                 if (this.Get("style") == "new_style")
@@ -74,25 +74,24 @@ namespace Galraria.bbs.UI.Forum
                     base.Prompt("不安全的 URL 地址参数，请不要手动更改 URL 地址参数!");
                 }
 			}
-			UserHandler.AddFriend(Text.SqlEncode(base.user.Name), base.user.UserID, Text.SqlEncode(text), num, this.conn, this.Get("style"));
+			UserHandler.AddFriend(Text.SqlEncode(base.user.Name), base.user.UserID, Text.SqlEncode(friendName), friendId, this.conn, this.Get("style"));
 			string content = "系统提示：您被" + this.SqlEncode(base.user.Name) + "加为好友！";
-			string text2 = "您好，您被" + this.SqlEncode(base.user.Name) + "加为好友。";
-            this.conn.ExecuteNonQuery("insert into " + Galraria.Utils.Fetch.TablePrefix + "message (sender,incept,title,content,issend) values('" + Text.SqlEncode(base.user.Name) + "','" + Text.SqlEncode(text) + "','" + Text.SqlEncode(content) + "','" + Text.SqlEncode(text2) + "',1)");
+			string body = "您好，您被" + this.SqlEncode(base.user.Name) + "加为好友。";
+            this.conn.ExecuteNonQuery("insert into " + Galraria.Utils.Fetch.TablePrefix + "message (sender,incept,title,content,issend) values('" + Text.SqlEncode(base.user.Name) + "','" + Text.SqlEncode(friendName) + "','" + Text.SqlEncode(content) + "','" + Text.SqlEncode(body) + "',1)");
 			this.conn.Close();
 			if (this.Get("style") == "new_style")
 			{
-				base.Response.Write("成功添加[ " + text + "为您的好友");
+				base.Response.Write("成功添加[ " + friendName + "为您的好友");
 				base.Response.End();
 				return;
 			}
-            base.Prompt("成功添加 [ " + text + "] 为您的好友!", null, "转到我的好友列表,user_friend.aspx|返回上一页,"+Galraria.Utils.Fetch.Referrer, null, false);
+            base.Prompt("成功添加 [ " + friendName + "] 为您的好友!", null, "转到我的好友列表,user_friend.aspx|返回上一页,"+Galraria.Utils.Fetch.Referrer, null, false);
 		}
 
         private bool Exists()
 		{
             string sql = "select count(id) from " + Galraria.Utils.Fetch.TablePrefix + "BookMark where username='" + Text.SqlEncode(base.user.Name) + "' and item='" + Text.SqlEncode(this._item) + "' and itemid=" + int.Parse(this._itemid);
-			int num = (int)this.conn.GetScalar(sql);
-			return num != 0;
+			return (int)this.conn.GetScalar(sql) != 0;
 		}
 
 		private void Page_Load(object sender, EventArgs e)
