@@ -28,32 +28,32 @@ namespace Galraria.bbs.Handlers
                 return;
             }
             UtilityHandler.CheckActionSpan(conn, user.Power, ActionSpanEnum.Visit, user);
-            string text = Text.GenerateToken(Text.JoinString(HttpContext.Current.Request.FilePath, "__bid_", boardid.ToString(),
+            string token = Text.GenerateToken(Text.JoinString(HttpContext.Current.Request.FilePath, "__bid_", boardid.ToString(),
                 "__tid_", Fetch.Get("topicid")));
-            HttpCookie httpCookie = Cookie.Get("visit");
-            if (httpCookie == null){
-                httpCookie = Cookie.Set("visit");
+            HttpCookie cookie = Cookie.Get("visit");
+            if (cookie == null){
+                cookie = Cookie.Set("visit");
             }
-            if (httpCookie.Values["token"] == text){
+            if (cookie.Values["token"] == token){
                 return;
             }
-            httpCookie.Values["token"] = text;
-            httpCookie.Expires = DateTime.Now.AddYears(1);
-            Cookie.Save(httpCookie);
+            cookie.Values["token"] = token;
+            cookie.Expires = DateTime.Now.AddYears(1);
+            Cookie.Save(cookie);
             CheckUserStatus(user, action, boardid, conn);
         }
 
         private static void ResetVisitTime(){
-            HttpCookie httpCookie = Cookie.Get("visit");
-            if (httpCookie == null){
-                httpCookie = Cookie.Set("visit");
-                httpCookie.Values["lasttime"] = DateTime.Now.AddMinutes(-120).ToString("G");
+            HttpCookie cookie = Cookie.Get("visit");
+            if (cookie == null){
+                cookie = Cookie.Set("visit");
+                cookie.Values["lasttime"] = DateTime.Now.AddMinutes(-120).ToString("G");
             } else{
-                httpCookie.Values["lasttime"] = httpCookie.Values["thistime"];
+                cookie.Values["lasttime"] = cookie.Values["thistime"];
             }
-            httpCookie.Values["thistime"] = DateTime.Now.ToString("G");
-            httpCookie.Expires = DateTime.Now.AddYears(1);
-            Cookie.Save(httpCookie);
+            cookie.Values["thistime"] = DateTime.Now.ToString("G");
+            cookie.Expires = DateTime.Now.AddYears(1);
+            Cookie.Save(cookie);
         }
 
         private static void KickTimeoutUser(Connection conn){
@@ -67,9 +67,9 @@ namespace Galraria.bbs.Handlers
             if (UserID != 0){
                 conn.Execute("update " + Fetch.TablePrefix + "user set isonline = 0 where UserID = " + UserID);
             }
-            string text = cSession.Values["sessionid"];
-            if (Regex.IsMatch(text, "^[0-9]+$", RegexOptions.Compiled)){
-                conn.Execute("delete from " + Fetch.TablePrefix + "online where id = '" + Text.SqlEncode(text) + "' ");
+            string sessionId = cSession.Values["sessionid"];
+            if (Regex.IsMatch(sessionId, "^[0-9]+$", RegexOptions.Compiled)){
+                conn.Execute("delete from " + Fetch.TablePrefix + "online where id = '" + Text.SqlEncode(sessionId) + "' ");
             }
             Cookie.Remove(cSession);
             SessionState.Remove("sessionid");
@@ -82,11 +82,11 @@ namespace Galraria.bbs.Handlers
             if (SessionState.Get("sessionid") == null){
                 SessionState.Set("sessionid", HttpContext.Current.Session.SessionID);
             }
-            string text = "";
-            HttpCookie httpCookie = Cookie.Get("session");
-            if (httpCookie == null){
-                httpCookie = Cookie.Set("session");
-                httpCookie.Values["sessionid"] = SessionState.Get("sessionid").ToString();
+            string sql = "";
+            HttpCookie cookie = Cookie.Get("session");
+            if (cookie == null){
+                cookie = Cookie.Set("session");
+                cookie.Values["sessionid"] = SessionState.Get("sessionid").ToString();
                 ResetVisitTime();
                 KickTimeoutUser(conn);
                 Caching.Remove("OnlineList");
@@ -95,79 +95,79 @@ namespace Galraria.bbs.Handlers
                     return;
                 }
                 conn.Execute(Text.JoinString("DELETE FROM ", Fetch.TablePrefix, "online WHERE id= '",
-                    Text.SqlEncode(httpCookie.Values["sessionid"]), "'"));
+                    Text.SqlEncode(cookie.Values["sessionid"]), "'"));
                 object scalar = conn.GetScalar("select UserFace from " + Fetch.TablePrefix + "user where username = '" +
                                                Text.SqlEncode(user.Name) + "'");
-                string text2 = "";
+                string face = "";
                 if (scalar == null){
-                    text2 = "";
+                    face = "";
                 } else{
-                    text2 = scalar.ToString();
+                    face = scalar.ToString();
                 }
-                if (text2.IndexOf("http://") == -1 && text2 != ""){
-                    text2 = Config.uploadfaces + text2;
+                if (face.IndexOf("http://") == -1 && face != ""){
+                    face = Config.uploadfaces + face;
                 }
-                text = string.Concat("insert into ", Fetch.TablePrefix, "online (id, username, power, ip, boardid, [stats], startime, browser, isfade,userpic) values ('",
-                    Text.SqlEncode(httpCookie.Values["sessionid"]), "', '", Text.SqlEncode(user.Name), "', ", user.Power.ToString(), ", '", Text.SqlEncode(Fetch.UserIp), "', ",
+                sql = string.Concat("insert into ", Fetch.TablePrefix, "online (id, username, power, ip, boardid, [stats], startime, browser, isfade,userpic) values ('",
+                    Text.SqlEncode(cookie.Values["sessionid"]), "', '", Text.SqlEncode(user.Name), "', ", user.Power.ToString(), ", '", Text.SqlEncode(Fetch.UserIp), "', ",
                     boardid, ", '", Text.SqlEncode(action), "', ", conn.DbDateFunc, ", '", Text.SqlEncode(Fetch.UserBrowser),
-                    "', ", user.IsFade ? "1" : "0", ", '", Text.SqlEncode(text2), "')");
+                    "', ", user.IsFade ? "1" : "0", ", '", Text.SqlEncode(face), "')");
                 if (!user.IsGuest){
-                    httpCookie.Values["logon"] = "1";
+                    cookie.Values["logon"] = "1";
                     UserHandler.CheckLogin(user.Name, user.Password, -1, conn);
                 }
             } else{
-                string text3 = "";
+                string face = "";
                 if (!user.IsGuest && user.Name != ""){
                     object scalar2 = conn.GetScalar("select UserFace from " + Fetch.TablePrefix + "user where username = '" +
                                                     Text.SqlEncode(user.Name) + "' ");
                     if (scalar2 == null){
-                        text3 = "";
+                        face = "";
                     } else{
-                        text3 = scalar2.ToString();
+                        face = scalar2.ToString();
                     }
                 }
-                if (text3.IndexOf("http://") == -1 && text3 != ""){
-                    text3 = Config.uploadfaces + text3;
+                if (face.IndexOf("http://") == -1 && face != ""){
+                    face = Config.uploadfaces + face;
                 }
                 if (conn.Provider == DbProviderEnum.MsAccess){
-                    text = string.Concat("update ", Fetch.TablePrefix, "online set userpic='", Text.SqlEncode(text3), "',username='",
+                    sql = string.Concat("update ", Fetch.TablePrefix, "online set userpic='", Text.SqlEncode(face), "',username='",
                         Text.SqlEncode(user.Name), "', power=", user.Power.ToString(), ", boardid=", boardid.ToString(), ", `stats`='",
                         Text.SqlEncode(action), "', isfade=", user.IsFade ? "1" : "0",
                         ", creation_date=IIF(DATEDIFF('s', startime, NOW())>=2400, NOW(), creation_date), startime=", conn.DbDateFunc,
                         " where id = '",
-                        Text.SqlEncode(httpCookie.Values["sessionid"]), "' ");
+                        Text.SqlEncode(cookie.Values["sessionid"]), "' ");
                 } else{
-                    text = string.Concat("update ", Fetch.TablePrefix, "online set userpic='", Text.SqlEncode(text3), "',username='",
+                    sql = string.Concat("update ", Fetch.TablePrefix, "online set userpic='", Text.SqlEncode(face), "',username='",
                         Text.SqlEncode(user.Name),
                         "', power=", user.Power.ToString(), ", boardid=", boardid.ToString(), ", [stats]='", Text.SqlEncode(action), "', isfade=",
                         user.IsFade ? "1" : "0",
                         ", creation_date=(CASE WHEN (DATEDIFF(SECOND, startime, GETDATE())/60)>=40 THEN GETDATE() ELSE creation_date END), startime=",
                         conn.DbDateFunc, " where id = '",
-                        Text.SqlEncode(httpCookie.Values["sessionid"]), "' ");
+                        Text.SqlEncode(cookie.Values["sessionid"]), "' ");
                 }
                 if (user.IsGuest){
-                    if (httpCookie.Values["logon"] == "1"){
-                        httpCookie.Values["logon"] = "0";
+                    if (cookie.Values["logon"] == "1"){
+                        cookie.Values["logon"] = "0";
                         conn.Execute("update " + Fetch.TablePrefix + "user set isonline=0 where UserName=(select username from " +
-                                     Fetch.TablePrefix + "online where id='" + Text.SqlEncode(httpCookie.Values["sessionid"]) + "')");
+                                     Fetch.TablePrefix + "online where id='" + Text.SqlEncode(cookie.Values["sessionid"]) + "')");
                     }
                 } else{
                     user.SeekNewMessages(conn);
                 }
             }
-            httpCookie.Expires = DateTime.Now.AddSeconds(UserTimeOut);
-            Cookie.Save(httpCookie);
-            int num = 0;
+            cookie.Expires = DateTime.Now.AddSeconds(UserTimeOut);
+            Cookie.Save(cookie);
+            int rows = 0;
             try{
-                num = conn.Execute(text);
+                rows = conn.Execute(sql);
             } catch (Exception ex){
                 conn.Close();
                 UtilityHandler.Prompt("更新在线信息时失败，错误信息是：" +
                                       ex.ToString().Replace(HttpContext.Current.Server.MapPath("/"), "") + "<br />", null,
                     "刷新本页,javascript:location.reload()|返回论坛首页," + UtilityHandler.Rewrite("index.aspx", "index" + Property.Extension));
             }
-            if (num == 0){
-                FoundOnlineException(user.UserID, httpCookie, conn);
+            if (rows == 0){
+                FoundOnlineException(user.UserID, cookie, conn);
             }
         }
     }
