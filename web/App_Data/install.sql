@@ -977,7 +977,7 @@ CREATE TABLE Dv_inviteRegsetting (
 )
 GO
 
--- admin console, issue 17 (admin_robotsadvent, admin_function_search, admin_template_custom_label, admin_template)
+-- admin console (admin_robotsadvent, admin_function_search, admin_template_custom_label, admin_template)
 -- Dv_robotsadvent: the search robots' visits, written by UtilityHandler.CatchRobotsAdvent
 CREATE TABLE Dv_robotsadvent (
 	id int IDENTITY(1,1) PRIMARY KEY,
