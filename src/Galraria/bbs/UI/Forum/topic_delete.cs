@@ -286,33 +286,19 @@ namespace Galraria.bbs.UI.Forum
 				else
 				{
 					if (username != "")
-					{
-						conn.Execute("update " + Fetch.TablePrefix + "user set UserDel=UserDel+" + Post_Num.ToString() + " where UserName = '" + SqlEncode(username) + "'");
-						if (Fetch.Post("deduct") == "1") DeductTopicUser(username, Reply_Num);
-					}
+						CountDeletedTopics(username, Post_Num, Reply_Num);
 					username = (string)dr["name"];
 					Post_Num = 1;
 					Reply_Num = (int)dr["replies"];
 				}
 				SendMessage(username, user.Name, "删除主题“" + Left(deltopic.Replace("\r", "").Replace("\n", " "), 30, false) + "”的理由", Left(mReason, 1000, false));
 			}
+			if (username != "")
+				CountDeletedTopics(username, Post_Num, Reply_Num);
 			if (Fetch.Post("deduct") == "1")
 			{
-				DataTable dtguser = conn.GetDataTable("select g.exp_strategy from " + Fetch.TablePrefix + "user as u Inner Join " + Fetch.TablePrefix + "usergroups as g on u.usergroupid=g.id where u.UserName='" + SqlEncode(username) + "'");
-				//扣除积分（金钱）						
-				string[] Strategy = dtguser.Rows[0]["exp_strategy"].ToString().Split(';');
-				int chaExperience = int.Parse(Strategy[25]);
-				int chaDel = int.Parse(Strategy[37]);
-				chaDel = chaDel * Reply_Num;
-				chaExperience = chaExperience + chaDel;
-				int chaMoney = int.Parse(Strategy[26]) * Reply_Num;
-				conn.Execute("update " + Fetch.TablePrefix + "user set  UserDel=UserDel+" + Post_Num.ToString() + ", UserEP=UserEP+" + chaExperience + ", UserMoney=UserMoney+" + chaMoney + " where UserName = '" + SqlEncode(username) + "'");
 				//记录扣分日志
 				UtilityHandler.InsertLog("删除《" + Left(deltopic, 30, false) + "》等" + rows + "个主题，同时扣除金钱、积分及相关扩展积分", user.Name, (int)WriteLogType.拒绝, conn, "password", user.UserID, int.Parse(mBid));
-			}
-			else if (username != "")
-			{
-				conn.Execute("update " + Fetch.TablePrefix + "user set UserDel=UserDel+" + Post_Num.ToString() + " where UserName = '" + SqlEncode(username) + "'");
 			}
 
 			string[] topic = new string[4] { "0", "", "", DateTime.Now.ToString() };
@@ -362,8 +348,14 @@ namespace Galraria.bbs.UI.Forum
 
 		}
 
-		private void DeductTopicUser(string name, int replyNum)
+		/// <summary>
+		/// 一位作者被删的主题计入 UserDel; 勾选扣分时同时扣除积分与金钱
+		/// </summary>
+		private void CountDeletedTopics(string name, int topicNum, int replyNum)
 		{
+			conn.Execute("update " + Fetch.TablePrefix + "user set UserDel=UserDel+" + topicNum.ToString() + " where UserName = '" + SqlEncode(name) + "'");
+			if (Fetch.Post("deduct") != "1")
+				return;
 			DataTable dtguser = conn.GetDataTable("select g.exp_strategy from " + Fetch.TablePrefix + "user as u Inner Join " + Fetch.TablePrefix + "usergroups as g on u.usergroupid=g.id where u.UserName='" + SqlEncode(name) + "'");
 			string[] Strategy = dtguser.Rows[0]["exp_strategy"].ToString().Split(';');
 			int chaExperience = int.Parse(Strategy[25]) + int.Parse(Strategy[37]) * replyNum;
