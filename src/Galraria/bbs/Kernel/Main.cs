@@ -344,7 +344,7 @@ namespace Galraria.bbs.Kernel
 			if(int.Parse(mBoardSettings[31].ToString()) > user.Experience)
 				Prompt("进入该版面需要用户最少拥有"+mBoardSettings[31].ToString()+"点积分，您当前的积分不够。");
 
-			if(Cookie.Get("setting(32)"+boardid)==null)
+			if(SessionState.Get("setting(32)"+boardid)==null)
 			{
 				if(int.Parse(mBoardSettings[32].ToString()) > 0)
 				{
@@ -356,16 +356,12 @@ namespace Galraria.bbs.Kernel
 						i = user.Money - i < 0 ? 0 : user.Money - i;
 						user.UpdateCookieMoney(i);
 						user.Update( conn );
-						System.Web.HttpCookie ck = Galraria.Utils.Cookie.Set("setting(32)"+boardid);
-						ck.Value = mBoardSettings[32].ToString();
-						Cookie.Save(ck);
+						SessionState.Set("setting(32)"+boardid, mBoardSettings[32].ToString());
 					}
 				}
 				else
 				{
-					System.Web.HttpCookie ck = Galraria.Utils.Cookie.Set("setting(32)"+boardid);
-					ck.Value = mBoardSettings[32].ToString();
-					Cookie.Save(ck);
+					SessionState.Set("setting(32)"+boardid, mBoardSettings[32].ToString());
 				}
 			}
 
@@ -401,7 +397,7 @@ namespace Galraria.bbs.Kernel
 			{
 				if("1"==mBoardSettings[2])//输入版面特定的表单单项
 				{
-					if(Cookie.Get("setting(2)")==null)
+					if(SessionState.Get("setting(2)"+boardid)==null)
 						base.Response.Redirect(Fetch.PathUpSeek+"/show_form.aspx?boardid="+boardid);
 				}
 				else if("2"==mBoardSettings[2])//根据用户名黑白名单
