@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
@@ -205,19 +206,33 @@ namespace Galraria.Tests
 			try
 			{
 				Task<string> mail = Task.Run(() => ReceiveMail(listener));
-				using var client = forum.NewClient();
-				Assert.Contains("发送邀请码成功", ForumServer.Post(client, "send_email.aspx?act=send&Code=INV123",
-					Form("From", "kim@example.com", "To", "friend@example.com", "subject", "invite", "Content", "your code INV123")));
+				var invite = Form("From", "kim@example.com", "To", "friend@example.com", "subject", "invite", "Content", "your code INV123");
+				Assert.Contains("该邀请码不存在或已被使用!", ForumServer.Post(forum.NewClient(), "send_email.aspx?act=send&Code=INV123", invite));
+				using var client = forum.NewMember("inv_kim");
+				// the page that hands out codes (InviteCode.AddCode) is not part of this program: the code goes into the database as it would
+				Assert.Equal(0, sqlite3_open(Path.Combine(forum.WebRoot, "App_Data", "galraria.db"), out IntPtr db));
+				sqlite3_busy_timeout(db, 10000);
+				int rc = sqlite3_exec(db, "insert into Dv_inviteCode (userid, code, state, EndDate) select UserID, 'INV123', 1, '2099-01-01' from Dv_user where UserName='inv_kim'", IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
+				sqlite3_close(db);
+				Assert.Equal(0, rc);
+				Assert.Contains("请输入接收者地址", ForumServer.Post(client, "send_email.aspx?act=send&Code=INV123", Form("From", "kim@example.com", "To", "")));
+				Assert.Contains("发送邀请码成功", ForumServer.Post(client, "send_email.aspx?act=send&Code=INV123", invite));
 				string data = mail.Wait(TimeSpan.FromSeconds(30)) ? mail.Result : "";
 				Assert.Contains("To: <friend@example.com>", data);
 				Assert.Contains("your code INV123", data);
-				Assert.Contains("请输入接收者地址", ForumServer.Post(client, "send_email.aspx?act=send&Code=INV123", Form("From", "kim@example.com", "To", "")));
+				Assert.Contains("该邀请码不存在或已被使用!", ForumServer.Post(client, "send_email.aspx?act=send&Code=INV123", invite));
 			}
 			finally
 			{
 				listener.Stop();
 			}
 		}
+
+		// the SQLite library that the server's database stand-in runs on
+		[DllImport("libsqlite3.so.0")] static extern int sqlite3_open(string file, out IntPtr db);
+		[DllImport("libsqlite3.so.0")] static extern int sqlite3_busy_timeout(IntPtr db, int ms);
+		[DllImport("libsqlite3.so.0")] static extern int sqlite3_exec(IntPtr db, string sql, IntPtr callback, IntPtr arg, IntPtr error);
+		[DllImport("libsqlite3.so.0")] static extern int sqlite3_close(IntPtr db);
 
 		// a plain SMTP server for one message: answers every command, returns what DATA carried
 		static string ReceiveMail(TcpListener listener)

@@ -66,6 +66,8 @@ namespace Galraria.bbs.UI.Forum
 
 			if(Get("act")=="send")
 			{
+				if(InviteCode.GetCode(conn,user.UserID).Select("code='"+Text.SqlEncode(Get("Code"))+"'").Length==0)
+					Prompt("该邀请码不存在或已被使用!");
 				SetMail();
 				SendRandomPasswordToEmail(_content,_subject,_fromAddr,_toAddr);
 			}
