@@ -172,7 +172,7 @@ namespace Galraria.bbs.UI.Forum
                 PHOTO_BBS objbbs = new PHOTO_BBS();
                 objbbs.id = int.Parse(Get("delbbs", Utils.CheckGetEnum.Int));
 
-                if (!objbbs.Delete(conn))
+                if (!objbbs.Query(conn) || objbbs.imgid != _photo.id || !objbbs.Delete(conn))
                 {
                     Prompt("操作失败:不能删除评论！");
                 }
