@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -131,6 +132,7 @@ namespace Galraria.Tests
 				home = ForumServer.Get(member, "index.aspx");
 			}
 			Assert.Matches("id=\"category1\">(?:(?!</table>)(?:.|\\n))*id=\"board" + board + "\"", home);
+
 		}
 
 		[Fact]
@@ -265,6 +267,25 @@ namespace Galraria.Tests
 			Assert.Contains("有1个主题被置顶", Act("置顶", b));
 			Assert.Equal(new[] { b, a }, Order());
 			Assert.Contains("参数错误，请选择要管理的主题！", Act("锁定"));
+
+			// a member whose group may only pin topics here sees the tools and is refused the actions it may not take
+			string strategy = Path.Combine(forum.WebRoot, "files", "localfiles", "board_id-" + board + "-usergroups_id-9.xml");
+			var lines = File.ReadAllText(Path.Combine(forum.WebRoot, "files", "localfiles", "usergroups_pop_9.xml")).Split("\r\n");
+			var rights = lines[1].Split(';');
+			rights[40] = "1"; // 置顶
+			lines[1] = string.Join(";", rights);
+			File.WriteAllText(strategy, string.Join("\r\n", lines));
+			try
+			{
+				using var pinner = forum.NewMember("tool_cal");
+				Assert.Contains("name=\"event\"", ForumServer.Get(pinner, page));
+				Assert.Contains("您当前没有单帖屏蔽的权限", ForumServer.Post(pinner, action, ForumServer.Form("event", "mask", "chkbox", a.ToString())));
+				Assert.Contains("您当前没有提升帖子的权限", ForumServer.Post(pinner, action, ForumServer.Form("event", "go_down", "chkbox", a.ToString())));
+			}
+			finally
+			{
+				File.Delete(strategy);
+			}
 		}
 	}
 }

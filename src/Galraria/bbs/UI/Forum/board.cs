@@ -679,12 +679,14 @@ namespace Galraria.bbs.UI.Forum
 			#region  主题屏蔽
 			if ("mask" == _event)
 			{
+				this.user.GetUserLimit(55);
 				count = this.conn.ExecuteNonQuery("update " + Galraria.Utils.Fetch.TablePrefix + "topic set mask=1 where topicid in(" + chkbox + ")");
 				doWhat = "屏蔽";
 			}
 
 			if ("dismask" == _event)
 			{
+				this.user.GetUserLimit(56);
 				count = this.conn.ExecuteNonQuery("update " + Galraria.Utils.Fetch.TablePrefix + "topic set mask=0 where topicid in(" + chkbox + ")");
 				doWhat = "解除屏蔽";
 			}
@@ -694,6 +696,7 @@ namespace Galraria.bbs.UI.Forum
 			// 主题沉底
 			if ("go_down" == _event)
 			{
+				this.user.GetUserLimit(59);
 				if(conn.Provider == Galraria.Utils.DbProviderEnum.MSAccess) {
 					count = conn.ExecuteNonQuery("UPDATE " + Galraria.Utils.Fetch.TablePrefix + "topic SET lastposttime=dateadd('yyyy', -1, IIF(lastposttime is Null,dateadd('yyyy',-5, now()),lastposttime)) WHERE topicid IN("+chkbox+")");
 				} else {
@@ -705,6 +708,7 @@ namespace Galraria.bbs.UI.Forum
 			// 主题提升
 			if ("go_up" == _event)
 			{
+				this.user.GetUserLimit(59);
 				if(conn.Provider == Galraria.Utils.DbProviderEnum.MSAccess) {
 					count = conn.ExecuteNonQuery("UPDATE " + Galraria.Utils.Fetch.TablePrefix + "topic SET lastposttime=now() WHERE topicid IN(" + chkbox + ")");
 				} else if(conn.Provider == Galraria.Utils.DbProviderEnum.SqlServer) {
