@@ -32,7 +32,7 @@ public class admin_board_list:Kernel.AdminMain
 				}
 				if(boardmaster.IndexOf(",")==-1)
 				{
-					return "<a href='admin_user_alter.aspx?name="+Server.UrlEncode(boardmaster)+"'>"+boardmaster+"</a>";
+					return "<a href='admin_user_alter.aspx?name="+Server.UrlEncode(boardmaster)+"'>"+Server.HtmlEncode(boardmaster)+"</a>";
 				}
 				else
 				{
@@ -44,7 +44,7 @@ public class admin_board_list:Kernel.AdminMain
 						{
 							strRtn.Append(", ");
 						}
-						strRtn.AppendFormat("<a href='admin_user_alter.aspx?name={0}'>{1}</a>",Server.UrlEncode(strs[i]),strs[i]);
+						strRtn.AppendFormat("<a href='admin_user_alter.aspx?name={0}'>{1}</a>",Server.UrlEncode(strs[i]),Server.HtmlEncode(strs[i]));
 					}
 					return strRtn.ToString();
 				}
