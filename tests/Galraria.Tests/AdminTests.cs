@@ -133,6 +133,12 @@ namespace Galraria.Tests
 			}
 			Assert.Matches("id=\"category1\">(?:(?!</table>)(?:.|\\n))*id=\"board" + board + "\"", home);
 
+			// the staff board, moved under another board and back, keeps its browse requirement
+			string MoveStaffBoard(string parent) => ForumServer.PostBack(admin, "admin/admin_board_alter.aspx?boardid=3", "boardtype", "管理区", "parentboard", parent,
+				"readme", "管理人员的版面", "aliasname", "", "boardmaster", "", "indeximg", "", "rules", "", "adsList", "0", "BoardList", "2", "boardckeck", "0", "IsHidden", "on");
+			Assert.Contains("修改成功", MoveStaffBoard("2"));
+			Assert.Contains("你没有权限进入该版面。", ForumServer.Get(forum.NewClient(), "archiver/xml/board.aspx?boardid=3"));
+			Assert.Contains("修改成功", MoveStaffBoard("1"));
 		}
 
 		[Fact]

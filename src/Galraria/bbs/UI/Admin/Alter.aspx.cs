@@ -434,8 +434,8 @@ namespace Galraria.bbs.UI.Admin
                         ", ads_id="+int.Parse(new_ads_id) +
                         ", BoardType='" + Galraria.Utils.Text.SqlEncode(boardtype.Text) + "', readme='" + Galraria.Utils.Text.SqlEncode(readme.Text) + "',rootid=" +
                         rootid + ",parentid=" + NewParent + ", depth=" + depth + ", BoardMaster='" + Galraria.Utils.Text.SqlEncode(boardmaster.Text) +
-                        "', indeximg='" + Galraria.Utils.Text.SqlEncode(indeximg.Text) + "', browserequire=" + 0 + ", topicrequire=" + 0 +
-                        ", replyrequire=" + 0 + ", Rules='" + Galraria.Utils.Text.SqlEncode(rules.Text) +
+                        "', indeximg='" + Galraria.Utils.Text.SqlEncode(indeximg.Text) + "', browserequire=" + (browserequire == string.Empty ? "browserequire" : int.Parse(browserequire).ToString()) + ", topicrequire=" + (topicrequire == string.Empty ? "topicrequire" : int.Parse(topicrequire).ToString()) +
+                        ", replyrequire=" + (replyrequire == string.Empty ? "replyrequire" : int.Parse(replyrequire).ToString()) + ", Rules='" + Galraria.Utils.Text.SqlEncode(rules.Text) +
                         "', aliasname='" + Galraria.Utils.Text.SqlEncode(aliasname.Text.ToString()) + "', ishidden=" + ((IsHidden.Checked)?1:0) +
                         " where boardid=" + _boardid );					
                 }
