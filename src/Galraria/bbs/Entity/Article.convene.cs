@@ -242,13 +242,11 @@ namespace Galraria.bbs.Entity
 
                 //发布活动帖子
                 string StrSql = "insert into " + Fetch.TablePrefix + "topic (titlecolor, istop, istopall, isclassical, LockTopic,class_label, boardid, Expression, PollID, PostUserName, PostUserID,title,  limitexp, [money], classid,posttable,attachtype,TitleKey) values (" + titlecolor + ", " + istop + ", " + istopall + ", " + isclassical + ", " + LockTopic + ", 2, " + article.BoardId + ", 0, 0, '" + Text.SqlEncode(article.Author) + "'," + article.AuthorID + ", '" + Text.SqlEncode(uu.FilterXSS(article.Title)) + "',  0, 0, 0,'" + Text.SqlEncode(article._currentposttable) + "','','" + Text.SqlEncode(uu.FilterXSS(Titlekey)) + "')";
-                conn.Execute(StrSql);
-                string sTopicID = Convert.ToString(conn.GetScalar("SELECT max(topicid) AS ID from " + Fetch.TablePrefix + "Topic "));
+                string sTopicID = Convert.ToString(conn.GetScalar(StrSql + ";SELECT CAST(SCOPE_IDENTITY() AS int)"));
                 article.TopicId = Int32.Parse(sTopicID);
 
                 //发布活动帖子一楼
-                conn.Execute("insert into " + article._currentposttable + " (isanonymous, Boardid, RootID, Body, UserName, PostUserID, ip, usingtag, isformat) values (" + article.AllowHiddenNamePost + "," + article._boardid + ", " + Int32.Parse(sTopicID.ToString()) + ", '" + Text.SqlEncode(uu.FilterXSS(article.Content)) + "', '" + Text.SqlEncode(article.Author) + "'," + article.AuthorID + ", '" + Text.SqlEncode(Fetch.UserIp) + "', -1, 0)");
-                string PostID = Convert.ToString(conn.GetScalar("SELECT max(AnnounceID) AS ID from " + article._currentposttable));
+                string PostID = Convert.ToString(conn.GetScalar("insert into " + article._currentposttable + " (isanonymous, Boardid, RootID, Body, UserName, PostUserID, ip, usingtag, isformat) values (" + article.AllowHiddenNamePost + "," + article._boardid + ", " + Int32.Parse(sTopicID.ToString()) + ", '" + Text.SqlEncode(uu.FilterXSS(article.Content)) + "', '" + Text.SqlEncode(article.Author) + "'," + article.AuthorID + ", '" + Text.SqlEncode(Fetch.UserIp) + "', -1, 0);SELECT CAST(SCOPE_IDENTITY() AS int)"));
 
                 string strshort = Text.Left(article.Title, 26, false);
                 ///更新版面时间、用户发贴数量

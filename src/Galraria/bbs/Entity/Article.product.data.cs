@@ -108,8 +108,7 @@ namespace Galraria.bbs.Entity
             string numid = System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString() + System.DateTime.Now.Day.ToString() + System.DateTime.Now.Hour.ToString() + System.DateTime.Now.Minute.ToString() + System.DateTime.Now.Second.ToString()+System.DateTime.Now.Millisecond.ToString();
             UbbCode UBB = new UbbCode();
             string tempSQL1 = "insert into " + Fetch.TablePrefix + "procounter(topicid, username, userid, productdesc, counterdesc)values(" + topicid.ToString() + ",'" + Text.SqlEncode(user.Name) + "', " + user.UserID + ", '" + Text.SqlEncode(UBB.FilterXSS(productdesc.ToString())) + "', '" + Text.SqlEncode(UBB.FilterXSS(counterdesc.ToString())) + "')";
-            conn.Execute(tempSQL1);
-            var counterid = conn.GetScalar("SELECT max(id)  AS ID from " + Fetch.TablePrefix + "procounter").ToString();
+            var counterid = conn.GetScalar(tempSQL1 + ";SELECT CAST(SCOPE_IDENTITY() AS int)").ToString();
 
             string counter = "NB-" + numid + "-" + counterid;
             conn.Execute("update " + Fetch.TablePrefix + "procounter set counterid='" + Text.SqlEncode(counter.ToString()) + "' where id=" + int.Parse(counterid));
@@ -126,8 +125,7 @@ namespace Galraria.bbs.Entity
 
                 proinsertsql = "insert into " + Fetch.TablePrefix + "product(proimg, proname, protype, prodesc, prooldprice, pronowprice, proaddress, procount, protrasport, propostage_mail, propostage_express, propostage_ems, proenddate, counterid, trapaytype)values('" + Text.SqlEncode(proimg) + "','" + Text.SqlEncode(UBB.FilterXSS(proname.ToString())) + "', '" + Text.SqlEncode(UBB.FilterXSS(protype.ToString())) + "','" + Text.SqlEncode(UBB.FilterXSS(prodesc.ToString())) + "'," + int.Parse(prooldprice.ToString()) + ", " + int.Parse(pronowprice.ToString()) + ",'" + Text.SqlEncode(UBB.FilterXSS(proaddress.ToString())) + "'," + int.Parse(procount.ToString()) + "," + int.Parse(protrasport.ToString()) + "," + int.Parse(proposmail) + ", " + int.Parse(posexpress) + "," + int.Parse(posems) + ", '" + Text.SqlEncode(proenddate.ToString()) + "', " + int.Parse(counterid) + ",0 )";
             }
-            conn.Execute(proinsertsql);
-            string protemp = conn.GetScalar("SELECT max(id) from " + Fetch.TablePrefix + "product ").ToString();
+            string protemp = conn.GetScalar(proinsertsql + ";SELECT CAST(SCOPE_IDENTITY() AS int)").ToString();
             conn.Execute("update " + Fetch.TablePrefix + "product set productid='NB-" + Text.SqlEncode(numid) + "-" + Text.SqlEncode(protemp) + "' where id=" + int.Parse(protemp));
 
         }
@@ -232,14 +230,13 @@ namespace Galraria.bbs.Entity
             {
                 proinsertsql = "insert into " + Fetch.TablePrefix + "product(proimg, proname, protype, prodesc, prooldprice, pronowprice, proaddress, procount, protrasport, propostage_mail, propostage_express, propostage_ems, proenddate, counterid, trapaytype)values('" + Text.SqlEncode(UBB.FilterXSS(proimg)) + "','" + Text.SqlEncode(UBB.FilterXSS(proname.ToString())) + "', '" + Text.SqlEncode(UBB.FilterXSS(protype.ToString())) + "','" + Text.SqlEncode(UBB.FilterXSS(prodesc.ToString())) + "'," + int.Parse(prooldprice.ToString()) + ", " + int.Parse(pronowprice.ToString()) + ",'" + Text.SqlEncode(UBB.FilterXSS(proaddress.ToString())) + "'," + int.Parse(procount.ToString()) + "," + int.Parse(protrasport.ToString()) + "," + ((propostage_mail == null || ("" == propostage_mail.ToString())) ? 0 : int.Parse(propostage_mail.ToString())) + ", " + ((propostage_express == null || ("" ==propostage_express.ToString()))  ? 0 : int.Parse(propostage_express.ToString())) + ", " + ((propostage_ems == null || ("" == propostage_ems.ToString())) ? 0 : int.Parse(propostage_ems.ToString())) +", '"+ Text.SqlEncode(proenddate.ToString()) +"', "+ int.Parse(counterid.ToString()) +",0 )";
             }
-            conn.Execute(proinsertsql);
+            string protemp = conn.GetScalar(proinsertsql + ";SELECT CAST(SCOPE_IDENTITY() AS int)").ToString();
             //发帖子，计算用户发帖所得积分
             UserHandler.CalculateExtExperience(Kernel.Action.NewTopic, user, conn, UserBaseStrategy);
             StatisticHandler.Calculate("Topics", 1);
             StatisticHandler.AddToday("TodayTopics", 1);
             Caching.Remove("Index_BoardList");
 
-            string protemp = conn.GetScalar("SELECT max(id) from " + Fetch.TablePrefix + "product").ToString();
             conn.Execute("update " + Fetch.TablePrefix + "product set productid='NB-" + Text.SqlEncode(numid) + "-" + int.Parse(protemp) + "' where id=" + int.Parse(protemp));
         }
         /// <summary>

@@ -192,7 +192,7 @@ namespace Galraria.bbs.Entity
             Caching.Remove("Index_BoardList");
             if (cheBoar != null)
             {
-                string annID = conn.GetScalar("SELECT max(AnnounceID) AS ID from " + Property.CurrentPostTable).ToString();
+                string annID = conn.GetScalar("SELECT min(AnnounceID) AS ID from " + Property.CurrentPostTable + " where RootID=" + _topicid).ToString();
 
                 cheBoar.CheckUserGroup(conn, UserBaseStrategy, user.RoleId, user, (uint)_topicid, uint.Parse(annID), 1, _content, ref mBackMsg, audit_settings_id);
             }
@@ -259,7 +259,7 @@ namespace Galraria.bbs.Entity
                 StatisticHandler.Calculate("Topics", 1);
                 StatisticHandler.AddToday("TodayTopics", 1);
                 Caching.Remove("Index_BoardList");
-                string annID = conn.GetScalar("SELECT max(AnnounceID) AS ID from " + Property.CurrentPostTable).ToString();
+                string annID = conn.GetScalar("SELECT min(AnnounceID) AS ID from " + Property.CurrentPostTable + " where RootID=" + _topicid).ToString();
 
                 cheBoar.CheckUserGroup(conn, UserBaseStrategy, user.RoleId, user, (uint)_topicid, uint.Parse(annID), 1, _content, ref mBackMsg, audit_settings_id);
                 TopicIndexManager.CreateIndex(conn, Fetch.TablePrefix, new uint[] { (uint)_topicid });
