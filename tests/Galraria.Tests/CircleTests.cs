@@ -202,7 +202,7 @@ namespace Galraria.Tests
 			{
 				File.Delete(strategy);
 			}
-			NewCircle(member, "美食圈");
+			int circle = NewCircle(member, "美食圈");
 			Assert.Contains("一个用户只能添加一个圈子。", Post(member, "ad2group.aspx?Action=NewGroup", "GroupName", "第二个", "GroupInfo", "x", "group_typeid", "0"));
 
 			string create = "my_group_create.aspx?act=newGroup";
@@ -215,6 +215,7 @@ namespace Galraria.Tests
 			{
 				SetCircleSwitch(member, "false", "圈子功能未开放！");
 				Assert.Contains("圈子功能未开放！", Get(member, "my_group_create.aspx"));
+				Assert.Contains("圈子功能未开放！", Post(member, "my_group_manage.aspx?GroupID=" + circle + "&Action=AddChild", "BoardName", "关闭时的栏目", "BoardInfo", "", "IndexIMG", "", "BoardStats", "1", "NewChild", "添加"));
 			}
 			finally
 			{

@@ -53,7 +53,7 @@ namespace Galraria.bbs.UI.Forum
         /// </summary>
         private void InitializeComponent()
         {
-            this.Load += new System.EventHandler(this.Page_Load);
+            this.PreLoad += new System.EventHandler(this.Page_Load);
 
         }
         #endregion
