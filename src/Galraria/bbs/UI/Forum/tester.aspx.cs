@@ -105,10 +105,10 @@ namespace Galraria.bbs.UI.Forum {
 
 			OleDbConnection conn = new OleDbConnection();
 			conn.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + connectionString;
-			conn.Open();
 			string strSql = "insert into " + Fetch.TablePrefix + "log (name, [action] ,ip) values ('tester', 'database accessibility test.', 'unknown')";
 
 			try {
+				conn.Open();
 				OleDbCommand objCmd = new OleDbCommand(strSql, conn);
 				objCmd.ExecuteNonQuery();
 			} catch (OleDbException oe) {
