@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -112,11 +113,31 @@ namespace Galraria.Utils
 		}
 
 		/// <summary>
-		/// 防止 Cookie 被篡改的校验串
+		/// 校验串的密钥: App_Data/token.key 中的随机字节, 第一次使用时生成
+		/// </summary>
+		private static readonly Lazy<byte[]> tokenKey = new Lazy<byte[]>(delegate
+		{
+			string path = HttpRuntime.AppDomainAppPath + "App_Data/token.key";
+			if (!File.Exists(path))
+			{
+				byte[] key = new byte[32];
+				using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+					rng.GetBytes(key);
+				File.WriteAllBytes(path, key);
+			}
+			return File.ReadAllBytes(path);
+		});
+
+		/// <summary>
+		/// 防止 Cookie 被篡改的校验串 (以密钥做 HMAC)
 		/// </summary>
 		public static string GenerateToken(string text)
 		{
-			return MD5(text + HttpRuntime.AppDomainAppId);
+			using (HMACSHA256 hmac = new HMACSHA256(tokenKey.Value))
+			{
+				byte[] hash = hmac.ComputeHash(System.Text.Encoding.UTF8.GetBytes(text == null ? string.Empty : text));
+				return BitConverter.ToString(hash).Replace("-", string.Empty).ToLower();
+			}
 		}
 
 		/// <summary>
